@@ -1,0 +1,8 @@
+namespace Renroza.Plugin;
+    
+class LocalServer
+{
+    public void StartServer()
+    {
+    }
+}

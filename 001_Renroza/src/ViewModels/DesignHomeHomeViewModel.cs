@@ -1,0 +1,5 @@
+namespace Renroza.ViewModels;
+
+public class DesignHomeHomeViewModel : HomeHomeViewModel
+{
+}

@@ -1,0 +1,10 @@
+using Renroza.Core;
+
+namespace Renroza.ViewModels;
+
+/// <summary>
+/// The sections of the online tab library.
+/// </summary>
+public enum TabLibraryPage { Discover, Artists, Contributors, Playlists, AllTabs }
+
+public enum TablatureResultsContext { Discover, Playlist, AllTabsPage, Search }

@@ -1,0 +1,61 @@
+using Microsoft.Extensions.DependencyInjection;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Data.Converters;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Renroza.Core.Tab;
+
+namespace Renroza.Views;
+
+public partial class TabGrid
+{
+    #region Statics
+
+    public static readonly StyledProperty<Tab?> TabProperty = AvaloniaProperty.Register<TabGrid, Tab?>(nameof(Tab));
+
+    #endregion
+
+
+    #region Constructor
+
+    public TabGrid()
+    {
+        InitializeComponent();
+        Loaded += OnLoaded;
+        Unloaded += OnUnloaded;
+    }
+
+    #endregion
+
+
+    #region Methods
+
+    /// <summary>
+    /// The handler is attached on load and removed on unload, so a row that is reused or detached
+    /// never keeps the subscription or fires twice.
+    /// </summary>
+    void OnLoaded(object? sender, RoutedEventArgs e) => titlePanel.PointerReleased += OnPointerReleased;
+    void OnUnloaded(object? sender, RoutedEventArgs e) => titlePanel.PointerReleased -= OnPointerReleased;
+    void OnPointerReleased(object? sender, PointerReleasedEventArgs e)
+    {
+        // Only releases whose source is a Grid tagged with a TabsHost.TabPointer open a tab;
+        // releases elsewhere in the title panel are ignored.
+        if (e.Source is not Grid { Tag: TabsHost.TabPointer tabPointer }) return;
+        tabPointer.Host.OpenTab(tabPointer.Id, Program.Services.GetRequiredService<TabsContainer>().CurrentShare);
+    }
+
+    #endregion
+}
+
+public static class TabLibraryConverters
+{
+    /// <summary>
+    /// An empty or whitespace Like value means the tab is not liked yet, so the menu offers Like;
+    /// any other value offers Unlike.
+    /// </summary>
+    public static readonly FuncValueConverter<string?, string?> LikeToActionName =
+        new(like => string.IsNullOrWhiteSpace(like)
+            ? Renroza.Core.Localization.Library.TabOptions_Like
+            : Renroza.Core.Localization.Library.TabOptions_Unlike);
+}

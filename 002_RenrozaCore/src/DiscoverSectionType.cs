@@ -1,0 +1,12 @@
+namespace Renroza.Core
+{
+    public enum DiscoverSectionType
+    {
+        Tablatures,
+        Artists,
+        Authors,
+        Categories,
+        Scales,
+        Difficulty
+    }
+}

@@ -1,0 +1,10 @@
+namespace Renroza.Core
+{
+    public enum EScale : byte
+    {
+        Major,
+        Minor,
+        HarmonicMinor,
+        MelodicMinor,
+    }
+}

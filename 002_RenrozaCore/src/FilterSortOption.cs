@@ -1,0 +1,12 @@
+namespace Renroza.Core
+{
+    public enum FilterSortOption
+    {
+        MostPopular,
+        LeastPopular,
+        Alphabetical,
+        ReverseAlphabetical,
+        MostTablature,
+        LeastTablature
+    }
+}

@@ -1,0 +1,7 @@
+namespace Renroza.Core
+{
+    public interface IPanFileContent
+    {
+        string Name { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Renroza.Core
+{
+    public enum NoteEffect : byte
+    {
+        None,
+        Muted,
+        FifthHarmonic,
+        OctaveHarmonic
+    }
+}

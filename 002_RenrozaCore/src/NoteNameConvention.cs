@@ -1,0 +1,7 @@
+namespace Renroza.Core
+{
+    public enum NoteNameConvention
+    {
+      Alphabetical,  Syllabic
+    }
+}

@@ -1,0 +1,13 @@
+namespace Renroza.Core
+{
+    public enum NotificationCardType
+    {
+        Information,
+        Success,
+        Error,
+        Warning,
+        Premium,
+        NotAllowed,
+        Trial
+    }
+}

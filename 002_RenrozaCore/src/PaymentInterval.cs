@@ -1,0 +1,9 @@
+namespace Renroza.Core
+{
+    public enum PaymentInterval
+    {
+        OneTime,
+        Monthly,
+        Annual
+    }
+}

@@ -1,0 +1,12 @@
+namespace Renroza.Core.Sync;
+
+public enum SyncEntityType
+{
+    /// <summary>
+    /// Implicit values run 0 through 3; reordering changes stored numbers.
+    /// </summary>
+    Course,
+    File,
+    Folder,
+    Handpan
+}
