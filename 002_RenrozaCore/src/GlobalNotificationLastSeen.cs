@@ -17,7 +17,7 @@ public class GlobalNotificationLastSeen
     /// </summary>
     public GlobalNotificationLastSeen(DateTime time)
     {
-        for (int i = 0; i < (int)ENotificationType.LAST_GLOBAL_ENTRY; i++)
+        for (int i = 0; i < (int)ENotificationType.GLOBAL_LAST; i++)
         {
             Add((ENotificationType)i, time);
         }

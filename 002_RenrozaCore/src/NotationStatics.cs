@@ -24,7 +24,7 @@ namespace Renroza.Core
             { ENotation.LeftKnock, "K" },
             { ENotation.RightKnock, "F" },
             { ENotation.GhostNote, "•" },
-            { ENotation.Slap, "S" },
+            { ENotation.TakSlap, "S" },
         };
 
         private static Dictionary<ENotation, string> _notepanConvention = new Dictionary<ENotation, string>
@@ -44,7 +44,7 @@ namespace Renroza.Core
             { ENotation.LeftKnock, "K" },
             { ENotation.RightKnock, "F" },
             { ENotation.GhostNote, GhostNoteVisualNotation },
-            { ENotation.Slap, "T" },
+            { ENotation.TakSlap, "T" },
         };
 
         public static ENotation GetLinkedDingTonefield(this ENotation dingNotation)
@@ -129,7 +129,7 @@ namespace Renroza.Core
 
         public static bool IsTonefieldNotation(this ENotation notation)
         {
-            return notation >= ENotation.Tonefield && notation <= ENotation.Tonefield50;
+            return notation >= ENotation.Tonefield1 && notation <= ENotation.Tonefield50;
         }
 
         public static string GetVisualNotation(this ENotation notation, bool useNotepanNotationConvention)
@@ -146,8 +146,8 @@ namespace Renroza.Core
         private static Dictionary<NoteEffect, string> _noteEffectNotations = new Dictionary<NoteEffect, string>
         {
             { NoteEffect.Muted, "M" },
-            { NoteEffect.Harmonic, "H" },
-            { NoteEffect.Overblown, "O" },
+            { NoteEffect.FifthHarmonic, "H" },
+            { NoteEffect.OctaveHarmonic, "O" },
         };
 
         public static string GetVisualNotation(this NoteEffect effect)
@@ -249,13 +249,13 @@ namespace Renroza.Core
 
         public static EHandpanNoteType ToNoteType(this EHandpanPart part)
         {
-            if (part >= EHandpanPart.CircleNote1 && part <= EHandpanPart.CircleNote15)
+            if (part >= EHandpanPart.Tonefield1 && part <= EHandpanPart.Tonefield15)
                 return EHandpanNoteType.CircleNote;
 
-            if (part >= EHandpanPart.MutantNote1 && part <= EHandpanPart.MutantNote15)
+            if (part >= EHandpanPart.MutantTonefield1 && part <= EHandpanPart.MutantTonefield15)
                 return EHandpanNoteType.MutantNote;
 
-            if (part >= EHandpanPart.BottomNote1 && part <= EHandpanPart.BottomNote20)
+            if (part >= EHandpanPart.BottomTonefield1 && part <= EHandpanPart.BottomTonefield20)
                 return EHandpanNoteType.BottomNote;
 
             if (part >= EHandpanPart.DingDome && part <= EHandpanPart.DingDome3)
@@ -267,7 +267,7 @@ namespace Renroza.Core
             if (part == EHandpanPart.LeftTakSlap || part == EHandpanPart.RightTakSlap)
                 return EHandpanNoteType.TakSlap;
 
-            if (part == EHandpanPart.LeftHandFist || part == EHandpanPart.RightHandFist)
+            if (part == EHandpanPart.LeftFist || part == EHandpanPart.RightFist)
                 return EHandpanNoteType.Fist;
 
             // Parts that match no range fall back to CircleNote.

@@ -4,13 +4,13 @@ public static class NotificationExtensions
 {
     public static bool IsGlobal(this ENotificationType notificationType)
     {
-        // Types listed before LAST_GLOBAL_ENTRY are global; the marker itself is neither global
+        // Types listed before GLOBAL_LAST are global; the marker itself is neither global
         // nor user.
-        return (int)notificationType < (int)ENotificationType.LAST_GLOBAL_ENTRY;
+        return (int)notificationType < (int)ENotificationType.GLOBAL_LAST;
     }
     
     public static bool IsUser(this ENotificationType notificationType)
     {
-        return (int)notificationType > (int)ENotificationType.LAST_GLOBAL_ENTRY;
+        return (int)notificationType > (int)ENotificationType.GLOBAL_LAST;
     }
 }

@@ -1,6 +1,5 @@
 using Renroza.Core;
 using Renroza.Core.Localization;
-using Renroza.Core.Pricing;
 using Renroza.WebServer.Services;
 using System;
 using System.ComponentModel.DataAnnotations;

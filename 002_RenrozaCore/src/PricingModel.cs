@@ -1,5 +1,4 @@
 using Renroza.Core.Localization;
-using Renroza.Core.Pricing;
 using Renroza.WebServer.Services;
 using System;
 using System.Formats.Asn1;

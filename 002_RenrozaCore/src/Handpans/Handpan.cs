@@ -1,5 +1,3 @@
-using Renroza.Core.Configurations;
-using Renroza.Core.Helpers;
 
 namespace Renroza.Core.Handpans;
 

@@ -1,4 +1,3 @@
-using Renroza.Core.Configurations;
 
 namespace Renroza.Core.Handpans;
 
@@ -82,10 +81,10 @@ public class HandpanNote
     /// These range checks rely on the declared order of EHandpanPart; reordering its members
     /// changes which parts count as tuned, tonefield or dome.
     /// </summary>
-    public bool IsTunedNote() => this.HandpanPart >= EHandpanPart.TOP_0 && this.HandpanPart <= EHandpanPart.DOME_BOTTOM_RIGHT;
-    public bool IsNoteTonefield() => this.HandpanPart >= EHandpanPart.TOP_0 && this.HandpanPart <= EHandpanPart.TONEFIELD_3;
-    public bool IsDingTonefield() => this.HandpanPart >= EHandpanPart.TONEFIELD_TOP && this.HandpanPart <= EHandpanPart.TONEFIELD_BOTTOM;
-    public bool IsDingDome() => this.HandpanPart >= EHandpanPart.DOME_TOP_LEFT && this.HandpanPart <= EHandpanPart.DOME_BOTTOM_RIGHT;
+    public bool IsTunedNote() => this.HandpanPart >= EHandpanPart.Tonefield1 && this.HandpanPart <= EHandpanPart.DingDome3;
+    public bool IsNoteTonefield() => this.HandpanPart >= EHandpanPart.Tonefield1 && this.HandpanPart <= EHandpanPart.BottomTonefield20;
+    public bool IsDingTonefield() => this.HandpanPart >= EHandpanPart.DingTonefield && this.HandpanPart <= EHandpanPart.DingTonefield3;
+    public bool IsDingDome() => this.HandpanPart >= EHandpanPart.DingDome && this.HandpanPart <= EHandpanPart.DingDome3;
 
     public NoteSample? GetNoteSample()
         => !this.IsTunedNote() || this.Octave == 0 ? null : new(this.NoteName, this.Octave, this.IsDingPitch);

@@ -26,7 +26,7 @@ namespace Renroza.Core.Localization {
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Notepan.Core.Localization.WhatsNew", typeof(WhatsNew).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Renroza.Core.Localization.WhatsNew", typeof(WhatsNew).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -1,5 +1,4 @@
 using Renroza.Core;
-using Renroza.Core.Pricing;
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
