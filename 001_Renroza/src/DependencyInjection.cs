@@ -48,7 +48,7 @@ internal static class DependencyInjection
         .AddSingleton<IAppStateService, AppStateService>()
         .AddTransient<IPremiumService, PremiumService>()
         .AddSingleton<IDialogManager, DesktopDialogManager>()
-        .AddTransient<IClipboard, AvaloniaClipboard>()
+        .AddTransient<IClipboard>(provider => provider.GetRequiredService<AvaloniaClipboard>())
         .AddSingleton<AutoSaveService>()
         .AddSingleton<DismissService>()
         ;
@@ -194,21 +194,21 @@ internal static class DependencyInjection
         .AddTransient<NH_TrialAvailable>();
 
         // Unlisted notification types return null. Rejected and accepted submissions share one
-        // handler type, and submission updates and tab updates share another.
+        // handler type, and tab updates and tab deletions share another.
         services.AddSingleton<Func<ENotificationType, INotificationHandler>>(
             p => type => type switch
             {
-                ENotificationType.TabSubmitted => p.GetRequiredService<NH_TablatureSubmitted>(),
-                ENotificationType.TabSubmissionRejected => p.GetRequiredService<NH_TablatureSubmissionStatusChanged>(),
-                ENotificationType.TabSubmissionAccepted => p.GetRequiredService<NH_TablatureSubmissionStatusChanged>(),
-                ENotificationType.TabSubmissionUpdated => p.GetRequiredService<NH_TablatureUpdated>(),
-                ENotificationType.TabUpdated => p.GetRequiredService<NH_TablatureUpdated>(),
-                ENotificationType.TrailAvailable => p.GetRequiredService<NH_TrialAvailable>(),
-                ENotificationType.TrailEnded => p.GetRequiredService<NH_TrialEnded>(),
-                ENotificationType.SubscriptionEnded => p.GetRequiredService<NH_SubscriptionEnded>(),
-                ENotificationType.SubscriptionPendingPaymentMethodUpdate => p.GetRequiredService<NH_PendingPaymentMethodUpdate>(),
-                ENotificationType.SubscriptionCancelled => p.GetRequiredService<NH_SubscriptionCancelled>(),
-                ENotificationType.OneTimePaymentFailed => p.GetRequiredService<NH_OneTimePaymentFailed>(),
+                ENotificationType.User_TablatureSubmitted => p.GetRequiredService<NH_TablatureSubmitted>(),
+                ENotificationType.User_TablatureSubmissionRejected => p.GetRequiredService<NH_TablatureSubmissionStatusChanged>(),
+                ENotificationType.User_TablatureSubmissionAccepted => p.GetRequiredService<NH_TablatureSubmissionStatusChanged>(),
+                ENotificationType.User_TablatureDeleted => p.GetRequiredService<NH_TablatureUpdated>(),
+                ENotificationType.User_TablatureUpdated => p.GetRequiredService<NH_TablatureUpdated>(),
+                ENotificationType.User_TrialAvailable => p.GetRequiredService<NH_TrialAvailable>(),
+                ENotificationType.User_TrialEnded => p.GetRequiredService<NH_TrialEnded>(),
+                ENotificationType.User_SubscriptionEnded => p.GetRequiredService<NH_SubscriptionEnded>(),
+                ENotificationType.User_PaymentFailed_PendingPaymentMethodUpdate => p.GetRequiredService<NH_PendingPaymentMethodUpdate>(),
+                ENotificationType.User_PaymentFailed_SubscriptionCancelled => p.GetRequiredService<NH_SubscriptionCancelled>(),
+                ENotificationType.User_PaymentFailed_OneTimePayment => p.GetRequiredService<NH_OneTimePaymentFailed>(),
                 _ => null,
             });
 

@@ -54,4 +54,13 @@ public static class ExceptionExtensions
         result.Notify(seconds);
         result.Report();
     }
+
+    /// <summary>
+    /// Show the alert's own text and report error to Backtrace server.
+    /// </summary>
+    public static void NotifyAndReport(this EmptyResult result, Localization.CustomAlerts.EAlertType alertType)
+    {
+        IoC.ToastManager?.Error(Localization.CustomAlerts.GetMessage(alertType), Localization.CustomAlerts.GetTitle(alertType));
+        result.Report();
+    }
 }

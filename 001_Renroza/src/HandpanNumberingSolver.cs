@@ -1,8 +1,37 @@
 using System.Collections.Generic;
 using System.Linq;
+using Renroza.Core;
+using Renroza.ViewModels;
 
 namespace Renroza
 {
+    /// <summary>
+    /// Numbers the notes of a handpan with the solver of the chosen convention.
+    /// </summary>
+    public static class HandpanNumbering
+    {
+        public static void SetNumbering(IEnumerable<Renroza.ViewModels.HandpanNoteViewModel> notes)
+        {
+            SetNumbering(notes, Services.IoC.Get<ViewModels.EditorSettingsViewModel>().NumberingConvention);
+        }
+
+        public static void SetNumbering(IEnumerable<Renroza.ViewModels.HandpanNoteViewModel> notes, Renroza.Core.HandpanNumberingConvention convention)
+        {
+            GetSolver(convention).InternalSetNumbering(notes);
+        }
+
+        public static HandpanNumberingSolver GetSolver(Renroza.Core.HandpanNumberingConvention convention)
+        {
+            return convention switch
+            {
+                Renroza.Core.HandpanNumberingConvention.BForBottom => new HandpanNumbering_BForBottomNotes(),
+                Renroza.Core.HandpanNumberingConvention.LowestToHighest => new HandpanNumbering_LowestToHighest(),
+                Renroza.Core.HandpanNumberingConvention.LowestToHighest_DForDing => new HandpanNumbering_LowestToHighest_DForDing(),
+                _ => new HandpanNumbering_TopThenBottom()
+            };
+        }
+    }
+
     /// <summary>
     /// Base class for the numbering schemes: it assigns each note's Notation, and it is also the
     /// comparer the subclasses pass to OrderBy, so an override of Compare changes their ordering.
@@ -201,16 +230,16 @@ namespace Renroza
                         handpanNotes.Add(note);
                         break;
 
-                    case Renroza.Core.EHandpanNoteType.TopTonefield:
+                    case Renroza.Core.EHandpanNoteType.CircleNote:
                         tonefields.Add(note);
                         bHasMissingNoteSamples |= note.NoteSample == null;
                         break;
 
-                    case Renroza.Core.EHandpanNoteType.BottomNote:
+                    case Renroza.Core.EHandpanNoteType.MutantNote:
                         bottomNotes.Add(note);
                         break;
 
-                    case Renroza.Core.EHandpanNoteType.Bass:
+                    case Renroza.Core.EHandpanNoteType.BottomNote:
                         dsAndBasses.Add(note);
                         break;
                 }

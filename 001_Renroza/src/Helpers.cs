@@ -173,4 +173,18 @@ public static class Helpers
         return -1;
     }
 
+    /// <summary>
+    /// Replaces the characters a file name may not hold (see Paths.InvalidCharactersMap) with '_'.
+    /// </summary>
+    public static string SanitizeFileName(this string fileName)
+    {
+        var invalid = Paths.InvalidCharactersMap;
+        var chars = fileName.ToCharArray();
+        for (int i = 0; i < chars.Length; i++)
+        {
+            if (invalid.Contains(chars[i]))
+                chars[i] = '_';
+        }
+        return new string(chars).Trim();
+    }
 }

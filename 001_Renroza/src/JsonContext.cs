@@ -54,6 +54,7 @@ namespace Renroza
     [global::System.Text.Json.Serialization.JsonSerializableAttribute(typeof(global::Renroza.Core.TablatureUploadResponse))]
     [global::System.Text.Json.Serialization.JsonSerializableAttribute(typeof(global::Renroza.Core.UserNotificationReponse))]
     [global::System.Text.Json.Serialization.JsonSerializableAttribute(typeof(global::Renroza.Core.UserNotificationRequest))]
+    [global::System.Text.Json.Serialization.JsonSerializableAttribute(typeof(global::System.Collections.Generic.List<global::Renroza.Core.NotificationDto>))]
     [global::System.Text.Json.Serialization.JsonSerializableAttribute(typeof(global::Renroza.Core.CourseModel))]
     [global::System.Text.Json.Serialization.JsonSerializableAttribute(typeof(global::System.Collections.Generic.List<global::Renroza.Core.CourseModel>))]
     [global::System.Text.Json.Serialization.JsonSerializableAttribute(typeof(global::Renroza.Core.Sync.CourseInitialPullResult))]

@@ -7,6 +7,7 @@ using Renroza.Core.Sync;
 using Renroza.Services;
 using Renroza.Services.Handpan;
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -115,6 +116,18 @@ public class LocalDBContext : DbContext
     public DbSet<ClientUserFolder> Folders { get; set; }
     public DbSet<LogoutDto> PendingLogouts { get; set; }
     public DbSet<KeyValueModel> KeyValuePairs { get; set; }
+
+    private static readonly List<string> _filesDuplicatedFromOriginalLastActivity = new();
+    private static readonly List<string> _folderDuplicatedFromOriginalLastActivity = new();
+
+    /// <summary>
+    /// JSON entries (copy id, user id, last activity of the original) of the files duplicated
+    /// during this session; not stored in the database.
+    /// </summary>
+    public List<string> FilesDuplicatedFromOriginalLastActivity => _filesDuplicatedFromOriginalLastActivity;
+
+    /// <summary>Same as FilesDuplicatedFromOriginalLastActivity, for duplicated folders.</summary>
+    public List<string> FolderDuplicatedFromOriginalLastActivity => _folderDuplicatedFromOriginalLastActivity;
 
     /// <summary>
     /// Applies to every DateTime property in the model, so no entity has to set the conversion on

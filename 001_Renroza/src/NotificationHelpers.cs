@@ -43,7 +43,7 @@ public static class NotificationHelpers
                             break;
                         }
 
-                        badRequestTitle ??= Localization.Notifications.BadRequest_GenericTitle;
+                        badRequestTitle ??= Core.Localization.Notifications.BadRequest_GenericTitle;
                         _notification?.Error(badRequestMessage, badRequestTitle, badRequestDuration);
                     }
                     break;
@@ -53,7 +53,7 @@ public static class NotificationHelpers
                     // only the fallback.
                     if (!TryShowToastFromRawString(result.RawStringResponse))
                     {
-                        _notification?.Error(Localization.Notifications.NotFound_GenericTitle, 3);
+                        _notification?.Error(Core.Localization.Notifications.NotFound_GenericTitle, 3);
                     }
                     break;
 
@@ -62,7 +62,7 @@ public static class NotificationHelpers
                     if (!TryShowToastFromRawString(result.RawStringResponse))
                     {
                         var forbidden = new Services.Notification.NotificationToast(
-                            NotificationCardType.ForbiddenWithCountDown, "", Localization.Notifications.Forbid_GenericMessage, 4);
+                            NotificationCardType.NotAllowed, "", Core.Localization.Notifications.Forbid_GenericMessage, 4);
                         _notification?.Show(forbidden);
                     }
                     break;
@@ -82,7 +82,7 @@ public static class NotificationHelpers
                 case ApiRequestResult.RefreshTokenFailed:
                     // Unlike the other cases, this one has no null-conditional and would throw on
                     // a null manager, which the catch below then reports.
-                    _notification.Error(Localization.Notifications.HttpRefreshTokenFailed_Message, 7);
+                    _notification.Error(Core.Localization.Notifications.HttpRefreshTokenFailed_Message, 7);
                     break;
 
                 case ApiRequestResult.NoInternet:
@@ -90,11 +90,11 @@ public static class NotificationHelpers
                     break;
 
                 case ApiRequestResult.Timeout:
-                    _notification?.Error(Localization.Notifications.HttpRequestTimeout_Message, Localization.Notifications.HttpRequestTimeout_Title, 7);
+                    _notification?.Error(Core.Localization.Notifications.HttpRequestTimeout_Message, Core.Localization.Notifications.HttpRequestTimeout_Title, 7);
                     break;
 
                 case ApiRequestResult.ServerError:
-                    _notification?.Error(Localization.Notifications.ServerError_Generic_Message, Localization.Notifications.ServerError_Generic_Title, 7);
+                    _notification?.Error(Core.Localization.Notifications.ServerError_Generic_Message, Core.Localization.Notifications.ServerError_Generic_Title, 7);
                     break;
 
                 case ApiRequestResult.Exception:
@@ -110,6 +110,14 @@ public static class NotificationHelpers
 
             ex.Report();
         }
+    }
+
+    /// <summary>
+    /// Shows the alert's own text for a failed request instead of the generic toast of its result.
+    /// </summary>
+    public static void Notify<T>(this ApiResult<T> result, Localization.CustomAlerts.EAlertType alertType)
+    {
+        _notification?.Error(Localization.CustomAlerts.GetMessage(alertType), Localization.CustomAlerts.GetTitle(alertType));
     }
 
     private static bool TryShowToastFromRawString(string? rawString)
@@ -131,4 +139,12 @@ public static class NotificationHelpers
             return false;
         }
     }
+}
+
+/// <summary>
+/// Toast durations, in seconds, for messages that need more reading time than the default.
+/// </summary>
+public static class NotificationDuration
+{
+    public const int ABitLonger = 10;
 }

@@ -1,3 +1,4 @@
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Media;
 using Avalonia.Utilities;
@@ -30,8 +31,9 @@ public static class RR {
 	}
 
 	public static class Fonts {
-		public readonly static Typeface Default = new Typeface(new("avares://Notepan/Assets/Fonts/Nunito/#Nunito"));
-		public readonly static Typeface TablatureNote = new Typeface(new("avares://Notepan/Assets/Fonts/Nunito/#Nunito"), weight: FontWeight.Medium);
+		// The font files are not shipped with the sources: the family falls back to the default font.
+		public readonly static Typeface Default = new Typeface(new("avares://Notepan/Assets/Fonts#Nunito, $Default"));
+		public readonly static Typeface TablatureNote = new Typeface(new("avares://Notepan/Assets/Fonts#Nunito, $Default"), weight: FontWeight.Medium);
 	}
 
 	public static class Metrics {

@@ -11,7 +11,7 @@ public class TablatureNote
     [JsonInclude] public bool IsGraceNote;
     [JsonInclude] public bool IsFingerRoll;
     [JsonInclude] public int NoteIndex;
-    [JsonInclude] public NotepanColor Background;
+    [JsonInclude] public RenrozaColor Background;
     [JsonInclude] public MusicNote? DesiredNote { get; set; }
 
     public SplitSubdivision Subdivision;
@@ -131,13 +131,13 @@ public class TablatureNote
 
     public bool CanApplyEffect(NoteEffect effect)
     {
-        // Tonefield and ding notes take any effect, ding tonefields take only Hit, and an empty
+        // Tonefield and ding notes take any effect, ding tonefields take only Muted, and an empty
         // slot takes none, not even None.
         if (HasNote() && (
             effect == NoteEffect.None ||
             Note.IsTonefieldNotation() ||
             Note.IsDingNotation() ||
-            Note.IsDingTonefieldNotation() && effect == NoteEffect.Hit))
+            Note.IsDingTonefieldNotation() && effect == NoteEffect.Muted))
         {
             return true;
         }
@@ -181,7 +181,7 @@ public class TablatureNote
     {
         ENotation note = (ENotation)model.Note;
         NoteEffect noteEffect = (NoteEffect)model.Effect;
-        NotepanColor background = (NotepanColor)model.Background;
+        RenrozaColor background = (RenrozaColor)model.Background;
         MusicNote desiredNote = null;
         // An octave of zero or less means the stored model has no desired note.
         if (model.DesiredNote_Octave > 0)
@@ -192,7 +192,7 @@ public class TablatureNote
         SetValues(note, noteEffect, model.NuanceLevel, model.IsGraceNote, model.IsFingerRoll, background, desiredNote);
     }
 
-    private void SetValues(ENotation note, NoteEffect effect, int nuanceLevel, bool isGraceNote, bool isFingerRoll, NotepanColor background, MusicNote desiredNote)
+    private void SetValues(ENotation note, NoteEffect effect, int nuanceLevel, bool isGraceNote, bool isFingerRoll, RenrozaColor background, MusicNote desiredNote)
     {
         this.Note = note;
         this.Effect = effect;

@@ -9,6 +9,7 @@ namespace Renroza.Core
         Easy, 
     Intermediate, 
     Hard,
-    AllLevel
+    AllLevel,
+    Expert
     }
 }

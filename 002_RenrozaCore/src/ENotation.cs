@@ -86,6 +86,20 @@ namespace Renroza.Core
         DingShoulder2 = 172,
         DingShoulder3 = 173,
         RightKnock = 180,
-        LeftKnock = 181
+        LeftKnock = 181,
+
+        /// <summary>
+        /// Names that TablatureNote and SplitSubdivision use, kept as they are written there.
+        /// </summary>
+        Handpan_Fingerroll_Gýý = 200,
+        Handpan_Gýý_R,
+        Handpan_Gýý_L,
+        Handpan_Fingerroll_Aaa,
+        Handpan_Aaa_R,
+        Handpan_Aaa_L,
+        Handpan_Fingerroll_C3,
+        Handpan_C3_R,
+        Handpan_C3_L,
+        Handpan_Dd3
     }
 }

@@ -15,6 +15,8 @@ namespace Renroza.Core
         Artist,
         Author,
         Free,
-        AuthorType
+        AuthorType,
+        Other,
+        Tuning
     }
 }

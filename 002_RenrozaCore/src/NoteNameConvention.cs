@@ -2,6 +2,6 @@ namespace Renroza.Core
 {
     public enum NoteNameConvention
     {
-      Alphabetical,  Syllabic
+      Alphabetical,  Syllabic, GermanicHTB
     }
 }

@@ -13,6 +13,10 @@ public class NotificationDto
     public ENotificationType Type { get; set; }
     public DateTime CreatedAt { get; set; }
     public string Payload { get; set; } = "";
+    /// <summary>
+    /// Set once the user has marked the notification seen.
+    /// </summary>
+    public bool IsRead { get; set; }
 
     public T GetPayload<T>(JsonTypeInfo<T> typeInfo)
     {

@@ -57,13 +57,14 @@ namespace Renroza.Core
         }
 
         /// <summary>
-        /// Both amount arguments are unused; the description is always formatted with 33.
+        /// The description names what the annual plan saves over twelve monthly payments, in whole
+        /// percent (3999 against 499 a month saves 33).
         /// </summary>
         public static string GetAnnualSubDescription(int annualAmount, int monthlyAmount)
         {
             return string.Format(
                 Localization.Pricing.PremiumPlan_AnnualSubscription_Description,
-                33
+                (int)Math.Round(100 - annualAmount * 100.0 / (12 * monthlyAmount))
             );
         }
 

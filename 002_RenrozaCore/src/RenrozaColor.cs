@@ -22,6 +22,10 @@ namespace Renroza.Core
         GreyBlue700,
         GreyBlue600,
         GreyBlue400,
-        GreyBlue500
+        GreyBlue500,
+        DarkBlue,
+        DarkRed,
+        DarkGreen,
+        DarkGrey
     }
 }

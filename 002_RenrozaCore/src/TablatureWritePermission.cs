@@ -19,6 +19,11 @@ public enum TablatureWritePermission
     /// Administrator privileges - can edit any tablature. Higher permissions.
     /// </summary>
     CanAlwaysEdit = 2,
+
+    /// <summary>
+    /// Anyone can edit the content; changing the structure needs premium.
+    /// </summary>
+    FreeEdit = 3,
     
     /// <summary>
     /// Special permission level. Super permissions.

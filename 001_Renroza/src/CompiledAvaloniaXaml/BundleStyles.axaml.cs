@@ -28,7 +28,7 @@ namespace CompiledAvaloniaXaml
         {
             // The avares URI is used to resolve relative resource paths and to report errors
             // against the source file, so it must match where the file is packed.
-            var context = new XamlIlContext.Context<Styles>(serviceProvider, new object[] { NamespaceInfoProvider.Singleton }, "avares://Renroza/Views/TablatureEditor/Bundle/BundleStyles.axaml");
+            var context = new XamlIlContext.Context<Styles>(serviceProvider, new object[] { NamespaceInfoProvider.Singleton }, "avares://Notepan/Views/TablatureEditor/Bundle/BundleStyles.axaml");
             context.RootObject = styles;
             context.IntermediateRoot = styles;
             // Source: Views/TablatureEditor/Bundle/BundleStyles.axaml

@@ -4,9 +4,9 @@ using Avalonia.Media;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class ComboBoxTemplate
+    public partial class awr
     {
-        private partial class BrushBuilders
+        private partial class XamlClosure_11
         {
             /// <summary>
             /// Every builder has the same shape: it takes the service provider of the place that

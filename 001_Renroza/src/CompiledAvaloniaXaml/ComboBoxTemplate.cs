@@ -1,11 +1,11 @@
 namespace CompiledAvaloniaXaml {
-  public partial class ComboBoxTemplate {
-    private partial class ComboBoxLayoutClosure {
+  public partial class awr {
+    private partial class XamlClosure_2 {
       /// <summary>
       /// Builds the combo box visual tree and returns its root Border; the caller gets the tree,
       /// and the names registered below are what the control looks up.
       /// </summary>
-      public static object BuildTemplate(global::System.IServiceProvider serviceProvider) {
+      public static object Build_9(global::System.IServiceProvider serviceProvider) {
         // The name scope may be absent (null provider or no service), so every Register call uses
         // ?. and the tree still builds, just without named parts.
         global::Avalonia.Controls.INameScope nameScope = serviceProvider?.GetService(typeof(global::Avalonia.Controls.INameScope)) as global::Avalonia.Controls.INameScope;
@@ -19,10 +19,10 @@ namespace CompiledAvaloniaXaml {
         // Clipping is turned off on the frame, grid and content so content is not cut at the
         // rounded border.
         background.SetValue(global::Avalonia.Visual.ClipToBoundsProperty, false, priority);
-        background.Bind(global::Avalonia.Controls.Border.BackgroundProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.BackgroundProperty));
-        background.Bind(global::Avalonia.Controls.Border.BorderThicknessProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.BorderThicknessProperty));
-        background.Bind(global::Avalonia.Controls.Border.CornerRadiusProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.CornerRadiusProperty));
-        background.Bind(global::Avalonia.Controls.Border.BorderBrushProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.BorderBrushProperty));
+        background.Bind(global::Avalonia.Controls.Border.BackgroundProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.BackgroundProperty).ProvideValue());
+        background.Bind(global::Avalonia.Controls.Border.BorderThicknessProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.BorderThicknessProperty).ProvideValue());
+        background.Bind(global::Avalonia.Controls.Border.CornerRadiusProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.CornerRadiusProperty).ProvideValue());
+        background.Bind(global::Avalonia.Controls.Border.BorderBrushProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.BorderBrushProperty).ProvideValue());
 
         global::Avalonia.Controls.Grid grid = new global::Avalonia.Controls.Grid();
         background.Child = grid;
@@ -30,7 +30,7 @@ namespace CompiledAvaloniaXaml {
         // Columns: 0 auto (unused here), 1 takes the rest for the placeholder and selected
         // content, 2 auto for the chevrons, 3 a fixed 12 px right gutter.
         grid.ColumnDefinitions = new global::Avalonia.Controls.ColumnDefinitions("Auto,*,Auto,12");
-        grid.Bind(global::Avalonia.Layout.Layoutable.MinWidthProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Layout.Layoutable.MinWidthProperty));
+        grid.Bind(global::Avalonia.Layout.Layoutable.MinWidthProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Layout.Layoutable.MinWidthProperty).ProvideValue());
 
         global::Avalonia.Controls.TextBlock placeholder = new global::Avalonia.Controls.TextBlock();
         grid.Children.Add(placeholder);
@@ -42,16 +42,16 @@ namespace CompiledAvaloniaXaml {
         placeholder.SetValue(global::Avalonia.Layout.Layoutable.VerticalAlignmentProperty, global::Avalonia.Layout.VerticalAlignment.Center, priority);
         // Padding becomes Margin so the hint text lines up with the selected content, which gets
         // the same margin below.
-        placeholder.Bind(global::Avalonia.Layout.Layoutable.MarginProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.PaddingProperty));
-        placeholder.Bind(global::Avalonia.Controls.TextBlock.ForegroundProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.PlaceholderForegroundProperty));
-        placeholder.Bind(global::Avalonia.Controls.TextBlock.FontSizeProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.FontSizeProperty));
-        placeholder.Bind(global::Avalonia.Layout.Layoutable.HorizontalAlignmentProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.HorizontalContentAlignmentProperty));
+        placeholder.Bind(global::Avalonia.Layout.Layoutable.MarginProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.PaddingProperty).ProvideValue());
+        placeholder.Bind(global::Avalonia.Controls.TextBlock.ForegroundProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.PlaceholderForegroundProperty).ProvideValue());
+        placeholder.Bind(global::Avalonia.Controls.TextBlock.FontSizeProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.FontSizeProperty).ProvideValue());
+        placeholder.Bind(global::Avalonia.Layout.Layoutable.HorizontalAlignmentProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.HorizontalContentAlignmentProperty).ProvideValue());
         // IsNull makes the hint visible only while SelectedItem is null; selecting any item, even
         // one shown as empty text, hides it.
         placeholder.Bind(global::Avalonia.Visual.IsVisibleProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.SelectingItemsControl.SelectedItemProperty) {
           Converter = global::Avalonia.Data.Converters.ObjectConverters.IsNull
-        });
-        placeholder.Bind(global::Avalonia.Controls.TextBlock.TextProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.PlaceholderTextProperty));
+        }.ProvideValue());
+        placeholder.Bind(global::Avalonia.Controls.TextBlock.TextProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.PlaceholderTextProperty).ProvideValue());
 
         global::Avalonia.Controls.ContentControl contentPresenter = new global::Avalonia.Controls.ContentControl();
         grid.Children.Add(contentPresenter);
@@ -61,13 +61,13 @@ namespace CompiledAvaloniaXaml {
         contentPresenter.SetValue(global::Avalonia.Visual.ClipToBoundsProperty, false, priority);
         // SelectionBoxItem, not SelectedItem, is shown, rendered with the same ItemTemplate as the
         // list rows so the frame matches the list.
-        contentPresenter.Bind(global::Avalonia.Controls.ContentControl.ContentProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.SelectionBoxItemProperty));
-        contentPresenter.Bind(global::Avalonia.Controls.ContentControl.ContentTemplateProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ItemsControl.ItemTemplateProperty));
-        contentPresenter.Bind(global::Avalonia.Layout.Layoutable.MarginProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.PaddingProperty));
-        contentPresenter.Bind(global::Avalonia.Controls.Primitives.TemplatedControl.FontSizeProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.FontSizeProperty));
-        contentPresenter.Bind(global::Avalonia.Controls.Primitives.TemplatedControl.ForegroundProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.ForegroundProperty));
-        contentPresenter.Bind(global::Avalonia.Controls.ContentControl.HorizontalContentAlignmentProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.HorizontalContentAlignmentProperty));
-        contentPresenter.Bind(global::Avalonia.Controls.ContentControl.VerticalContentAlignmentProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.VerticalContentAlignmentProperty));
+        contentPresenter.Bind(global::Avalonia.Controls.ContentControl.ContentProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.SelectionBoxItemProperty).ProvideValue());
+        contentPresenter.Bind(global::Avalonia.Controls.ContentControl.ContentTemplateProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ItemsControl.ItemTemplateProperty).ProvideValue());
+        contentPresenter.Bind(global::Avalonia.Layout.Layoutable.MarginProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.PaddingProperty).ProvideValue());
+        contentPresenter.Bind(global::Avalonia.Controls.Primitives.TemplatedControl.FontSizeProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.FontSizeProperty).ProvideValue());
+        contentPresenter.Bind(global::Avalonia.Controls.Primitives.TemplatedControl.ForegroundProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.ForegroundProperty).ProvideValue());
+        contentPresenter.Bind(global::Avalonia.Controls.ContentControl.HorizontalContentAlignmentProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.HorizontalContentAlignmentProperty).ProvideValue());
+        contentPresenter.Bind(global::Avalonia.Controls.ContentControl.VerticalContentAlignmentProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.VerticalContentAlignmentProperty).ProvideValue());
 
         // Both chevrons sit in column 2 and are driven by the same IsDropDownOpen flag with
         // opposite sense, so exactly one is visible at a time.
@@ -81,7 +81,7 @@ namespace CompiledAvaloniaXaml {
         chevronDown.SetValue(global::Avalonia.Controls.TextBlock.FontSizeProperty, 15d, priority);
         chevronDown.Bind(global::Avalonia.Visual.IsVisibleProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.IsDropDownOpenProperty) {
           Converter = global::Avalonia.Data.Converters.BoolConverters.Not
-        });
+        }.ProvideValue());
         chevronDown.SetValue(global::Avalonia.Controls.TextBlock.TextProperty, "chevron-down", priority);
         chevronDown.SetValue(global::Avalonia.Layout.Layoutable.VerticalAlignmentProperty, global::Avalonia.Layout.VerticalAlignment.Center, priority);
 
@@ -89,7 +89,7 @@ namespace CompiledAvaloniaXaml {
         grid.Children.Add(chevronUp);
         chevronUp.Classes.Add("icon");
         chevronUp.Classes.Add("lighticon");
-        chevronUp.Bind(global::Avalonia.Visual.IsVisibleProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.IsDropDownOpenProperty));
+        chevronUp.Bind(global::Avalonia.Visual.IsVisibleProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.IsDropDownOpenProperty).ProvideValue());
         chevronUp.SetValue(global::Avalonia.Controls.TextBlock.TextProperty, "chevron-up", priority);
         chevronUp.SetValue(global::Avalonia.Controls.TextBlock.FontSizeProperty, 15d, priority);
         chevronUp.SetValue(global::Avalonia.Controls.Grid.ColumnProperty, 2, priority);
@@ -111,15 +111,15 @@ namespace CompiledAvaloniaXaml {
         // to IsDropDownOpen and the chevrons flip back.
         popup.Bind(global::Avalonia.Controls.Primitives.Popup.IsOpenProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.IsDropDownOpenProperty) {
           Mode = global::Avalonia.Data.BindingMode.TwoWay
-        });
+        }.ProvideValue());
         // MinWidth follows the control's actual rendered width, so the list is never narrower than
         // the frame; MaxWidth still caps it.
         popup.Bind(global::Avalonia.Layout.Layoutable.MinWidthProperty, new global::Avalonia.Data.Binding("Bounds.Width") {
           RelativeSource = new global::Avalonia.Data.RelativeSource(global::Avalonia.Data.RelativeSourceMode.TemplatedParent)
         });
-        popup.Bind(global::Avalonia.Layout.Layoutable.MaxWidthProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Layout.Layoutable.MaxWidthProperty));
+        popup.Bind(global::Avalonia.Layout.Layoutable.MaxWidthProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Layout.Layoutable.MaxWidthProperty).ProvideValue());
         // MaxDropDownHeight caps the list height; taller content scrolls inside the ScrollViewer.
-        popup.Bind(global::Avalonia.Layout.Layoutable.MaxHeightProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.MaxDropDownHeightProperty));
+        popup.Bind(global::Avalonia.Layout.Layoutable.MaxHeightProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ComboBox.MaxDropDownHeightProperty).ProvideValue());
         // Placing against the Background border anchors the pop-up to the visible frame rather
         // than to the grid.
         popup.SetValue(global::Avalonia.Controls.Primitives.Popup.PlacementTargetProperty, background, priority);
@@ -154,8 +154,8 @@ namespace CompiledAvaloniaXaml {
         popupGrid.Children.Add(scrollViewer);
         // The ScrollViewer attached scroll-bar settings on the ComboBox are forwarded to the inner
         // ScrollViewer.
-        scrollViewer.Bind(global::Avalonia.Controls.ScrollViewer.HorizontalScrollBarVisibilityProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ScrollViewer.HorizontalScrollBarVisibilityProperty));
-        scrollViewer.Bind(global::Avalonia.Controls.ScrollViewer.VerticalScrollBarVisibilityProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ScrollViewer.VerticalScrollBarVisibilityProperty));
+        scrollViewer.Bind(global::Avalonia.Controls.ScrollViewer.HorizontalScrollBarVisibilityProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ScrollViewer.HorizontalScrollBarVisibilityProperty).ProvideValue());
+        scrollViewer.Bind(global::Avalonia.Controls.ScrollViewer.VerticalScrollBarVisibilityProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ScrollViewer.VerticalScrollBarVisibilityProperty).ProvideValue());
         scrollViewer.SetValue(global::Avalonia.Controls.Grid.RowProperty, 0, priority);
 
         global::Avalonia.Controls.Presenters.ItemsPresenter itemsPresenter = new global::Avalonia.Controls.Presenters.ItemsPresenter();
@@ -164,13 +164,13 @@ namespace CompiledAvaloniaXaml {
         nameScope?.Register("PART_ItemsPresenter", itemsPresenter);
         // A 6 px inset keeps item highlights clear of the 10 px rounded corners.
         itemsPresenter.SetValue(global::Avalonia.Layout.Layoutable.MarginProperty, new global::Avalonia.Thickness(6D, 6D, 6D, 6D), priority);
-        itemsPresenter.Bind(global::Avalonia.Controls.Presenters.ItemsPresenter.ItemsPanelProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ItemsControl.ItemsPanelProperty));
+        itemsPresenter.Bind(global::Avalonia.Controls.Presenters.ItemsPresenter.ItemsPanelProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.ItemsControl.ItemsPanelProperty).ProvideValue());
 
         global::Avalonia.Controls.Presenters.ContentPresenter footer = new global::Avalonia.Controls.Presenters.ContentPresenter();
         popupGrid.Children.Add(footer);
         // The footer shows the ComboBox's Tag; when Tag is null the Auto row collapses to zero
         // height and no footer appears.
-        footer.Bind(global::Avalonia.Controls.Presenters.ContentPresenter.ContentProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Control.TagProperty));
+        footer.Bind(global::Avalonia.Controls.Presenters.ContentPresenter.ContentProperty, new global::Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Control.TagProperty).ProvideValue());
         footer.SetValue(global::Avalonia.Controls.Grid.RowProperty, 1, priority);
 
         return background;

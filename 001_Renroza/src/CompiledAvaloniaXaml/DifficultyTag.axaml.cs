@@ -84,7 +84,7 @@ namespace CompiledAvaloniaXaml
             }));
             // Nested styles come after the base setters, so a matching difficulty overrides the
             // green defaults; Hard uses the 700 shade for text, while the other levels use 600.
-            tagStyle.Add(DifficultyStyle(DifficultyTag.DifficultyProperty, Difficulty.Medium, "Orange50", "Orange200", "Orange600"));
+            tagStyle.Add(DifficultyStyle(DifficultyTag.DifficultyProperty, Difficulty.Intermediate, "Orange50", "Orange200", "Orange600"));
             tagStyle.Add(DifficultyStyle(DifficultyTag.DifficultyProperty, Difficulty.Hard, "Red50", "Red200", "Red700"));
             tagStyle.Add(DifficultyStyle(DifficultyTag.DifficultyProperty, Difficulty.Expert, "Blue50", "Blue200", "Blue600"));
             context.PopParent();
@@ -109,7 +109,7 @@ namespace CompiledAvaloniaXaml
             {
                 Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&awr.XamlClosure_99.Build_2, context)
             }));
-            filterStyle.Add(DifficultyStyle(DifficultyFilter.DifficultyProperty, Difficulty.Medium, "Orange50", "Orange200", "Orange600"));
+            filterStyle.Add(DifficultyStyle(DifficultyFilter.DifficultyProperty, Difficulty.Intermediate, "Orange50", "Orange200", "Orange600"));
             filterStyle.Add(DifficultyStyle(DifficultyFilter.DifficultyProperty, Difficulty.Hard, "Red50", "Red200", "Red700"));
             filterStyle.Add(DifficultyStyle(DifficultyFilter.DifficultyProperty, Difficulty.Expert, "Blue50", "Blue200", "Blue600"));
             context.PopParent();

@@ -10,15 +10,15 @@ using Avalonia.Media.Immutable;
 #nullable disable
 namespace CompiledAvaloniaXaml
 {
-    public partial class ComboBoxStyles
+    public partial class awr
     {
-        private partial class ComboBoxTemplate
+        private partial class XamlClosure_2
         {
             /// <summary>
             /// Builds the visual tree for the drop-down and registers each named part in the given
             /// scope so the control can find it; the returned Border is the template root.
             /// </summary>
-            public static Control Build(ComboBox owner, INameScope scope)
+            public static Control Build(IResourceHost owner, INameScope scope)
             {
                 var background = new Border();
                 background.Name = "Background";
@@ -161,7 +161,7 @@ namespace CompiledAvaloniaXaml
                 return background;
             }
 
-            public static IBrush BuildScrollBarBackground(ComboBox owner)
+            public static IBrush BuildScrollBarBackground(IResourceHost owner)
             {
                 var brush = new SolidColorBrush();
                 // Falls back to a brush with the default colour when Raven300Color is missing or

@@ -2,7 +2,6 @@ namespace CompiledAvaloniaXaml
 {
     using System;
 
-    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
     public partial class awr
     {
         /// <summary>

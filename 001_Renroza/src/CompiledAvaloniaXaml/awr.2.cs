@@ -1,6 +1,5 @@
 namespace CompiledAvaloniaXaml
 {
-    [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
     public partial class awr
     {
         public static unsafe void wra(global::System.IServiceProvider avaloniaNameScopeProvider, global::Avalonia.Styling.Styles target)

@@ -11,7 +11,6 @@ using Avalonia.Media;
 
 namespace CompiledAvaloniaXaml
 {
-    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
     public partial class awr
     {
         private partial class XamlClosure_50

@@ -1,11 +1,11 @@
 using System;
+using Avalonia;
 
 namespace CompiledAvaloniaXaml
 {
     using System;
     using System.ComponentModel;
 
-    [EditorBrowsable(EditorBrowsableState.Never)]
     public partial class awr
     {
         private partial class XamlClosure_64
@@ -62,7 +62,7 @@ namespace CompiledAvaloniaXaml
                 pRoot.PushParent(titleText);
                 // The title is upper-cased by the converter at display time, so Title itself keeps
                 // its original casing.
-                var titleBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Title", o => ((global::Renroza.Views.PricingCard)o).Title, null, typeof(string)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build()) { Converter = global::Renroza.Views.Converters.ToUppercase };
+                var titleBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).TemplatedParent().Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Title", o => ((global::Renroza.Views.PricingCard)o).Title, null, typeof(string)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build()) { Converter = global::Renroza.Views.Converters.ToUppercase };
                 // The target property is set only for the ProvideValue call and cleared right
                 // after. This keeps a later extension from seeing a stale target. The same pattern
                 // repeats for every binding and resource below.
@@ -107,7 +107,7 @@ namespace CompiledAvaloniaXaml
                 // of the larger current price beside it. The 6 right margin spaces it from that
                 // price.
                 originalPriceText.SetValue(global::Avalonia.Layout.Layoutable.MarginProperty, new global::Avalonia.Thickness(0, 4, 6, 0), global::Avalonia.Data.BindingPriority.Style);
-                var priceBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Price", o => ((global::Renroza.Views.PricingCard)o).Price, null, typeof(string)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var priceBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).TemplatedParent().Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Price", o => ((global::Renroza.Views.PricingCard)o).Price, null, typeof(string)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 pRoot.ProvideTargetProperty = global::Avalonia.Controls.TextBlock.TextProperty;
                 var priceValue = priceBinding.ProvideValue(pRoot);
                 pRoot.ProvideTargetProperty = null;
@@ -126,7 +126,7 @@ namespace CompiledAvaloniaXaml
                 var currencyRun = new global::Avalonia.Controls.Documents.Run();
                 ((global::System.ComponentModel.ISupportInitialize)currencyRun).BeginInit();
                 pRoot.PushParent(currencyRun);
-                var currencyBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).Property(new global::Avalonia.Data.Core.ClrPropertyInfo("CurrencyPrice", o => ((global::Renroza.Views.PricingCard)o).CurrencyPrice, null, typeof(string)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var currencyBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).TemplatedParent().Property(new global::Avalonia.Data.Core.ClrPropertyInfo("CurrencyPrice", o => ((global::Renroza.Views.PricingCard)o).CurrencyPrice, null, typeof(string)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 pRoot.ProvideTargetProperty = global::Avalonia.Controls.Documents.Run.TextProperty;
                 var currencyValue = currencyBinding.ProvideValue(pRoot);
                 pRoot.ProvideTargetProperty = null;
@@ -144,7 +144,7 @@ namespace CompiledAvaloniaXaml
                 var numberRun = new global::Avalonia.Controls.Documents.Run();
                 ((global::System.ComponentModel.ISupportInitialize)numberRun).BeginInit();
                 pRoot.PushParent(numberRun);
-                var numberBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).Property(new global::Avalonia.Data.Core.ClrPropertyInfo("NumberPrice", o => ((global::Renroza.Views.PricingCard)o).NumberPrice, null, typeof(string)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var numberBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).TemplatedParent().Property(new global::Avalonia.Data.Core.ClrPropertyInfo("NumberPrice", o => ((global::Renroza.Views.PricingCard)o).NumberPrice, null, typeof(string)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 pRoot.ProvideTargetProperty = global::Avalonia.Controls.Documents.Run.TextProperty;
                 var numberValue = numberBinding.ProvideValue(pRoot);
                 pRoot.ProvideTargetProperty = null;
@@ -169,14 +169,14 @@ namespace CompiledAvaloniaXaml
                 pRoot.PushParent(buyButton);
                 // BuyButtonText is typed as object, so the button content is not limited to a
                 // string.
-                var contentBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).Property(new global::Avalonia.Data.Core.ClrPropertyInfo("BuyButtonText", o => ((global::Renroza.Views.PricingCard)o).BuyButtonText, null, typeof(object)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var contentBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).TemplatedParent().Property(new global::Avalonia.Data.Core.ClrPropertyInfo("BuyButtonText", o => ((global::Renroza.Views.PricingCard)o).BuyButtonText, null, typeof(object)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 pRoot.ProvideTargetProperty = global::Avalonia.Controls.ContentControl.ContentProperty;
                 var contentValue = contentBinding.ProvideValue(pRoot);
                 pRoot.ProvideTargetProperty = null;
                 SetStyleValue(buyButton, global::Avalonia.Controls.ContentControl.ContentProperty, contentValue);
                 // Visibility is the negation of ShowAsCurrent. The badge below binds the plain
                 // value, so exactly one of the two is visible for a given ShowAsCurrent value.
-                var buyVisibleBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).Not().Property(new global::Avalonia.Data.Core.ClrPropertyInfo("ShowAsCurrent", o => ((global::Renroza.Views.PricingCard)o).ShowAsCurrent, null, typeof(bool)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var buyVisibleBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).Not().TemplatedParent().Property(new global::Avalonia.Data.Core.ClrPropertyInfo("ShowAsCurrent", o => ((global::Renroza.Views.PricingCard)o).ShowAsCurrent, null, typeof(bool)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 pRoot.ProvideTargetProperty = global::Avalonia.Visual.IsVisibleProperty;
                 var buyVisibleValue = buyVisibleBinding.ProvideValue(pRoot);
                 pRoot.ProvideTargetProperty = null;
@@ -189,17 +189,16 @@ namespace CompiledAvaloniaXaml
                 // visibility bindings above, not separate rows, to avoid overlapping.
                 buyButton.SetValue(global::Avalonia.Controls.Grid.RowProperty, 2, global::Avalonia.Data.BindingPriority.Style);
                 buyButton.SetValue(global::Avalonia.Layout.Layoutable.MinWidthProperty, 120d, global::Avalonia.Data.BindingPriority.Style);
-                // The command resolves through MainWindow.CurrentViewModel as a
-                // DonateDrawerViewModel and takes GoPayOrKofiCommand from it. The card therefore
-                // depends on that view model being current in the hosting window.
-                var commandBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).Property(new global::Avalonia.Data.Core.ClrPropertyInfo("CurrentViewModel", o => ((global::Renroza.Views.MainWindow)o).CurrentViewModel, null, typeof(object)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Property(new global::Avalonia.Data.Core.ClrPropertyInfo("GoPayOrKofiCommand", o => ((global::Renroza.Views.DonateDrawerViewModel)o).GoPayOrKofiCommand, null, typeof(global::System.Windows.Input.ICommand)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                // The command is the card's own Command, so the page that lists the cards decides
+                // what buying a plan does.
+                var commandBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).TemplatedParent().Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Command", o => ((global::Renroza.Views.PricingCard)o).Command, null, typeof(global::System.Windows.Input.ICommand)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 pRoot.ProvideTargetProperty = global::Avalonia.Controls.Button.CommandProperty;
                 var commandValue = commandBinding.ProvideValue(pRoot);
                 pRoot.ProvideTargetProperty = null;
                 buyButton.Bind(global::Avalonia.Controls.Button.CommandProperty, commandValue, null);
                 // The card's Product is passed as the command parameter, so one shared command
                 // knows which plan was chosen.
-                var productBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Product", o => ((global::Renroza.Views.PricingCard)o).Product, null, typeof(object)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var productBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).TemplatedParent().Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Product", o => ((global::Renroza.Views.PricingCard)o).Product, null, typeof(object)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 pRoot.ProvideTargetProperty = global::Avalonia.Controls.Button.CommandParameterProperty;
                 var productValue = productBinding.ProvideValue(pRoot);
                 pRoot.ProvideTargetProperty = null;
@@ -237,7 +236,7 @@ namespace CompiledAvaloniaXaml
                 SetStyleValue(currentPlanBorder, global::Avalonia.Controls.Border.BorderBrushProperty, borderBrushValue);
                 currentPlanBorder.SetValue(global::Avalonia.Controls.Decorator.PaddingProperty, new global::Avalonia.Thickness(24, 7, 24, 7), global::Avalonia.Data.BindingPriority.Style);
                 currentPlanBorder.SetValue(global::Avalonia.Controls.Grid.RowProperty, 2, global::Avalonia.Data.BindingPriority.Style);
-                var currentVisibleBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).Property(new global::Avalonia.Data.Core.ClrPropertyInfo("ShowAsCurrent", o => ((global::Renroza.Views.PricingCard)o).ShowAsCurrent, null, typeof(bool)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var currentVisibleBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1).TemplatedParent().Property(new global::Avalonia.Data.Core.ClrPropertyInfo("ShowAsCurrent", o => ((global::Renroza.Views.PricingCard)o).ShowAsCurrent, null, typeof(bool)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 pRoot.ProvideTargetProperty = global::Avalonia.Visual.IsVisibleProperty;
                 var currentVisibleValue = currentVisibleBinding.ProvideValue(pRoot);
                 pRoot.ProvideTargetProperty = null;

@@ -911,7 +911,7 @@ namespace CompiledAvaloniaXaml
                     {
                         context.PushParent(style);
                         // These bindings assume each MenuItem's DataContext is a
-                        // Notepan.Core.ViewModels.MenuItemViewModel. Every accessor casts the
+                        // Renroza.ViewModels.MenuItemViewModel. Every accessor casts the
                         // source directly, so an item bound to any other type throws instead of
                         // showing an empty header.
                         style.Selector = default(Selector).OfType(typeof(global::Avalonia.Controls.MenuFlyoutPresenter)).Class("viewmodel").Descendant().OfType(typeof(global::Avalonia.Controls.MenuItem));
@@ -923,7 +923,7 @@ namespace CompiledAvaloniaXaml
                             setter.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension
                             {
                                 Path = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1)
-                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Text", static (object? o) => ((global::Renroza.Core.ViewModels.MenuItemViewModel)o!).Text, null, typeof(string)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
+                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Text", static (object? o) => ((global::Renroza.ViewModels.MenuItemViewModel)o!).Text, null, typeof(string)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
                                     .Build(),
                             }.ProvideValue(context);
                             style.Add(setter);
@@ -937,7 +937,7 @@ namespace CompiledAvaloniaXaml
                             setter.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension
                             {
                                 Path = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1)
-                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("IsEnabled", static (object? o) => ((global::Renroza.Core.ViewModels.MenuItemViewModel)o!).IsEnabled, null, typeof(bool)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
+                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("IsEnabled", static (object? o) => ((global::Renroza.ViewModels.MenuItemViewModel)o!).IsEnabled, null, typeof(bool)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
                                     .Build(),
                             }.ProvideValue(context);
                             style.Add(setter);
@@ -951,7 +951,7 @@ namespace CompiledAvaloniaXaml
                             setter.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension
                             {
                                 Path = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1)
-                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Command", static (object? o) => ((global::Renroza.Core.ViewModels.MenuItemViewModel)o!).Command, null, typeof(global::System.Windows.Input.ICommand)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
+                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Command", static (object? o) => ((global::Renroza.ViewModels.MenuItemViewModel)o!).Command, null, typeof(global::System.Windows.Input.ICommand)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
                                     .Build(),
                             }.ProvideValue(context);
                             style.Add(setter);
@@ -962,7 +962,7 @@ namespace CompiledAvaloniaXaml
                             setter.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension
                             {
                                 Path = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1)
-                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("CommandParameter", static (object? o) => ((global::Renroza.Core.ViewModels.MenuItemViewModel)o!).CommandParameter, null, typeof(object)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
+                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("CommandParameter", static (object? o) => ((global::Renroza.ViewModels.MenuItemViewModel)o!).CommandParameter, null, typeof(object)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
                                     .Build(),
                             }.ProvideValue(context);
                             style.Add(setter);
@@ -976,7 +976,7 @@ namespace CompiledAvaloniaXaml
                             setter.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension
                             {
                                 Path = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1)
-                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("StaysOpenOnClick", static (object? o) => ((global::Renroza.Core.ViewModels.MenuItemViewModel)o!).StaysOpenOnClick, null, typeof(bool)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
+                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("StaysOpenOnClick", static (object? o) => ((global::Renroza.ViewModels.MenuItemViewModel)o!).StaysOpenOnClick, null, typeof(bool)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
                                     .Build(),
                             }.ProvideValue(context);
                             style.Add(setter);
@@ -987,7 +987,7 @@ namespace CompiledAvaloniaXaml
                             setter.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension
                             {
                                 Path = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1)
-                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Tag", static (object? o) => ((global::Renroza.Core.ViewModels.MenuItemViewModel)o!).Tag, null, typeof(object)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
+                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("Tag", static (object? o) => ((global::Renroza.ViewModels.MenuItemViewModel)o!).Tag, null, typeof(object)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
                                     .Build(),
                             }.ProvideValue(context);
                             style.Add(setter);
@@ -1001,7 +1001,7 @@ namespace CompiledAvaloniaXaml
                             setter.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension
                             {
                                 Path = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.CompiledBindingPathBuilder(1)
-                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("IsChecked", static (object? o) => ((global::Renroza.Core.ViewModels.MenuItemViewModel)o!).IsChecked, null, typeof(bool)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
+                                    .Property(new global::Avalonia.Data.Core.ClrPropertyInfo("IsChecked", static (object? o) => ((global::Renroza.ViewModels.MenuItemViewModel)o!).IsChecked, null, typeof(bool)), global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
                                     .Build(),
                             }.ProvideValue(context);
                             style.Add(setter);

@@ -33,8 +33,8 @@ namespace CompiledAvaloniaXaml {
                 // area, including gaps between columns, still takes pointer hits.
                 root.SetValue(Border.BackgroundProperty, new ImmutableSolidColorBrush(0x00FFFFFFu), priority);
                 root.SetValue(Decorator.PaddingProperty, new Thickness(0, 20, 16, 20), priority);
-                root.Bind(Border.BorderBrushProperty, new TemplateBinding(TemplatedControl.BorderBrushProperty));
-                root.Bind(Border.BorderThicknessProperty, new TemplateBinding(TemplatedControl.BorderThicknessProperty));
+                root.Bind(Border.BorderBrushProperty, new TemplateBinding(TemplatedControl.BorderBrushProperty).ProvideValue());
+                root.Bind(Border.BorderThicknessProperty, new TemplateBinding(TemplatedControl.BorderThicknessProperty).ProvideValue());
                 root.SetValue(Border.CornerRadiusProperty, new CornerRadius(0, 0, 0, 0), priority);
 
                 var mainGrid = new Grid { Name = "mainGrid" };
@@ -55,7 +55,7 @@ namespace CompiledAvaloniaXaml {
                 };
 
                 // The number text and the eye icon set no Grid.Column, so both sit in column 0;
-                // their IsShown and !IsShown bindings keep exactly one of them visible.
+                // their IsVisible and !IsVisible bindings keep exactly one of them visible.
                 mainGrid.Children.Add(BuildNumberText(serviceProvider, nameScope));
                 mainGrid.Children.Add(BuildEyeIcon(nameScope));
                 mainGrid.Children.Add(BuildTitlePanel(serviceProvider, nameScope));
@@ -85,8 +85,8 @@ namespace CompiledAvaloniaXaml {
             {
                 var numberTb = new TextBlock();
                 // Binding paths here resolve against the row's DataContext; no converter is used,
-                // so Index is shown with its plain string form.
-                numberTb.Bind(TextBlock.TextProperty, new Binding("Index"));
+                // so Number is shown with its plain string form.
+                numberTb.Bind(TextBlock.TextProperty, new Binding("Number"));
                 numberTb.Name = "numberTb";
                 nameScope.Register("numberTb", numberTb);
                 numberTb.SetValue(TextBlock.ForegroundProperty, StaticResource(serviceProvider, "ControlForegroundLighter"), priority);
@@ -94,7 +94,7 @@ namespace CompiledAvaloniaXaml {
                 // No trimming, because an ellipsis on a short index would hide the number itself.
                 numberTb.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.None, priority);
                 numberTb.SetValue(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center, priority);
-                numberTb.Bind(Visual.IsVisibleProperty, new Binding("IsShown"));
+                numberTb.Bind(Visual.IsVisibleProperty, new Binding("IsVisible"));
                 numberTb.SetValue(Layoutable.HorizontalAlignmentProperty, HorizontalAlignment.Center, priority);
                 numberTb.SetValue(TextBlock.TextAlignmentProperty, TextAlignment.Center, priority);
                 return numberTb;
@@ -108,9 +108,9 @@ namespace CompiledAvaloniaXaml {
                 eyeIcon.Classes.Add("lighter");
                 eyeIcon.Name = "eyeIcon";
                 nameScope.Register("eyeIcon", eyeIcon);
-                // The "!" prefix negates IsShown, so this icon is the opposite of numberTb and
+                // The "!" prefix negates IsVisible, so this icon is the opposite of numberTb and
                 // takes its place in column 0.
-                eyeIcon.Bind(Visual.IsVisibleProperty, new Binding("!IsShown"));
+                eyeIcon.Bind(Visual.IsVisibleProperty, new Binding("!IsVisible"));
                 // "eye-slash" is an icon name, drawn as a glyph through the "icon" and "solidicon"
                 // classes rather than shown as text.
                 eyeIcon.SetValue(TextBlock.TextProperty, "eye-slash", priority);
@@ -141,7 +141,7 @@ namespace CompiledAvaloniaXaml {
 
                 var nameTb = new TextBlock();
                 titleGrid.Children.Add(nameTb);
-                nameTb.Bind(TextBlock.TextProperty, new Binding("Name"));
+                nameTb.Bind(TextBlock.TextProperty, new Binding("Title"));
                 nameTb.SetValue(TextBlock.FontWeightProperty, FontWeight.Bold, priority);
                 nameTb.SetValue(TextBlock.ForegroundProperty, StaticResource(serviceProvider, "ControlForeground"), priority);
                 nameTb.SetValue(Layoutable.HorizontalAlignmentProperty, HorizontalAlignment.Left, priority);
@@ -180,7 +180,7 @@ namespace CompiledAvaloniaXaml {
                 titlePanel.Children.Add(artistButton);
                 // "ViewModel" is read from the row's DataContext, so every item must expose a
                 // ViewModel property that holds QueryArtistCommand.
-                artistButton.Bind(Button.CommandProperty, new Binding("ViewModel.QueryArtistCommand"));
+                artistButton.Bind(Button.CommandProperty, new Binding("Host.ArtistClickedCommand"));
                 // An empty Binding passes the row's whole DataContext as the command parameter, so
                 // the query gets the song item and not only the artist string.
                 artistButton.Bind(Button.CommandParameterProperty, new Binding());
@@ -227,7 +227,7 @@ namespace CompiledAvaloniaXaml {
 
                 var abbreviationTb = new TextBlock();
                 scalePanel.Children.Add(abbreviationTb);
-                abbreviationTb.Bind(TextBlock.TextProperty, new Binding("Abbreviation"));
+                abbreviationTb.Bind(TextBlock.TextProperty, new Binding("ScaleShort"));
                 abbreviationTb.SetValue(TextBlock.ForegroundProperty, StaticResource(serviceProvider, "ControlForegroundLight"), priority);
                 abbreviationTb.SetValue(TextBlock.BackgroundProperty, new ImmutableSolidColorBrush(0x00FFFFFFu), priority);
 
@@ -300,7 +300,7 @@ namespace CompiledAvaloniaXaml {
                 nameScope.Register("authorButton", authorButton);
                 authorButton.Classes.Add("author");
                 authorButton.Bind(ContentControl.ContentProperty, new Binding("Author"));
-                authorButton.Bind(Button.CommandProperty, new Binding("ViewModel.QueryAuthorCommand"));
+                authorButton.Bind(Button.CommandProperty, new Binding("Host.AuthorClickedCommand"));
                 authorButton.Bind(Button.CommandParameterProperty, new Binding());
                 authorButton.SetValue(TemplatedControl.ForegroundProperty, StaticResource(serviceProvider, "ControlForegroundLighter"), priority);
                 // The -6 left margin offsets the icon button's own inner padding, so its content

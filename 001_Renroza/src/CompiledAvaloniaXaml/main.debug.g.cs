@@ -13,7 +13,6 @@ using Avalonia.Styling;
 
 namespace CompiledAvaloniaXaml
 {
-    [EditorBrowsable(EditorBrowsableState.Never)]
     public partial class awr
     {
         private partial class XamlClosure_49

@@ -1,6 +1,7 @@
 using Avalonia.Platform;
 using Renroza.Core;
 using Renroza.ViewModels;
+using Renroza.Views;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;
@@ -66,8 +67,8 @@ namespace Renroza.PDF
 
         public PDFRenderer()
         {
-            _regular = LoadTypeface("avares://Renroza/Assets/Fonts/Nunito/Nunito-Regular.ttf");
-            _medium = LoadTypeface("avares://Renroza/Assets/Fonts/Nunito/Nunito-Medium.ttf");
+            _regular = LoadTypeface("avares://Notepan/Assets/Fonts/Nunito/Nunito-Regular.ttf");
+            _medium = LoadTypeface("avares://Notepan/Assets/Fonts/Nunito/Nunito-Medium.ttf");
             _fontResolver = new FontFallbackResolver(_regular);
         }
 
@@ -80,7 +81,12 @@ namespace Renroza.PDF
 
         SKTypeface LoadTypeface(string assetPath)
         {
-            using var s = AssetLoader.Open(new Uri(assetPath));
+            // The Nunito files are not shipped with the sources: without them the system's default
+            // typeface is used, and FontFallbackResolver finds the characters it lacks.
+            var uri = new Uri(assetPath);
+            if (!AssetLoader.Exists(uri))
+                return SKTypeface.Default;
+            using var s = AssetLoader.Open(uri);
             return SKTypeface.FromStream(s);
         }
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SkiaSharp;
 using Renroza.Core;
-using Notepan.Preferences;
 
 namespace Renroza.PDF;
 

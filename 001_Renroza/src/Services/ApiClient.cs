@@ -5,6 +5,7 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.Json.Serialization.Metadata;
+using Microsoft.Extensions.Configuration;
 
 namespace Renroza.Services;
 
@@ -37,16 +38,22 @@ public class ApiClient
     }
         
     /// <summary>
-    /// The absolute URL overrides BaseAddress. Only a 204 counts as connected, and any exception,
-    /// including the short timeout, yields false.
+    /// The probe has its own client, so no token or client header goes with it.
+    /// </summary>
+    private static readonly HttpClient _connectivityClient = new();
+
+    /// <summary>
+    /// The probe address comes from appsettings.json ("ConnectivityCheckAddress"). Only a 204
+    /// counts as connected, and any exception, including the short timeout, yields false.
     /// </summary>
     public async Task<bool> HasInternetConnection(int secondsTimeout = 2)
     {
         try
         {
             var cts = new CancellationTokenSource(TimeSpan.FromSeconds(secondsTimeout));
+            var address = IoC.Get<IConfiguration>()["ConnectivityCheckAddress"];
             // Only the status is needed, so the call completes once the headers arrive.
-            using var response = await _httpClient.GetAsync("https://www.gstatic.com/generate_204", HttpCompletionOption.ResponseHeadersRead, cts.Token);
+            using var response = await _connectivityClient.GetAsync(address, HttpCompletionOption.ResponseHeadersRead, cts.Token);
             return response.StatusCode == HttpStatusCode.NoContent;
         }
         catch
@@ -233,7 +240,7 @@ public class ApiClient
         catch (HttpRequestException ex)
         {
             // With no StatusCode, no response arrived. This maps to NoInternet only when the
-            // gstatic probe also fails; otherwise the exception is reported and returned.
+            // connectivity probe also fails; otherwise the exception is reported and returned.
             var isNetworkError = !ex.StatusCode.HasValue && !await HasInternetConnection();
 
             if (isNetworkError)

@@ -57,9 +57,9 @@ public class AppShutdownManager : IAppShutdownManager
             // All background sync stops first, with local files kept, so nothing changes while the
             // final push runs.
             await Task.WhenAll(
-                _fileSync.StopAllSyncAsync(destroyLocalFiles: false),
-                _userCourseService.StopAllSyncAsync(destroyLocalFiles: false),
-                _handpanStore.StopAllSyncAsync(destroyLocalFiles: false),
+                _fileSync.StopAllSyncAsync(forcePullOnNextSync: false),
+                _userCourseService.StopAllSyncAsync(forcePullOnNextSync: false),
+                _handpanStore.StopAllSyncAsync(forcePullOnNextSync: false),
                 _autoSaveService.ClearAsync()
                 );
 

@@ -47,7 +47,7 @@ public abstract class BackgroundSync
     #endregion
 
     #region Constructors
-    protected BackgroundSync(ApiClient apiClient, UserManager userManager, SasClient sasClient, int intervalMinutes)
+    protected BackgroundSync(ApiClient apiClient, UserManager userManager, SasClient sasClient, double intervalMinutes)
     {
         _apiClient = apiClient;
         _userManager = userManager;
@@ -55,7 +55,7 @@ public abstract class BackgroundSync
         _interval = TimeSpan.FromMinutes(intervalMinutes);
     }
 
-    protected BackgroundSync(ApiClient apiClient, UserManager userManager, int intervalMinutes)
+    protected BackgroundSync(ApiClient apiClient, UserManager userManager, double intervalMinutes)
     {
         _apiClient = apiClient;
         _userManager = userManager;

@@ -5,6 +5,7 @@ using Backtrace;
 using Renroza;
 using Renroza.Services;
 using Backtrace.Interfaces;
+using Microsoft.Extensions.Configuration;
 
 namespace Renroza.Services;
 
@@ -13,25 +14,26 @@ public class BacktraceExceptionReporter : IExceptionReporter
   private Backtrace.BacktraceClient? _client;
   private readonly ApplicationSettings? _appSettings;
 
-  private void Init()
+  // The submission address is "ErrorReportAddress" in appsettings.json.
+  private void Init(IConfiguration configuration)
   {
     var credentials =
         new Backtrace.Model.BacktraceCredentials(
-            "https://submit.backtrace.io/YOUR_UNIVERSE/YOUR_SUBMISSION_TOKEN/json");
+            configuration["ErrorReportAddress"]!);
     _client = new Backtrace.BacktraceClient(credentials, (Dictionary<string, object>)null!, (IBacktraceDatabase)null!, 3u);
-    // Caps how many reports this client will send.
+    // Caps how many reports this client sends a minute.
     _client.SetClientReportLimit(30);
   }
 
-  public BacktraceExceptionReporter(ApplicationSettings appSettings)
+  public BacktraceExceptionReporter(ApplicationSettings appSettings, IConfiguration configuration)
   {
     _appSettings = appSettings;
-    Init();
+    Init(configuration);
   }
 
-  public BacktraceExceptionReporter()
+  public BacktraceExceptionReporter(IConfiguration configuration)
   {
-    Init();
+    Init(configuration);
   }
 
   public void Report(Exception e)

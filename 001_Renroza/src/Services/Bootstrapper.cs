@@ -171,7 +171,7 @@ public class Bootstrapper
     {
         var text = string.Format(Core.Localization.Notifications.AppUpdated_Message, AppVersion.GetVersionString(withPatch: true));
 
-        var toast = new NotificationToast(Core.NotificationCardType.Info, text)
+        var toast = new NotificationToast(Core.NotificationCardType.Information, text)
         .WithPrimaryAction(Core.Localization.Notifications.AppUpdated_CTA, () =>
         {   
             UriService.LaunchUri(Localization.Link.NewFeatures);

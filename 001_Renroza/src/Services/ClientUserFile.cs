@@ -58,7 +58,7 @@ namespace Renroza.Services
             Name = name;
             Name_Base = name;
             Name_Remote = null;
-            Name_State = MetadataState.NoConflict;
+            Name_State = MetadataState.Clean;
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace Renroza.Services
             FolderId = folderId;
             FolderId_Base = folderId;
             FolderId_Remote = null;
-            FolderId_State = MetadataState.NoConflict;
+            FolderId_State = MetadataState.Clean;
         }
 
         /// <summary>
@@ -99,17 +99,17 @@ namespace Renroza.Services
                 Name = fileName,
                 Name_Base = fileName,
                 Name_Remote = null,
-                Name_State = MetadataState.NoConflict,
+                Name_State = MetadataState.Clean,
 
                 Sha256 = "",
                 Sha256_Base = "",
                 Sha256_Remote = null,
-                Sha256_State = MetadataState.NoConflict,
+                Sha256_State = MetadataState.Clean,
 
                 FolderId = folderId,
                 FolderId_Base = folderId,
                 FolderId_Remote = null,
-                FolderId_State = MetadataState.NoConflict,
+                FolderId_State = MetadataState.Clean,
 
                 DeletedAtUtc = null,
                 DeletedAtUpdatedAtUtc = DateTime.UtcNow,
@@ -137,17 +137,17 @@ namespace Renroza.Services
                 Name = remote.Name,
                 Name_Base = remote.Name,
                 Name_Remote = null,
-                Name_State = MetadataState.NoConflict,
+                Name_State = MetadataState.Clean,
 
                 Sha256 = remote.Sha256,
                 Sha256_Base = remote.Sha256,
                 Sha256_Remote = null,
-                Sha256_State = MetadataState.NoConflict,
+                Sha256_State = MetadataState.Clean,
 
                 FolderId = remote.FolderId,
                 FolderId_Base = remote.FolderId,
                 FolderId_Remote = null,
-                FolderId_State = MetadataState.NoConflict,
+                FolderId_State = MetadataState.Clean,
 
                 // Remote-snapshot semantics
                 DeletedAtUtc = remote.DeletedAtUtc,
@@ -188,17 +188,17 @@ namespace Renroza.Services
                 Name = nameOverride,
                 Name_Base = nameOverride,
                 Name_Remote = null,
-                Name_State = MetadataState.NoConflict,
+                Name_State = MetadataState.Clean,
 
                 Sha256 = file.Sha256,
                 Sha256_Base = file.Sha256,
                 Sha256_Remote = null,
-                Sha256_State = MetadataState.NoConflict,
+                Sha256_State = MetadataState.Clean,
 
                 FolderId = folderIdOverride,
                 FolderId_Base = folderIdOverride,
                 FolderId_Remote = null,
-                FolderId_State = MetadataState.NoConflict,
+                FolderId_State = MetadataState.Clean,
 
                 DeletedAtUtc = file.DeletedAtUtc,
                 DeletedAtUpdatedAtUtc = DateTime.UtcNow,

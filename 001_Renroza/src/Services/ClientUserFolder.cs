@@ -55,7 +55,7 @@ namespace Renroza.Services
                 Name = name,
                 Name_Base = name,
                 Name_Remote = null,
-                Name_State = MetadataState.NoConflict,
+                Name_State = MetadataState.Clean,
 
                 DeletedAtUtc = null,
                 IsDirty_DeletedAt = false,
@@ -81,7 +81,7 @@ namespace Renroza.Services
                 Name = remote.Name,
                 Name_Base = remote.Name,
                 Name_Remote = null,
-                Name_State = MetadataState.NoConflict,
+                Name_State = MetadataState.Clean,
 
                 DeletedAtUtc = null,
                 IsDirty_DeletedAt = false,

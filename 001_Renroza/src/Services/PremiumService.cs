@@ -125,8 +125,8 @@ public class PremiumService : IPremiumService
             if (data.TrialStarted)
             {
                 var expiration = data.User.ExpirationDate;
-                var datePhrase = string.Format(Localization.UserAccount.Trial_TrialStarted_Message, CultureManager_Core.GetCultureFormattedDate(expiration, true));
-                _toastManager.Success(datePhrase, Localization.UserAccount.Trial_TrialStarted_Title, 5);
+                var datePhrase = string.Format(Core.Localization.UserAccount.Trial_TrialStarted_Message, CultureManager_Core.GetCultureFormattedDate(expiration, true));
+                _toastManager.Success(datePhrase, Core.Localization.UserAccount.Trial_TrialStarted_Title, 5);
             }
             else
             {
@@ -208,6 +208,11 @@ public class PremiumService : IPremiumService
 
     public async Task UpgradeToPremiumAsync(PremiumPlan plan)
     {
+        if (!CanUpgradeToPlan(plan))
+        {
+            return;
+        }
+
         var request = new UpgradeToPremiumRequest
         {
             PortalOptions = GetBillingPortalOptions(),
@@ -216,7 +221,7 @@ public class PremiumService : IPremiumService
         var notif = new BrowserRedirectionViewModel(_userManager, _toastManager);
         var dialog = new DialogViewModel
         {
-            Title = Localization.UserAccount.UpgradeToPremium_RedirectDialogTitle,
+            Title = Core.Localization.UserAccount.UpgradeToPremium_RedirectDialogTitle,
             Content = notif,
             HideButtons = true,
             HideCloseButton = true,
@@ -277,7 +282,7 @@ public class PremiumService : IPremiumService
     {
         if (PricingHelpers.IsFreeOrTrial(selectedPlan))
         {
-            var message = string.Format(Localization.UserAccount.UpgradeToPremium_Error_InvalidPlan, PricingHelpers.GetPlanName(selectedPlan));
+            var message = string.Format(Core.Localization.UserAccount.UpgradeToPremium_Error_InvalidPlan, PricingHelpers.GetPlanName(selectedPlan));
             _toastManager.Error(message);
             return false;
         }
@@ -285,13 +290,13 @@ public class PremiumService : IPremiumService
         var currentPlan = _userManager.CurrentPlan;
         if (PricingHelpers.IsLifetimeAccess(currentPlan))
         {
-            _toastManager.Info(Localization.UserAccount.UpgradeToPremium_Error_AlreadyLifetime);
+            _toastManager.Info(Core.Localization.UserAccount.UpgradeToPremium_Error_AlreadyLifetime);
             return false;
         }
 
         if (currentPlan == selectedPlan)
         {
-            var message = string.Format(Localization.UserAccount.UpgradeToPremium_Error_SamePlan, PricingHelpers.GetPlanName(currentPlan));
+            var message = string.Format(Core.Localization.UserAccount.UpgradeToPremium_Error_SamePlan, PricingHelpers.GetPlanName(currentPlan));
             _toastManager.Info(message);
             return false;
         }
@@ -304,13 +309,13 @@ public class PremiumService : IPremiumService
         var user = _userManager.User;
         var formattedDate = CultureManager_Core.GetCultureFormattedDate(user.ExpirationDate, true);
 
-        var isAutoDeniedText = string.Format(Localization.UserAccount.CancelSubscription_Dialog_Text, formattedDate);
-        var content = new MessageViewModel(isAutoDeniedText, Localization.UserAccount.CancelSubscription_Dialog_Title, 600);
+        var isAutoDeniedText = string.Format(Core.Localization.UserAccount.CancelSubscription_Dialog_Text, formattedDate);
+        var content = new MessageViewModel(isAutoDeniedText, Core.Localization.UserAccount.CancelSubscription_Dialog_Title, 600);
         var dialog = new DialogViewModel
         {
             Content = content,
-            OkButtonText = Localization.UserAccount.CancelSubscription,
-            CancelButtonText = Localization.UserAccount.CancelSubscription_Dialog_DontCancel,
+            OkButtonText = Core.Localization.UserAccount.CancelSubscription,
+            CancelButtonText = Core.Localization.UserAccount.CancelSubscription_Dialog_DontCancel,
         };
         if (!await _dialogManager.ShowAsync(dialog))
         {
@@ -334,8 +339,8 @@ public class PremiumService : IPremiumService
             }
             else
             {
-                var message = string.Format(Localization.UserAccount.CancelSubscription_Success_Message, formattedDate);
-                _toastManager.Success(message, Localization.UserAccount.CancelSubscription_Success);
+                var message = string.Format(Core.Localization.UserAccount.CancelSubscription_Success_Message, formattedDate);
+                _toastManager.Success(message, Core.Localization.UserAccount.CancelSubscription_Success);
             }
 
             // Pushes the changed auto-renew flag into the user manager.
@@ -352,13 +357,13 @@ public class PremiumService : IPremiumService
         var user = _userManager.User;
 
         var formattedDate = CultureManager_Core.GetCultureFormattedDate(user.ExpirationDate, true);
-        var initial = string.Format(Localization.UserAccount.ResumeSubscription_Dialog_Text, formattedDate);
-        var content = new MessageViewModel(initial, Localization.UserAccount.ResumeSubscription_Dialog_Title, 600);
+        var initial = string.Format(Core.Localization.UserAccount.ResumeSubscription_Dialog_Text, formattedDate);
+        var content = new MessageViewModel(initial, Core.Localization.UserAccount.ResumeSubscription_Dialog_Title, 600);
         var dialog = new DialogViewModel
         {
             Content = content,
-            OkButtonText = Localization.UserAccount.ResumeSubscription_Dialog_Button_Renew,
-            CancelButtonText = Localization.UserAccount.ResumeSubscription_Dialog_Button_Cancel
+            OkButtonText = Core.Localization.UserAccount.ResumeSubscription_Dialog_Button_Renew,
+            CancelButtonText = Core.Localization.UserAccount.ResumeSubscription_Dialog_Button_Cancel
         };
         if (!await _dialogManager.ShowAsync(dialog))
         {
@@ -376,7 +381,7 @@ public class PremiumService : IPremiumService
             user.IsAutoRenewed = !response.Content.CancelsAtPeriodEnd;
             if (user.IsAutoRenewed)
             {
-                _toastManager.Success(string.Format(Localization.UserAccount.ResumeSubscription_Success, formattedDate));
+                _toastManager.Success(string.Format(Core.Localization.UserAccount.ResumeSubscription_Success, formattedDate));
             }
             else
             {
@@ -397,7 +402,7 @@ public class PremiumService : IPremiumService
         var response = await _apiClient.PostAsync("api/subscription/cancel-pastdue");
         if (response.IsSuccess)
         {
-            _toastManager.Success(Localization.UserAccount.Success_SubscriptionCancelled, 3, double.NaN);
+            _toastManager.Success(Core.Localization.UserAccount.Success_SubscriptionCancelled, 3, double.NaN);
             // Changed locally after success because this endpoint returns no user data.
             _userManager.User.IsAutoRenewed = false;
             await _userManager.UpdateUserAsync(_userManager.User);

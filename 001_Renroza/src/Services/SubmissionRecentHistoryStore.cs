@@ -40,8 +40,8 @@ public class SubmissionRecentHistoryStore
         // accumulated list.
         if (args.Unseen)
         {
-            if (args.Type == ENotificationType.SubmissionFeedback || 
-                args.Type == ENotificationType.SubmissionMarked)
+            if (args.Type == ENotificationType.User_TablatureSubmissionAccepted || 
+                args.Type == ENotificationType.User_TablatureSubmissionRejected)
             {
                 _notifications.AddRange(args.Notifications);
                 NewHistoryAvailable?.Invoke(args.Notifications);

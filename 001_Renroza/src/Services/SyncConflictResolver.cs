@@ -1,5 +1,4 @@
 using Renroza.Core.Localization;
-using Renroza.Core.NtppTab;
 using Renroza.Core.Sync;
 using Renroza.ViewModels;
 using Microsoft.EntityFrameworkCore;
@@ -42,16 +41,16 @@ public class SyncConflictResolver : ISyncConflictResolver
             courses = await db.UserCourses
                 .AsNoTracking()
                 .Where(c => c.UserId == userId
-                         && c.Sha256_State == MetadataState.Conflict)
+                         && c.Sha256_State == MetadataState.Conflict_PendingDecision)
                 .ToListAsync().ConfigureAwait(false);
 
             files = await db.Files
                 .AsNoTracking()
                 .Where(f => f.UserId == userId 
                          && f.DeletedAtUtc == null
-                         && (f.Sha256_State == MetadataState.Conflict
-                         || f.Name_State == MetadataState.Conflict
-                         || f.FolderId_State == MetadataState.Conflict))
+                         && (f.Sha256_State == MetadataState.Conflict_PendingDecision
+                         || f.Name_State == MetadataState.Conflict_PendingDecision
+                         || f.FolderId_State == MetadataState.Conflict_PendingDecision))
                 .ToListAsync().ConfigureAwait(false);
 
             // Only files whose folder is in conflict need folder names, so ids are collected for
@@ -59,7 +58,7 @@ public class SyncConflictResolver : ISyncConflictResolver
             var folderIds = new List<string>();
             foreach (var file in files)
             {
-                if (file.FolderId_State == MetadataState.Conflict)
+                if (file.FolderId_State == MetadataState.Conflict_PendingDecision)
                 {
                     if (!string.IsNullOrEmpty(file.FolderId))
                         folderIds.Add(file.FolderId);
@@ -77,7 +76,7 @@ public class SyncConflictResolver : ISyncConflictResolver
 
             foreach (var file in files)
             {
-                if (file.FolderId_State == MetadataState.Conflict)
+                if (file.FolderId_State == MetadataState.Conflict_PendingDecision)
                 {
                     // A folder id with no matching row gives an empty name rather than null.
                     file.FolderName = folders.FirstOrDefault(f => f.Id == file.FolderId)?.Name ?? "";
@@ -145,15 +144,15 @@ public class SyncConflictResolver : ISyncConflictResolver
         {
             switch (conflict.Type)
             {
-                case SyncEntityType.UserCourse:
+                case SyncEntityType.Course:
                     await ResolveCourseConflictAsync(conflict, decision, userId).ConfigureAwait(false);
                     break;
-                case SyncEntityType.UserFile:
+                case SyncEntityType.File:
                     await ResolveFileConflictAsync(conflict, decision, userId).ConfigureAwait(false);
                     break;
-                case SyncEntityType.UserFolder:
+                case SyncEntityType.Folder:
                     break;
-                case SyncEntityType.UserSetlist:
+                case SyncEntityType.Setlist:
                     break;
             }
             return true;
@@ -184,14 +183,14 @@ public class SyncConflictResolver : ISyncConflictResolver
 
             // Idle is the state written when neither KeepRemote nor a content KeepBoth applies, so
             // KeepLocal and KeepBoth on name or folder give Idle.
-            MetadataState state = MetadataState.Idle;
+            MetadataState state = MetadataState.Conflict_KeepLocal;
             if (decision == SyncConflictDecision.KeepRemote)
             {
-                state = MetadataState.DirtyRemote;
+                state = MetadataState.Conflict_KeepRemote;
             }
             else if (decision == SyncConflictDecision.KeepBoth && conflict.Metadata == ConflictualMetadata.Sha256)
             {
-                state = MetadataState.DirtyBoth;
+                state = MetadataState.Conflict_KeepBoth;
 
                 string name = string.Format(Common.NameCopy_Local, existing.Name);
                 var copy = ClientUserFile.Copy(existing, name, existing.FolderId);
@@ -216,21 +215,21 @@ public class SyncConflictResolver : ISyncConflictResolver
                 case ConflictualMetadata.Name:
                     // The state is changed and saved only while still in conflict, so resolving
                     // the same conflict twice leaves the record unchanged.
-                    if (existing.Name_State == MetadataState.Conflict)
+                    if (existing.Name_State == MetadataState.Conflict_PendingDecision)
                     {
                         existing.Name_State = state;
                         await db.SaveChangesAsync();
                     }
                     break;
                 case ConflictualMetadata.FolderId:
-                    if (existing.FolderId_State == MetadataState.Conflict)
+                    if (existing.FolderId_State == MetadataState.Conflict_PendingDecision)
                     {
                         existing.FolderId_State = state;
                         await db.SaveChangesAsync();
                     }
                     break;
                 case ConflictualMetadata.Sha256:
-                    if (existing.Sha256_State == MetadataState.Conflict)
+                    if (existing.Sha256_State == MetadataState.Conflict_PendingDecision)
                     {
                         existing.Sha256_State = state;
                         await db.SaveChangesAsync();
@@ -252,6 +251,21 @@ public class SyncConflictResolver : ISyncConflictResolver
 
         await LocalDBContext.QueueAsync(async db =>
         {
+            var existing = await db.UserCourses.Where(c => c.UserId == userId && c.CourseId == courseId).FirstOrDefaultAsync();
+            if (existing is null)
+            {
+                return;
+            }
+
+            // Courses offer no KeepBoth, so every decision other than KeepRemote keeps the local
+            // version, as for file names and folders.
+            if (existing.Sha256_State == MetadataState.Conflict_PendingDecision)
+            {
+                existing.Sha256_State = decision == SyncConflictDecision.KeepRemote
+                    ? MetadataState.Conflict_KeepRemote
+                    : MetadataState.Conflict_KeepLocal;
+                await db.SaveChangesAsync();
+            }
         }).ConfigureAwait(false);
     }
 }

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Renroza.Core;
+using Renroza.Core.Services;
 using Renroza.Core.Sync;
 using System;
 using System.Collections.Generic;
@@ -22,26 +23,8 @@ public partial class SyncEngine : BackgroundSync
     private async Task<ClientUserFile> InternalSaveFileAsync(PanFile content, ClientUserFile file, LocalDBContext db)
     {
         // 1. Persist
-        string filePath = GetFilePath(file, createDir: true);
-        // The note is first written to a ".save" file beside the real one and only moved over it
-        // once the write succeeds. A failed or interrupted write therefore never leaves a
-        // half-written note at the real path.
-        string savePath = Path.ChangeExtension(filePath, ".save");
-        
-        // write .save file to disk
-        EmptyResult result = await PanFileWriter.WriteToFileAsync(savePath, content);
-        if (!result.IsSuccess)
-        {
-            // Removes the partial ".save" file before rethrowing, so a failed save leaves only the
-            // previous content on disk.
-            DeleteFileFromDisk_BestEffort(savePath);
-            throw result.Exception 
-                ?? new Exception($"{nameof(SyncEngine)}.{nameof(SaveFileOnDiskAsync)}.{nameof(PanFileWriter.WriteToFileAsync)} " +
-                                 $"returned an unsuccessful result");
-        }
-
-        // copy temp file over actual file and delete temp file
-        File.Move(savePath, destFileName: filePath, overwrite: true); 
+        string filePath = GetFilePath(file, createFolder: true);
+        await SaveFileOnDiskAsync(content, filePath);
 
         // 2. Update metadata
         DateTime saveTime = DateTime.UtcNow;
@@ -60,39 +43,39 @@ public partial class SyncEngine : BackgroundSync
         if (string.IsNullOrEmpty(file.Sha256_Base))
         {
             // With no base yet, the first saved content becomes the base. The comparison below
-            // then marks the file Synced.
+            // then marks the file Clean.
             file.Sha256_Base = sha256;
         }
 
         // Saving content identical to the base, such as an edit that was undone, returns the file
-        // to Synced and drops any remote copy it was holding.
+        // to Clean and drops any remote copy it was holding.
         if (file.Sha256 == file.Sha256_Base)
         {
             file.Sha256_Remote = null;
-            file.Sha256_State = MetadataState.Synced;
+            file.Sha256_State = MetadataState.Clean;
             file.FileUpdatedAtUtc_Remote = null;
         }
         else
         {
-            // New, Conflict and the two resolved states keep their state unless the saved content
-            // equals the remote copy. Synced and Dirty always become Dirty, so the change is
+            // A pending conflict and the three decisions keep their state unless the saved content
+            // equals the remote copy. Clean and Dirty always become Dirty, so the change is
             // pushed.
             switch (file.Sha256_State)
             {
-                case MetadataState.Synced:
+                case MetadataState.Clean:
                 case MetadataState.Dirty:
                     file.Sha256_State = MetadataState.Dirty;
                     break;
 
-                case MetadataState.New:
-                case MetadataState.Conflict:
-                case MetadataState.Conflict_Resolved:
-                case MetadataState.Conflict_Resolved_Remote:
+                case MetadataState.Conflict_KeepLocal:
+                case MetadataState.Conflict_PendingDecision:
+                case MetadataState.Conflict_KeepRemote:
+                case MetadataState.Conflict_KeepBoth:
                     // Local version now matches remote → clear the remote copy
                     if (file.Sha256 == file.Sha256_Remote)
                     {
                         file.Sha256_Remote = null;
-                        // The state becomes Dirty rather than Synced because local content still
+                        // The state becomes Dirty rather than Clean because local content still
                         // differs from the base.
                         file.Sha256_State = MetadataState.Dirty;
                         file.FileUpdatedAtUtc_Remote = null;
@@ -129,12 +112,37 @@ public partial class SyncEngine : BackgroundSync
         return file;
     }
 
+    /// <summary>
+    /// Writes the content at filePath.
+    /// </summary>
+    private async Task SaveFileOnDiskAsync(PanFile content, string filePath)
+    {
+        // The note is first written to a ".save" file beside the real one and only moved over it
+        // once the write succeeds. A failed or interrupted write therefore never leaves a
+        // half-written note at the real path.
+        string savePath = Path.ChangeExtension(filePath, ".save");
+        
+        // write .save file to disk
+        EmptyResult result = await PanFileWriter.WriteToFileAsync(savePath, content);
+        if (!result.IsSuccess)
+        {
+            // Removes the partial ".save" file before rethrowing, so a failed save leaves only the
+            // previous content on disk.
+            DeleteFileFromDisk_BestEffort(savePath);
+            throw result.Exception 
+                ?? new Exception($"{nameof(SyncEngine)}.{nameof(SaveFileOnDiskAsync)}.{nameof(PanFileWriter.WriteToFileAsync)} " +
+                                 $"returned an unsuccessful result");
+        }
+
+        // copy temp file over actual file and delete temp file
+        File.Move(savePath, destFileName: filePath, overwrite: true);
+    }
+
     #endregion
     #region Public Interface ----------------------------------------------------------------------
 
     /// <summary>
-    /// An empty list restores every trashed file of the user. Trashed folders are always restored
-    /// in full, whatever the list holds.
+    /// An empty list restores every trashed file of the user, and every trashed folder with them.
     /// </summary>
     public async Task<bool> RestoreAsync(List<string> fileIds)
     {
@@ -168,12 +176,15 @@ public partial class SyncEngine : BackgroundSync
                             .SetProperty(f => f.DeletedAtUpdatedAtUtc, now));
                 }
 
-                await db.Folders
-                    .Where(f => f.UserId == userId && f.DeletedAtUtc != null)
-                    .ExecuteUpdateAsync(s => s
-                        .SetProperty(f => f.DeletedAtUtc, notDeleted)
-                        .SetProperty(f => f.IsDirty_DeletedAt, true)
-                        .SetProperty(f => f.DeletedAtUpdatedAtUtc, now));
+                if (fileIds.Count == 0)
+                {
+                    await db.Folders
+                        .Where(f => f.UserId == userId && f.DeletedAtUtc != null)
+                        .ExecuteUpdateAsync(s => s
+                            .SetProperty(f => f.DeletedAtUtc, notDeleted)
+                            .SetProperty(f => f.IsDirty_DeletedAt, true)
+                            .SetProperty(f => f.DeletedAtUpdatedAtUtc, now));
+                }
             });
 
             // The push is triggered only after the queued update has completed.
@@ -243,7 +254,7 @@ public partial class SyncEngine : BackgroundSync
                 if (fileIds.Count == 0)
                 {
                     await db.Files
-                        .Where(f => f.UserId == userId)
+                        .Where(f => f.UserId == userId && f.DeletedAtUtc != null)
                         .ExecuteUpdateAsync(s => s.SetProperty(f => f.PermanentlyDeletedAtUtc, now));
 
                     // Only folders trashed more than 31 days ago qualify. A folder trashed 40 days
@@ -285,7 +296,7 @@ public partial class SyncEngine : BackgroundSync
             await LocalDBContext.QueueAsync(async db =>
             {
                 await db.Files
-                    .Where(f => f.UserId == userId)
+                    .Where(f => f.UserId == userId && f.DeletedAtUtc != null)
                     .ExecuteUpdateAsync(s => s.SetProperty(f => f.PermanentlyDeletedAtUtc, now));
 
                 await db.Folders
@@ -335,7 +346,7 @@ public partial class SyncEngine : BackgroundSync
             // The timestamp saved here is the server time carried by the empty payload.
             await _keyValueStore.SaveAsync(key, response.Content.ServerTimeUtc, JsonContext.Default.DateTime)
                 .ConfigureAwait(false);
-            return PullResult.Success(hasChanges: false);
+            return PullResult.Success(hasChanged: false);
         }
 
         // Process it off the main thread
@@ -348,7 +359,7 @@ public partial class SyncEngine : BackgroundSync
         }).ConfigureAwait(false);
 
         return success
-            ? PullResult.Success(hasChanges: true)
+            ? PullResult.Success(hasChanged: true)
             : PullResult.Fail();
     }
 
@@ -373,19 +384,19 @@ public partial class SyncEngine : BackgroundSync
 
             // Ids with locally resolved conflicts go out with every pull. Folders count only
             // Name_State. Files count folder, name and content states, and
-            // Conflict_Resolved_Remote applies to content only.
+            // Conflict_KeepBoth applies to content only.
             request.ResolvedFolderConflicts = await db.Folders
-               .Where(f => f.UserId == userId && f.Name_State == MetadataState.Conflict_Resolved)
+               .Where(f => f.UserId == userId && f.Name_State == MetadataState.Conflict_KeepRemote)
                .Select(c => c.Id)
                .ToListAsync(token)
                .ConfigureAwait(false);
 
             request.ResolvedFileConflicts = await db.Files
                 .Where(f => f.UserId == userId)
-                .Where(f => f.FolderId_State == MetadataState.Conflict_Resolved
-                    || f.Name_State == MetadataState.Conflict_Resolved
-                    || f.Sha256_State == MetadataState.Conflict_Resolved
-                    || f.Sha256_State == MetadataState.Conflict_Resolved_Remote)
+                .Where(f => f.FolderId_State == MetadataState.Conflict_KeepRemote
+                    || f.Name_State == MetadataState.Conflict_KeepRemote
+                    || f.Sha256_State == MetadataState.Conflict_KeepRemote
+                    || f.Sha256_State == MetadataState.Conflict_KeepBoth)
                 .Select(c => c.Id)
                 .ToListAsync(token)
                 .ConfigureAwait(false);
@@ -475,7 +486,7 @@ public partial class SyncEngine : BackgroundSync
                     pullActions.Add(new FileDownloadAction
                     {
                         Remote = remote,
-                        Action = EPullDownloadAction.DownloadAsConflict
+                        Action = EPullDownloadAction.Download
                     });
                 }
 
@@ -490,18 +501,18 @@ public partial class SyncEngine : BackgroundSync
 
             switch (local.Sha256_State)
             {
-                case MetadataState.Synced:
-                case MetadataState.Conflict_Resolved:
-                case MetadataState.Conflict_Resolved_Remote:
+                case MetadataState.Clean:
+                case MetadataState.Conflict_KeepRemote:
+                case MetadataState.Conflict_KeepBoth:
                     {
                         pullActions.Add(new FileDownloadAction
                         {
                             Remote = remote,
-                            Action = EPullDownloadAction.DownloadAsConflict
+                            Action = EPullDownloadAction.Download
                         });
                     }
                     break;
-                // Dirty, Conflict and New files are not downloaded here, so their local content on
+                // Dirty, conflicted and kept-local files are not downloaded here, so their local content on
                 // disk is left in place.
                 default: continue;
             }
@@ -539,15 +550,14 @@ public partial class SyncEngine : BackgroundSync
             var remote = action.Remote;
             switch (action.Action)
             {
-                case EPullDownloadAction.DownloadAsConflict:
-                case EPullDownloadAction.DownloadAsNew:
+                case EPullDownloadAction.Download:
                     {
-                        var finalPath = GetFilePath(_userManager.UserId, remote.Id, createDir: false);
+                        var finalPath = GetFilePath(_userManager.UserId, remote.Id, createFolder: false);
                         var tempPath = Path.ChangeExtension(finalPath, ".tmp");
 
                         // Integrity Verification
                         // Check if the temp file from a previously cancelled pull is still perfectly valid
-                        if (action.Action == EPullDownloadAction.DownloadAsNew
+                        if (action.Action == EPullDownloadAction.Download
                             && File.Exists(tempPath)
                             && CryptographyService.ComputeSHA256FromFile(tempPath) == remote.Sha256)
                         {
@@ -622,7 +632,7 @@ public partial class SyncEngine : BackgroundSync
                 if (localFolder != null) db.Folders.Remove(localFolder);
                 // markAsDelete_InCloud is false because this deletion arrives from the pull
                 // itself.
-                await InternalDeleteFolderAsync(folderId, userId, db, markAsDelete_InCloud: false);
+                await InternalDeleteFolderAsync(folderId, userId, db, deleteFiles: false);
                 continue;
             }
 
@@ -643,21 +653,21 @@ public partial class SyncEngine : BackgroundSync
                 {
                     localFolder.Name_Base = remoteFolder.Name;
                     localFolder.Name_Remote = null;
-                    localFolder.Name_State = MetadataState.Synced;
+                    localFolder.Name_State = MetadataState.Clean;
                     continue;
                 }
 
-                // Folder names in New, Conflict_Resolved_Remote or any other unhandled state are
+                // Folder names kept local, or in any other unhandled state, are
                 // left unchanged.
                 switch (localFolder.Name_State)
                 {
                     // Case 1: We had no pending changes. Just take the remote data.
-                    case MetadataState.Synced:
-                    case MetadataState.Conflict_Resolved:
+                    case MetadataState.Clean:
+                    case MetadataState.Conflict_KeepRemote:
                         localFolder.Name = remoteFolder.Name;
                         localFolder.Name_Base = remoteFolder.Name;
                         localFolder.Name_Remote = null;
-                        localFolder.Name_State = MetadataState.Synced;
+                        localFolder.Name_State = MetadataState.Clean;
                         continue;
 
                     // Case 2: We have local changes, but the remote changed too! Remote wins.
@@ -671,17 +681,17 @@ public partial class SyncEngine : BackgroundSync
                                 localFolder.Name = remoteFolder.Name;
                                 localFolder.Name_Base = remoteFolder.Name;
                                 localFolder.Name_Remote = null;
-                                localFolder.Name_State = MetadataState.Synced;
+                                localFolder.Name_State = MetadataState.Clean;
                             }
 
                             continue;
                         }
 
-                    case MetadataState.Conflict:
+                    case MetadataState.Conflict_PendingDecision:
                         localFolder.Name_Remote = remoteFolder.Name;
                         break;
 
-                    case MetadataState.New:
+                    case MetadataState.Conflict_KeepLocal:
                         break;
                 }
             }
@@ -788,20 +798,20 @@ public partial class SyncEngine : BackgroundSync
             {
                 localFile.Name_Base = remoteFile.Name;
                 localFile.Name_Remote = null;
-                localFile.Name_State = MetadataState.Synced;
+                localFile.Name_State = MetadataState.Clean;
             }
             else
             {
-                // New and Conflict_Resolved_Remote names are left unchanged.
+                // Names kept local are left unchanged.
                 switch (localFile.Name_State)
                 {
-                    case MetadataState.Synced:
-                    case MetadataState.Conflict_Resolved:
+                    case MetadataState.Clean:
+                    case MetadataState.Conflict_KeepRemote:
                         // No local changes, take remote explicitly
                         localFile.Name = remoteFile.Name;
                         localFile.Name_Base = remoteFile.Name;
                         localFile.Name_Remote = null;
-                        localFile.Name_State = MetadataState.Synced;
+                        localFile.Name_State = MetadataState.Clean;
                         break;
 
                     case MetadataState.Dirty:
@@ -809,11 +819,11 @@ public partial class SyncEngine : BackgroundSync
                         if (remoteFile.Name != localFile.Name_Base)
                         {
                             localFile.Name_Remote = remoteFile.Name;
-                            localFile.Name_State = MetadataState.Conflict;
+                            localFile.Name_State = MetadataState.Conflict_PendingDecision;
                         }
                         break;
 
-                    case MetadataState.Conflict:
+                    case MetadataState.Conflict_PendingDecision:
                         // Update the remote view specifically
                         localFile.Name_Remote = remoteFile.Name;
                         break;
@@ -825,31 +835,31 @@ public partial class SyncEngine : BackgroundSync
             {
                 localFile.FolderId_Base = remoteFile.FolderId;
                 localFile.FolderId_Remote = null;
-                localFile.FolderId_State = MetadataState.Synced;
+                localFile.FolderId_State = MetadataState.Clean;
             }
             else
             {
-                // Folder ids follow the same rules as names, including leaving New and
-                // Conflict_Resolved_Remote untouched.
+                // Folder ids follow the same rules as names, including leaving those kept local
+                // untouched.
                 switch (localFile.FolderId_State)
                 {
-                    case MetadataState.Synced:
-                    case MetadataState.Conflict_Resolved:
+                    case MetadataState.Clean:
+                    case MetadataState.Conflict_KeepRemote:
                         localFile.FolderId = remoteFile.FolderId;
                         localFile.FolderId_Base = remoteFile.FolderId;
                         localFile.FolderId_Remote = null;
-                        localFile.FolderId_State = MetadataState.Synced;
+                        localFile.FolderId_State = MetadataState.Clean;
                         break;
 
                     case MetadataState.Dirty:
                         if (remoteFile.FolderId != localFile.FolderId_Base)
                         {
                             localFile.FolderId_Remote = remoteFile.FolderId;
-                            localFile.FolderId_State = MetadataState.Conflict;
+                            localFile.FolderId_State = MetadataState.Conflict_PendingDecision;
                         }
                         break;
 
-                    case MetadataState.Conflict:
+                    case MetadataState.Conflict_PendingDecision:
                         localFile.FolderId_Remote = remoteFile.FolderId;
                         break;
                 }
@@ -861,20 +871,20 @@ public partial class SyncEngine : BackgroundSync
                 localFile.Sha256_Base = remoteFile.Sha256;
                 localFile.Sha256_Remote = null;
                 localFile.FileUpdatedAtUtc_Remote = null;
-                localFile.Sha256_State = MetadataState.Synced;
+                localFile.Sha256_State = MetadataState.Clean;
             }
             else
             {
-                // New content states are left unchanged.
+                // Contents kept local are left unchanged.
                 switch (localFile.Sha256_State)
                 {
-                    case MetadataState.Synced:
-                    case MetadataState.Conflict_Resolved:
-                    case MetadataState.Conflict_Resolved_Remote:
+                    case MetadataState.Clean:
+                    case MetadataState.Conflict_KeepRemote:
+                    case MetadataState.Conflict_KeepBoth:
                         // No conflict: blindly advance local file state
                         localFile.Sha256 = remoteFile.Sha256;
                         localFile.Sha256_Base = remoteFile.Sha256;
-                        localFile.Sha256_State = MetadataState.Synced;
+                        localFile.Sha256_State = MetadataState.Clean;
                         localFile.Scale = remoteFile.Scale;
                         localFile.IsBundle = remoteFile.IsBundle;
                         localFile.FileUpdatedAtUtc = remoteFile.FileUpdatedAtUtc;
@@ -891,18 +901,424 @@ public partial class SyncEngine : BackgroundSync
                                 // time are stored so the conflict can be shown and resolved.
                                 localFile.Sha256_Remote = remoteFile.Sha256;
                                 localFile.FileUpdatedAtUtc_Remote = remoteFile.FileUpdatedAtUtc;
-                                localFile.Sha256_State = MetadataState.Conflict;
+                                localFile.Sha256_State = MetadataState.Conflict_PendingDecision;
                             }
                             break;
                         }
 
-                    case MetadataState.Conflict:
+                    case MetadataState.Conflict_PendingDecision:
                         localFile.Sha256_Remote = remoteFile.Sha256;
                         localFile.FileUpdatedAtUtc_Remote = remoteFile.FileUpdatedAtUtc;
                         break;
                 }
             }
         }
+    }
+
+    public async Task<bool> IsFileInConflictAsync(string fileId)
+    {
+        if (!_userManager.HasLoggedInUser) return false;
+        string userId = _userManager.UserId;
+
+        return await LocalDBContext.ReadAsync(async db =>
+        {
+            return await db.Files
+                .AsNoTracking()
+                .AnyAsync(f => f.UserId == userId && f.Id == fileId
+                    && (f.Sha256_State == MetadataState.Conflict_PendingDecision
+                    || f.Name_State == MetadataState.Conflict_PendingDecision
+                    || f.FolderId_State == MetadataState.Conflict_PendingDecision));
+        }).ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// Counts the files outside the trash with a field waiting for a decision, as the conflict
+    /// dialog lists them.
+    /// </summary>
+    protected override async Task<int> GetConflitsCountAsync()
+    {
+        if (!_userManager.HasLoggedInUser) return 0;
+        string userId = _userManager.UserId;
+
+        return await LocalDBContext.ReadAsync(async db =>
+        {
+            return await db.Files
+                .AsNoTracking()
+                .CountAsync(f => f.UserId == userId && f.DeletedAtUtc == null
+                    && (f.Sha256_State == MetadataState.Conflict_PendingDecision
+                    || f.Name_State == MetadataState.Conflict_PendingDecision
+                    || f.FolderId_State == MetadataState.Conflict_PendingDecision))
+                .ConfigureAwait(false);
+        }).ConfigureAwait(false);
+    }
+
+    protected override async Task PostPushAsync(CancellationToken token)
+    {
+        // A pull or a push may have found new conflicts.
+        await OnConflictsCountChangedAsync().ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// Adds the legacy tablature named fileName as a new file of the user, in the given folder; the
+    /// next push sends it as a creation.
+    /// </summary>
+    private async Task CommitFileAsync(LocalDBContext db, string userId, string fileName, string? folderId)
+    {
+        string legacyPath = Path.Combine(Paths.Legacy_OldTablatureFolder(), fileName + ".pan");
+        var fileResult = PanFileReader.ReadFromPath(legacyPath);
+        if (!fileResult.IsSuccess)
+        {
+            fileResult.Report();
+            return;
+        }
+
+        var newFile = ClientUserFile.New(fileName, folderId, userId);
+        await InternalSaveFileAsync(fileResult.Value, newFile, db);
+    }
+
+    #endregion
+    #region Push ----------------------------------------------------------------------------------
+
+    /// <summary>
+    /// Sends the local changes of folders and files. Contents the server asks for are uploaded,
+    /// then committed; a content counts as pushed only once committed. The local rows take the
+    /// server's answer even when an upload or the commit fails.
+    /// </summary>
+    protected override async Task<bool> PushAsync(string userId, ApiClient apiClient, CancellationToken token)
+    {
+        PushRequest request = await BuildPushRequestAsync(userId, token).ConfigureAwait(false);
+        if (request.Files.Count == 0 && request.Folders.Count == 0) return true;
+
+        var response = await apiClient.PostAsync(
+            "api/cloud/files/push",
+            JsonContext.Default.PushResponse,
+            request,
+            token).ConfigureAwait(false);
+
+        if (!response.IsSuccess)
+            return false;
+
+        List<string> committedIds = [];
+        try
+        {
+            var toUpload = response.Content.Files
+                .Where(r => r.ContentResult == EMetadataPushResult.RequiresUpload && r.UploadPayload != null)
+                .ToList();
+
+            if (toUpload.Count > 0)
+            {
+                var uploaded = await Push_UploadFilesAsync(toUpload, userId, token).ConfigureAwait(false);
+                if (uploaded.Count > 0)
+                    committedIds = await Push_CommitAsync(uploaded, apiClient, token).ConfigureAwait(false);
+            }
+
+            return true;
+        }
+        finally
+        {
+            bool stateChanged = await Push_UpdateDatabaseAsync(request, response.Content, committedIds, userId).ConfigureAwait(false);
+            if (stateChanged) StateChanged?.Invoke();
+        }
+    }
+
+    private async Task<PushRequest> BuildPushRequestAsync(string userId, CancellationToken token)
+    {
+        var request = new PushRequest();
+
+        await LocalDBContext.ReadAsync(async db =>
+        {
+            var folders = await db.Folders
+                .AsNoTracking()
+                .Where(f => f.UserId == userId
+                    && (f.IsDirty_Creation || f.IsDirty_DeletedAt || f.IsDirty_PinnedAt
+                    || f.Name_State == MetadataState.Dirty || f.Name_State == MetadataState.Conflict_KeepLocal))
+                .ToListAsync(token)
+                .ConfigureAwait(false);
+
+            request.Folders = folders.Select(f => new FolderPushDto
+            {
+                Id = f.Id,
+                IsNew = f.IsDirty_Creation,
+                CreatedAtUtc = f.CreatedAtUtc,
+                Name = f.Name,
+                BaseName = f.Name_Base,
+                NameChanged = f.Name_State is MetadataState.Dirty or MetadataState.Conflict_KeepLocal,
+                ForceName = f.Name_State == MetadataState.Conflict_KeepLocal,
+                PinnedAtUtc = f.PinnedAtUtc,
+                PinChanged = f.IsDirty_PinnedAt,
+                IsDeleted = f.IsDirty_DeletedAt && f.DeletedAtUtc != null,
+            }).ToList();
+
+            var files = await db.Files
+                .AsNoTracking()
+                .Where(f => f.UserId == userId
+                    && (f.IsDirty_Creation || f.IsDirty_DeletedAt || f.PermanentlyDeletedAtUtc != null
+                    || f.Name_State == MetadataState.Dirty || f.Name_State == MetadataState.Conflict_KeepLocal
+                    || f.FolderId_State == MetadataState.Dirty || f.FolderId_State == MetadataState.Conflict_KeepLocal
+                    || f.Sha256_State == MetadataState.Dirty || f.Sha256_State == MetadataState.Conflict_KeepLocal))
+                .ToListAsync(token)
+                .ConfigureAwait(false);
+
+            request.Files = files.Select(f => new FilePushDto
+            {
+                Id = f.Id,
+                IsNew = f.IsDirty_Creation,
+
+                Name = f.Name,
+                BaseName = f.Name_Base,
+                NameChanged = f.Name_State is MetadataState.Dirty or MetadataState.Conflict_KeepLocal,
+                ForceName = f.Name_State == MetadataState.Conflict_KeepLocal,
+
+                FolderId = f.FolderId,
+                BaseFolderId = f.FolderId_Base,
+                FolderChanged = f.FolderId_State is MetadataState.Dirty or MetadataState.Conflict_KeepLocal,
+                ForceFolder = f.FolderId_State == MetadataState.Conflict_KeepLocal,
+
+                Sha256 = f.Sha256,
+                BaseSha256 = f.Sha256_Base,
+                ContentChanged = f.IsDirty_Creation || f.Sha256_State is MetadataState.Dirty or MetadataState.Conflict_KeepLocal,
+                ForceContent = f.Sha256_State == MetadataState.Conflict_KeepLocal,
+                FileUpdatedAtUtc = f.FileUpdatedAtUtc,
+                Scale = f.Scale,
+                IsBundle = f.IsBundle,
+
+                LastActivityUtc = f.LastActivityUtc,
+
+                DeletedAtUtc = f.DeletedAtUtc,
+                DeletedAtUpdatedAtUtc = f.DeletedAtUpdatedAtUtc,
+                DeletedChanged = f.IsDirty_DeletedAt,
+
+                PermanentlyDeleted = f.PermanentlyDeletedAtUtc != null,
+            }).ToList();
+        }).ConfigureAwait(false);
+
+        return request;
+    }
+
+    /// <summary>
+    /// Uploads each content from a copy, so a save during a long upload cannot change the bytes
+    /// being sent. A failed upload is reported and left for the next push.
+    /// </summary>
+    private async Task<List<FilePushResult>> Push_UploadFilesAsync(List<FilePushResult> results, string userId, CancellationToken token)
+    {
+        List<FilePushResult> uploaded = [];
+
+        foreach (var result in results)
+        {
+            token.ThrowIfCancellationRequested();
+
+            string filePath = GetFilePath(userId, result.Id, createFolder: false);
+            string uploadFromPath = Path.ChangeExtension(filePath, ".upload");
+            try
+            {
+                if (!File.Exists(filePath))
+                    throw new Exception("Upload error: path " + filePath + " does not exist.");
+
+                File.Copy(filePath, uploadFromPath, true);
+
+                await _sasClient.UploadWithRetriesAsync(result.UploadPayload!.UploadUrl, uploadFromPath, 3, token, 30).ConfigureAwait(false);
+                uploaded.Add(result);
+            }
+            catch (OperationCanceledException) { throw; }
+            catch (Exception ex)
+            {
+                ex.Report();
+            }
+            finally
+            {
+                DeleteFileFromDisk_BestEffort(uploadFromPath);
+            }
+        }
+
+        return uploaded;
+    }
+
+    /// <summary>
+    /// Returns the ids of the files whose uploaded content the server committed.
+    /// </summary>
+    private async Task<List<string>> Push_CommitAsync(List<FilePushResult> uploaded, ApiClient apiClient, CancellationToken token)
+    {
+        var commitRequest = new CommitRequest
+        {
+            UploadSessionIds = uploaded.Select(r => r.UploadPayload!.UploadSessionId).ToList()
+        };
+
+        var commitResponse = await apiClient.PostAsync(
+            "api/cloud/files/commit",
+            JsonContext.Default.CommitResponse,
+            commitRequest,
+            token).ConfigureAwait(false);
+
+        token.ThrowIfCancellationRequested();
+        if (!commitResponse.IsSuccess)
+            return [];
+
+        return commitResponse.Content.SuccessfulCommitIds;
+    }
+
+    /// <summary>
+    /// Applies the server's answer. An accepted field takes the pushed value as its base, and is
+    /// Clean unless it changed again meanwhile; a rejected file field becomes a conflict holding
+    /// the server value, while a rejected folder name takes the server name, as a pull does.
+    /// Returns true when a shown value changed.
+    /// </summary>
+    private async Task<bool> Push_UpdateDatabaseAsync(PushRequest request, PushResponse response, List<string> committedIds, string userId)
+    {
+        bool stateChanged = false;
+
+        await LocalDBContext.QueueAsync(async db =>
+        {
+            var folderIds = response.Folders.Select(f => f.Id).ToList();
+            var localFolders = await db.Folders
+                .Where(f => f.UserId == userId && folderIds.Contains(f.Id))
+                .ToListAsync().ConfigureAwait(false);
+
+            foreach (var result in response.Folders)
+            {
+                var local = localFolders.FirstOrDefault(f => f.Id == result.Id);
+                var pushed = request.Folders.FirstOrDefault(f => f.Id == result.Id);
+                if (local is null || pushed is null) continue;
+
+                if (pushed.IsDeleted)
+                {
+                    // The server has the deletion: the row can go, and its files are in no folder
+                    // (as the server moved them).
+                    await db.Files
+                        .Where(f => f.UserId == userId && f.FolderId == local.Id)
+                        .ExecuteUpdateAsync(s => s.SetProperty(f => f.FolderId, (string?)null)).ConfigureAwait(false);
+                    db.Folders.Remove(local);
+                    continue;
+                }
+
+                if (pushed.IsNew) local.IsDirty_Creation = false;
+                if (pushed.PinChanged && local.PinnedAtUtc == pushed.PinnedAtUtc) local.IsDirty_PinnedAt = false;
+                if (!local.DeletedAtUtc.HasValue) local.IsDirty_DeletedAt = false;
+
+                if (pushed.NameChanged)
+                {
+                    if (result.NameResult == EMetadataPushResult.Accepted)
+                    {
+                        local.Name_Base = pushed.Name;
+                        if (local.Name == pushed.Name)
+                        {
+                            local.Name_Remote = null;
+                            local.Name_State = MetadataState.Clean;
+                        }
+                    }
+                    else if (result.NameResult == EMetadataPushResult.Rejected_Conflict)
+                    {
+                        local.Name = result.Name;
+                        local.Name_Base = result.Name;
+                        local.Name_Remote = null;
+                        local.Name_State = MetadataState.Clean;
+                        stateChanged = true;
+                    }
+                }
+            }
+
+            var fileIds = response.Files.Select(f => f.Id).ToList();
+            var localFiles = await db.Files
+                .Where(f => f.UserId == userId && fileIds.Contains(f.Id))
+                .ToListAsync().ConfigureAwait(false);
+
+            foreach (var result in response.Files)
+            {
+                var local = localFiles.FirstOrDefault(f => f.Id == result.Id);
+                var pushed = request.Files.FirstOrDefault(f => f.Id == result.Id);
+                if (local is null || pushed is null) continue;
+
+                if (pushed.PermanentlyDeleted)
+                {
+                    db.Files.Remove(local);
+                    DeleteFileFromDisk(local);
+                    continue;
+                }
+
+                // NAME
+                if (pushed.NameChanged)
+                {
+                    if (result.NameResult == EMetadataPushResult.Accepted)
+                    {
+                        local.Name_Base = pushed.Name;
+                        if (local.Name == pushed.Name)
+                        {
+                            local.Name_Remote = null;
+                            local.Name_State = MetadataState.Clean;
+                        }
+                    }
+                    else if (result.NameResult == EMetadataPushResult.Rejected_Conflict)
+                    {
+                        local.Name_Remote = result.Name;
+                        local.Name_State = MetadataState.Conflict_PendingDecision;
+                    }
+                }
+
+                // FOLDER
+                if (pushed.FolderChanged)
+                {
+                    if (result.FolderResult == EMetadataPushResult.Accepted)
+                    {
+                        local.FolderId_Base = pushed.FolderId;
+                        if (local.FolderId == pushed.FolderId)
+                        {
+                            local.FolderId_Remote = null;
+                            local.FolderId_State = MetadataState.Clean;
+                        }
+                    }
+                    else if (result.FolderResult == EMetadataPushResult.Rejected_Conflict)
+                    {
+                        local.FolderId_Remote = result.FolderId;
+                        local.FolderId_State = MetadataState.Conflict_PendingDecision;
+                    }
+                }
+
+                // CONTENT
+                bool contentOnServer = result.ContentResult is EMetadataPushResult.Accepted or EMetadataPushResult.NoOp
+                    || (result.ContentResult == EMetadataPushResult.RequiresUpload && committedIds.Contains(result.Id));
+
+                if (pushed.ContentChanged && contentOnServer)
+                {
+                    local.Sha256_Base = pushed.Sha256;
+                    if (local.Sha256 == pushed.Sha256)
+                    {
+                        local.Sha256_Remote = null;
+                        local.FileUpdatedAtUtc_Remote = null;
+                        local.Sha256_State = MetadataState.Clean;
+                    }
+                }
+                else if (result.ContentResult == EMetadataPushResult.Rejected_Conflict)
+                {
+                    local.Sha256_Remote = result.Sha256;
+                    local.FileUpdatedAtUtc_Remote = result.FileUpdatedAtUtc;
+                    local.Sha256_State = MetadataState.Conflict_PendingDecision;
+                }
+
+                // A new file exists for the server once its content is there.
+                if (pushed.IsNew && contentOnServer)
+                    local.IsDirty_Creation = false;
+
+                // DELETION (the later change wins on the server)
+                if (pushed.DeletedChanged)
+                {
+                    if (result.DeletedResult == EMetadataPushResult.Accepted)
+                    {
+                        if (local.DeletedAtUpdatedAtUtc == pushed.DeletedAtUpdatedAtUtc)
+                            local.IsDirty_DeletedAt = false;
+                    }
+                    else if (result.DeletedResult == EMetadataPushResult.Rejected_Conflict)
+                    {
+                        local.DeletedAtUtc = result.DeletedAtUtc;
+                        local.DeletedAtUpdatedAtUtc = result.DeletedAtUpdatedAtUtc;
+                        local.IsDirty_DeletedAt = false;
+                        stateChanged = true;
+                    }
+                }
+            }
+
+            await db.SaveChangesAsync().ConfigureAwait(false);
+        }).ConfigureAwait(false);
+
+        return stateChanged;
     }
 
     #endregion

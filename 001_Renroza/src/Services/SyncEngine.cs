@@ -1,12 +1,9 @@
 using Microsoft.EntityFrameworkCore;
 using Renroza.Core;
-using Renroza.Core.Api;
 using Renroza.Core.Sync;
 using Renroza.Localization;
-using Renroza.Models;
 using Renroza.Services.FileSync;
 using Renroza.Services;
-using Renroza.Services.Http;
 using Renroza.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -38,7 +35,7 @@ public partial class SyncEngine : BackgroundSync
         ApiClient apiClient,
         UserManager userManager,
         KeyValueStore keyValueStore) 
-        : base(apiClient, userManager, sasClient, syncIntervalSeconds: 15)
+        : base(apiClient, userManager, sasClient, intervalMinutes: 15 / 60.0)
     {
         _keyValueStore = keyValueStore;
     }
@@ -56,7 +53,7 @@ public partial class SyncEngine : BackgroundSync
         IsFirstSyncRunning = true;
         // Migration runs after the first sync so the name and timestamp comparison sees files
         // already on the server.
-        await SyncNowAsync();
+        await SyncNowAsync(20);
         await MigrateAsync();
         IsFirstSyncRunning = false;
         // Listeners are told before the periodic sync starts, and only after both pull and
@@ -78,11 +75,11 @@ public partial class SyncEngine : BackgroundSync
             await LocalDBContext.QueueAsync(async db =>
             {
                 bool filesNeedsPush = await db.Files.AsNoTracking()
-                    .Where(c => c.UserId == userId && (c.Sha256_State != MetadataState.Synced || c.IsDirty_Creation))
+                    .Where(c => c.UserId == userId && (c.Sha256_State != MetadataState.Clean || c.IsDirty_Creation))
                     .AnyAsync();
 
                 bool foldersNeedsPush = await db.Folders.AsNoTracking()
-                    .Where(c => c.UserId == userId && (c.Name_State != MetadataState.Synced || c.IsDirty_DeletedAt || c.IsDirty_Creation))
+                    .Where(c => c.UserId == userId && (c.Name_State != MetadataState.Clean || c.IsDirty_DeletedAt || c.IsDirty_Creation))
                     .AnyAsync();
 
                 needsPush = filesNeedsPush || foldersNeedsPush;
@@ -178,7 +175,7 @@ public partial class SyncEngine : BackgroundSync
             bool shouldPush = false;
             await Task.Run(async () =>
             {
-                await LocalDBContext.QueueAsync(db =>
+                await LocalDBContext.QueueAsync(async db =>
                 {
                     foreach (var fileName in fileNames)
                     {
@@ -200,7 +197,7 @@ public partial class SyncEngine : BackgroundSync
                                     .FirstOrDefault();
 
                                 long? localFileTs = null;
-                                var localFilePath = oldPath + existingFile.Item1 + ".pan";
+                                var localFilePath = Path.Combine(oldPath, existingFile.Item1 + ".pan");
                                 if (File.Exists(localFilePath))
                                 {
                                     using var fs = File.Open(localFilePath, FileMode.Open);
@@ -215,9 +212,9 @@ public partial class SyncEngine : BackgroundSync
                             {
                                 shouldPush = true;
                                 if (existingFile != null)
-                                    CommitFileAsync(db, userId, existingFile.Item2, existingFile.Item3);
+                                    await CommitFileAsync(db, userId, existingFile.Item2, existingFile.Item3);
                                 else
-                                    CommitFileAsync(db, userId, fileName, null);
+                                    await CommitFileAsync(db, userId, fileName, null);
                             }
                         }
                         catch (Exception ex)
@@ -230,7 +227,6 @@ public partial class SyncEngine : BackgroundSync
 
                     // Runs inside the same queued callback, after every file has been handled.
                     Directory.Delete(oldPath, true); // delete old folder
-                    return Task.CompletedTask;
                 });
             }).ConfigureAwait(false);
 
@@ -252,9 +248,21 @@ public partial class SyncEngine : BackgroundSync
         var result = await LocalDBContext.ReadAsync(async db =>
         {
             var userId = _userManager.UserId;
-            return await db.Folders.AsNoTracking()
+            var folders = await db.Folders.AsNoTracking()
                 .Where(c => c.UserId == userId && !c.DeletedAtUtc.HasValue)
                 .ToListAsync();
+
+            // FileCount is no column: each folder counts its files outside the trash.
+            var counts = await db.Files.AsNoTracking()
+                .Where(f => f.UserId == userId && f.FolderId != null && !f.DeletedAtUtc.HasValue)
+                .GroupBy(f => f.FolderId)
+                .Select(g => new { FolderId = g.Key, Count = g.Count() })
+                .ToListAsync();
+
+            foreach (var folder in folders)
+                folder.FileCount = counts.FirstOrDefault(c => c.FolderId == folder.Id)?.Count ?? 0;
+
+            return folders;
         }).ConfigureAwait(false);
 
         return result;
@@ -281,7 +289,7 @@ public partial class SyncEngine : BackgroundSync
     /// <summary>
     /// The view models get dummy actions, so they only serve for display.
     /// </summary>
-    public async Task<List<FolderViewModel>> GetFolderViewModels(FolderSortOption sortOption, bool addDefaultFolder)
+    public async Task<List<FolderViewModel>> GetFolderViewModels(FolderSortOption sortOption, bool addDefaultFolder = true)
     {
         var dummy = new DummyFolderActions();
 
@@ -334,7 +342,9 @@ public partial class SyncEngine : BackgroundSync
         var result = await LocalDBContext.ReadAsync(async db =>
         {
             var userId = _userManager.UserId;
+            // The folder comes along so the trash can show its name.
             var query = db.Files.AsNoTracking()
+                .Include(f => f.Folder)
                 .ForUserId(userId)
                 .InTrash();
 
@@ -360,8 +370,8 @@ public partial class SyncEngine : BackgroundSync
         {
             await LocalDBContext.ReadAsync(async db =>
             {
-                count.FileCount = await db.Files.ForUserId(userId).NotInTrash().CountAsync();
-                count.DeletedFileCount = await db.Files.ForUserId(userId).InTrash().CountAsync();
+                count.NonDeleted = await db.Files.ForUserId(userId).NotInTrash().CountAsync();
+                count.Deleted = await db.Files.ForUserId(userId).InTrash().CountAsync();
             }).ConfigureAwait(false);
         }
         catch (Exception) { }
@@ -432,8 +442,8 @@ public partial class SyncEngine : BackgroundSync
 
     /// <summary>
     /// Name_Base holds the last synced name and Name_Remote a server rename not yet applied.
-    /// Example: base "Rock", server renamed to "Jazz" (RemoteRenamed). Renaming locally to "Jazz"
-    /// clears the remote value and marks LocalRenamed. Renaming back to "Rock" returns to Synced.
+    /// Example: base "Rock", server renamed to "Jazz" (a conflict). Renaming locally to "Jazz"
+    /// clears the remote value and marks Dirty. Renaming back to "Rock" returns to Clean.
     /// Any other name keeps the remote state as it is.
     /// </summary>
     public async Task<bool> RenameFolderAsync(string id, string newName)
@@ -449,20 +459,20 @@ public partial class SyncEngine : BackgroundSync
                 if (file.Name == file.Name_Base) // back to synced state
                 {
                     file.Name_Remote = null;
-                    file.Name_State = MetadataState.Synced;
+                    file.Name_State = MetadataState.Clean;
                 }
-                else if (file.Name_State is MetadataState.Synced or MetadataState.LocalRenamed)
+                else if (file.Name_State is MetadataState.Clean or MetadataState.Dirty)
                 {
                     // start or keep track
-                    file.Name_State = MetadataState.LocalRenamed;
+                    file.Name_State = MetadataState.Dirty;
                 }
-                else if (file.Name_State is MetadataState.RemoteRenamed or MetadataState.Conflict or MetadataState.RemoteRenamedDeleted) // could be solved
+                else if (file.Name_State is MetadataState.Conflict_KeepRemote or MetadataState.Conflict_PendingDecision) // could be solved
                 {
                     // check against remote meanwhile the sync engine has not processed it
                     if (file.Name == file.Name_Remote)
                     {
                         file.Name_Remote = null;
-                        file.Name_State = MetadataState.LocalRenamed;
+                        file.Name_State = MetadataState.Dirty;
                     }
                 }
 
@@ -497,9 +507,15 @@ public partial class SyncEngine : BackgroundSync
                 var folderId = folderIds[i];
                 await InternalDeleteFolderAsync(folderId, userId, db, deleteFiles);
 
+                // The folder is marked deleted rather than removed, so the push can tell the server;
+                // the row goes once the server has it.
                 var entity = await db.Folders.FindAsync(folderId);
                 if (entity != null)
-                    db.Folders.Remove(entity);
+                {
+                    entity.DeletedAtUtc = DateTime.UtcNow;
+                    entity.DeletedAtUpdatedAtUtc = entity.DeletedAtUtc.Value;
+                    entity.IsDirty_DeletedAt = true;
+                }
             }
 
             await db.SaveChangesAsync();
@@ -517,8 +533,8 @@ public partial class SyncEngine : BackgroundSync
 
     /// <summary>
     /// Files currently in the folder go back to the root with their folder metadata reset to
-    /// Synced. Files whose last synced folder was this one but were moved locally only lose that
-    /// base. If their current folder is the root, they are also marked Synced.
+    /// Clean. Files whose last synced folder was this one but were moved locally only lose that
+    /// base. If their current folder is the root, they are also marked Clean.
     /// </summary>
     private async Task InternalDeleteFolderAsync(string folderId, string userId, LocalDBContext db, bool deleteFiles = false)
     {
@@ -538,7 +554,7 @@ public partial class SyncEngine : BackgroundSync
                 item.FolderId = null;
                 item.FolderId_Base = null;
                 item.FolderId_Remote = null;
-                item.FolderId_State = MetadataState.Synced;
+                item.FolderId_State = MetadataState.Clean;
             }
             else if (item.FolderId_Base == folderId)
             {
@@ -546,7 +562,7 @@ public partial class SyncEngine : BackgroundSync
                 if (item.FolderId == null)
                 {
                     item.FolderId_Remote = null;
-                    item.FolderId_State = MetadataState.Synced;
+                    item.FolderId_State = MetadataState.Clean;
                 }
             }
 
@@ -589,6 +605,9 @@ public partial class SyncEngine : BackgroundSync
 
                     var lastActivity = DateTime.UtcNow;
 
+                    // create new and duplicated folder
+                    var newFolder = ClientUserFolder.New(newName, userId);
+
                     // duplicate files of original folder into new folder
                     var originalFiles = await db.Files.AsNoTracking()
                         .Where(f => f.FolderId == originalFolder.Id)
@@ -597,7 +616,7 @@ public partial class SyncEngine : BackgroundSync
                     var newFiles = new List<ClientUserFile>();
                     foreach (var originalFile in originalFiles)
                     {
-                        ClientUserFile duplicatedFile = TryCopyFile(originalFile, originalFile.Name, null, lastActivity);
+                        ClientUserFile duplicatedFile = TryCopyFile(originalFile, originalFile.Name, newFolder.Id, lastActivity);
                         if (duplicatedFile is null)
                             throw new NullReferenceException();
 
@@ -605,8 +624,8 @@ public partial class SyncEngine : BackgroundSync
                         copiedFiles.Add(duplicatedFile);
                     }
 
-                    // create new and duplicated folder
-                    var newFolder = ClientUserFolder.New(newName, userId);
+                    // The copies of trashed files stay in the trash, so only the others count.
+                    newFolder.FileCount = newFiles.Count(f => f.DeletedAtUtc == null);
                     // Records the new folder id, the user and the original folder's last activity
                     // as a JSON entry.
                     string originallastActivityKey = JsonHelpers.ToJson(new FileIndexEntry<string, string, DateTime>(newFolder.Id, userId, originalFolder.LastActivityUtc));
@@ -654,13 +673,13 @@ public partial class SyncEngine : BackgroundSync
                 if (!entity.PinnedAtUtc.HasValue && isPinned)
                 {
                     entity.PinnedAtUtc = now;
-                    entity.FolderOrder_State = MetadataState.LocalRenamed;
+                    entity.IsDirty_PinnedAt = true;
                 }
 
                 if (entity.PinnedAtUtc.HasValue && !isPinned)
                 {
                     entity.PinnedAtUtc = null;
-                    entity.FolderOrder_State = MetadataState.LocalRenamed;
+                    entity.IsDirty_PinnedAt = true;
                 }
 
                 await db.SaveChangesAsync();
@@ -724,19 +743,19 @@ public partial class SyncEngine : BackgroundSync
                 if (file.Name == file.Name_Base) // back to synced state
                 {
                     file.Name_Remote = null;
-                    file.Name_State = MetadataState.Synced;
+                    file.Name_State = MetadataState.Clean;
                 }
-                else if (file.Name_State is MetadataState.Synced or MetadataState.LocalRenamed)
+                else if (file.Name_State is MetadataState.Clean or MetadataState.Dirty)
                 {
                     // start or keep track
-                    file.Name_State = MetadataState.LocalRenamed;
+                    file.Name_State = MetadataState.Dirty;
                 }
-                else if (file.Name_State is MetadataState.RemoteRenamed or MetadataState.Conflict or MetadataState.RemoteRenamedDeleted) // could be solved
+                else if (file.Name_State is MetadataState.Conflict_KeepRemote or MetadataState.Conflict_PendingDecision) // could be solved
                 {
                     // check against remote meanwhile the sync engine has not processed it
                     if (file.Name == file.Name_Remote)
                     {
-                        file.Name_State = MetadataState.LocalRenamed;
+                        file.Name_State = MetadataState.Dirty;
                         file.Name_Remote = null;
                     }
                 }
@@ -800,7 +819,6 @@ public partial class SyncEngine : BackgroundSync
 
     /// <summary>
     /// Folder moves follow the rename rules on FolderId, FolderId_Base and FolderId_Remote.
-    /// LocalRenamedDeleted is also accepted as a state to keep tracking.
     /// </summary>
     public async Task<bool> MoveFilesAsync(List<string> ids, string toFolderId)
     {
@@ -809,7 +827,7 @@ public partial class SyncEngine : BackgroundSync
             var userId = _userManager.UserId;
 
             // An empty id becomes null so a file moved back to the root compares equal to a null
-            // FolderId_Base and returns to Synced.
+            // FolderId_Base and returns to Clean.
             if (string.IsNullOrEmpty(toFolderId))
                 toFolderId = null;
 
@@ -825,20 +843,20 @@ public partial class SyncEngine : BackgroundSync
                     if (file.FolderId == file.FolderId_Base) // back to synced state
                     {
                         file.FolderId_Remote = null;
-                        file.FolderId_State = MetadataState.Synced;
+                        file.FolderId_State = MetadataState.Clean;
                     }
-                    else if (file.FolderId_State is MetadataState.Synced or MetadataState.LocalRenamed or MetadataState.LocalRenamedDeleted)
+                    else if (file.FolderId_State is MetadataState.Clean or MetadataState.Dirty)
                     {
                         // start or keep track
-                        file.FolderId_State = MetadataState.LocalRenamed;
+                        file.FolderId_State = MetadataState.Dirty;
                     }
-                    else if (file.FolderId_State is MetadataState.RemoteRenamed or MetadataState.Conflict or MetadataState.RemoteRenamedDeleted) // could be solved
+                    else if (file.FolderId_State is MetadataState.Conflict_KeepRemote or MetadataState.Conflict_PendingDecision) // could be solved
                     {
                         // check against remote meanwhile the sync engine has not processed it
                         if (file.FolderId == file.FolderId_Remote)
                         {
                             file.FolderId_Remote = null;
-                            file.FolderId_State = MetadataState.LocalRenamed;
+                            file.FolderId_State = MetadataState.Dirty;
                         }
                     }
                     db.Files.Update(file);

@@ -1,8 +1,8 @@
 using Microsoft.EntityFrameworkCore;
 using Renroza.Core;
+using Renroza.Core.Services;
 using Renroza.Core.Sync;
-using Renroza.Core.Utilities;
-using Renroza.Core.Utilities.Extensions;
+using Renroza.Localization;
 using Renroza.Services.FileSync;
 using System.Buffers;
 using System.IO;
@@ -46,7 +46,7 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
                 needsPush = await db.UserCourses
                 .AsNoTracking()
                 .Where(c => c.UserId == userId)
-                .Where(c => c.Sha256_State == MetadataState.Conflicted || c.Sha256_State == MetadataState.LocallyChanged || c.Sha256_State == MetadataState.ForcePush)
+                .Where(c => c.Sha256_State == MetadataState.Conflict_PendingDecision || c.Sha256_State == MetadataState.Dirty || c.Sha256_State == MetadataState.Conflict_KeepLocal)
                 .AnyAsync().ConfigureAwait(false);
 
                 if (!needsPush)
@@ -170,7 +170,7 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
                 Sha256 = remote.Sha256,
                 Sha256_Base = remote.Sha256,
                 Sha256_Remote = null,
-                Sha256_State = MetadataState.Synced,
+                Sha256_State = MetadataState.Clean,
 
                 FileUpdatedAtUtc = remote.FileUpdatedAtUtc,
                 FileUpdatedAtUtc_Remote = null
@@ -255,28 +255,28 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
             if (metadata.Sha256 == metadata.Sha256_Base)
             {
                 metadata.Sha256_Remote = null;
-                metadata.Sha256_State = MetadataState.Synced;
+                metadata.Sha256_State = MetadataState.Clean;
                 metadata.FileUpdatedAtUtc_Remote = null;
             }
             else
             {
                 switch (metadata.Sha256_State)
                 {
-                    case MetadataState.Synced:
-                    case MetadataState.LocallyChanged:
-                        metadata.Sha256_State = MetadataState.LocallyChanged;
+                    case MetadataState.Clean:
+                    case MetadataState.Dirty:
+                        metadata.Sha256_State = MetadataState.Dirty;
                         break;
-                    case MetadataState.Conflicted:
-                    case MetadataState.ForcePush:
-                    case MetadataState.ForceOverwrite:
-                    case MetadataState.RemotelyChanged:
+                    case MetadataState.Conflict_PendingDecision:
+                    case MetadataState.Conflict_KeepLocal:
+                    case MetadataState.Conflict_KeepRemote:
+                    case MetadataState.Conflict_KeepBoth:
                         // In a conflict or forced state, a save only changes state when the new
                         // file happens to equal the remote hash. In that case it becomes
                         // LocallyChanged with no remote data; otherwise the state is kept.
                         if (metadata.Sha256 == metadata.Sha256_Remote)
                         {
                             metadata.Sha256_Remote = null;
-                            metadata.Sha256_State = MetadataState.LocallyChanged;
+                            metadata.Sha256_State = MetadataState.Dirty;
                             metadata.FileUpdatedAtUtc_Remote = null;
                         }
                         break;
@@ -373,7 +373,7 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
             // ForceOverwrite course ids are sent so the server can treat those conflicts as
             // resolved.
             request.ConflictsResolved = await db.UserCourses.AsNoTracking()
-                    .Where(c => c.UserId == userId && c.Sha256_State == MetadataState.ForceOverwrite)
+                    .Where(c => c.UserId == userId && c.Sha256_State == MetadataState.Conflict_KeepRemote)
                     .Select(c => c.CourseId).ToListAsync().ConfigureAwait(false);
         }).ConfigureAwait(false);
 
@@ -462,14 +462,14 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
             // replace the file without losing work.
             if (local.Sha256 == local.Sha256_Base) // local file was not changed. download
             {
-                filesToDownload.Add(new() { Remote = remote, Action = EPullDownloadAction.KeepLocalVersion });
+                filesToDownload.Add(new() { Remote = remote, Action = EPullDownloadAction.Download });
                 continue;
             }
 
             // files were different. for now, just check if it's a force overwrite
-            if (local.Sha256_State == MetadataState.ForceOverwrite)
+            if (local.Sha256_State == MetadataState.Conflict_KeepRemote)
             {
-                filesToDownload.Add(new() { Remote = remote, Action = EPullDownloadAction.KeepLocalVersion });
+                filesToDownload.Add(new() { Remote = remote, Action = EPullDownloadAction.Download });
             }
         }
 
@@ -489,12 +489,12 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
         {
             token.ThrowIfCancellationRequested();
             var remote = pullAction.Remote;
-            if (pullAction.Action == EPullDownloadAction.FileMissingOrCorrupted || pullAction.Action == EPullDownloadAction.KeepLocalVersion)
+            if (pullAction.Action == EPullDownloadAction.RepairFile || pullAction.Action == EPullDownloadAction.Download)
             {
                 string finalPath = GetCoursePath(remote.CourseId, false);
                 string tempPath = finalPath + ".tmp";
 
-                if (pullAction.Action == EPullDownloadAction.FileMissingOrCorrupted)
+                if (pullAction.Action == EPullDownloadAction.RepairFile)
                 {
                     // A leftover .tmp whose hash already matches the remote is moved into place
                     // instead of being downloaded again. If the move fails, the code falls through
@@ -543,7 +543,7 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
                     if (local.Sha256 == remote.Sha256)
                     {
                         local.Sha256_Base = remote.Sha256;
-                        local.Sha256_State = MetadataState.Synced;
+                        local.Sha256_State = MetadataState.Clean;
                         local.Sha256_Remote = null;
                         local.FileUpdatedAtUtc_Remote = null;
                         continue;
@@ -556,25 +556,25 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
                         // Synced and ForceOverwrite both adopt the remote hash here. The file
                         // itself was downloaded to .tmp by Pull_DownloadFilesAsync and is promoted
                         // after this commit.
-                        case MetadataState.Synced: // if the local was already synced with the remote, it's now regardless of the hash
-                        case MetadataState.ForceOverwrite: // what we know at this point is that the force-overwritten remote DOESN'T match local
+                        case MetadataState.Clean: // if the local was already synced with the remote, it's now regardless of the hash
+                        case MetadataState.Conflict_KeepRemote: // what we know at this point is that the force-overwritten remote DOESN'T match local
                             local.Sha256 = remote.Sha256;
                             local.Sha256_Base = remote.Sha256;
                             local.Sha256_Remote = null;
-                            local.Sha256_State = MetadataState.Synced;
+                            local.Sha256_State = MetadataState.Clean;
                             local.FileUpdatedAtUtc_Remote = null;
                             break;
-                        case MetadataState.LocallyChanged:
+                        case MetadataState.Dirty:
                             // When remote equals base, the server is unchanged, so the local edit
                             // stays LocallyChanged and waits to be pushed.
                             if (remote.Sha256 != local.Sha256_Base)
                             {
                                 local.Sha256_Remote = remote.Sha256;
                                 local.FileUpdatedAtUtc_Remote = remote.FileUpdatedAtUtc;
-                                local.Sha256_State = MetadataState.Conflicted;
+                                local.Sha256_State = MetadataState.Conflict_PendingDecision;
                             }
                             break;
-                        case MetadataState.Conflicted: // we know server and local are both different, but the remote changed since the last pull. update conflicting values.
+                        case MetadataState.Conflict_PendingDecision: // we know server and local are both different, but the remote changed since the last pull. update conflicting values.
                             local.Sha256_Remote = remote.Sha256;
                             local.FileUpdatedAtUtc_Remote = remote.FileUpdatedAtUtc;
                             break;
@@ -619,7 +619,7 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
         if (remoteCourses.Count == 0) return true;
 
         // all metadata items that don't need a file upload are applied to the local database right away.
-        List<CoursePushResult> toUpdateLocally = remoteCourses.Where(r => r.Result != EMetadataPushResult.UploadRequired).ToList();
+        List<CoursePushResult> toUpdateLocally = remoteCourses.Where(r => r.Result != EMetadataPushResult.RequiresUpload).ToList();
 
         try
         {
@@ -652,14 +652,14 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
             request.LocalChanges = await db.UserCourses
                 .AsNoTracking()
                 .Where(c => c.UserId == userId)
-                .Where(c => c.Sha256_State == MetadataState.LocallyChanged || c.Sha256_State == MetadataState.ForcePush)
+                .Where(c => c.Sha256_State == MetadataState.Dirty || c.Sha256_State == MetadataState.Conflict_KeepLocal)
                 .Select(c => new CoursePushDto
                 {
                     CourseId = c.CourseId,
                     CurrentSha256 = c.Sha256,
                     BaseSha256 = c.Sha256_Base,
                     FileUpdatedAtUtc = c.FileUpdatedAtUtc,
-                    ForcePush = c.Sha256_State == MetadataState.ForcePush
+                    ForcePush = c.Sha256_State == MetadataState.Conflict_KeepLocal
                 })
                 .ToListAsync(token).ConfigureAwait(false);
         }).ConfigureAwait(false);
@@ -674,7 +674,7 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
         foreach (CoursePushResult result in results)
         {
             token.ThrowIfCancellationRequested();
-            if (result.Result == EMetadataPushResult.UploadRequired)
+            if (result.Result == EMetadataPushResult.RequiresUpload)
             {
                 // Takes userId explicitly because the push runs with the userId it was given, not
                 // the current user.
@@ -710,7 +710,7 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
     private async Task<List<CoursePushResult>> Push_CommitAsync(List<CoursePushResult> toCommit, ApiClient apiClient, CancellationToken token)
     {
         List<CoursePushResult> committed = [];
-        CommitRequest cr = new CommitRequest { UploadSessionIds = toCommit.Where(item => item.Result == EMetadataPushResult.UploadRequired).Select(item => item.UploadPayload!.UploadSessionId).ToList() };
+        CommitRequest cr = new CommitRequest { UploadSessionIds = toCommit.Where(item => item.Result == EMetadataPushResult.RequiresUpload).Select(item => item.UploadPayload!.UploadSessionId).ToList() };
 
         var commitResponse = await apiClient.PostAsync(
             "api/cloud/courses/commit",
@@ -758,8 +758,8 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
 
                     switch (remote.Result)
                     {
-                        case EMetadataPushResult.Accept:
-                        case EMetadataPushResult.Overwritten:
+                        case EMetadataPushResult.Accepted:
+                        case EMetadataPushResult.NoOp:
                             local.Sha256_Base = remote.ServerSha256;
                             local.Sha256_Remote = null;
                             local.FileUpdatedAtUtc_Remote = null;
@@ -769,24 +769,24 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
                             // with the new base.
                             if (remote.ServerSha256 == local.Sha256) // Local content equals server (accepted or overwritten).
                             {
-                                local.Sha256_State = MetadataState.Synced;
+                                local.Sha256_State = MetadataState.Clean;
                                 local.FileUpdatedAtUtc = remote.ServerFileUpdatedAt;
                             }
                             else // Meaning the server accepted a different upload (shouldn't normally happen).
-                                local.Sha256_State = MetadataState.LocallyChanged;
+                                local.Sha256_State = MetadataState.Dirty;
                             break;
-                        case EMetadataPushResult.HashConflict:
+                        case EMetadataPushResult.Rejected_Conflict:
                             if (remote.ServerSha256 == local.Sha256) // if the push rejection was due to a hash conflict because the sha matched (shouldn't ever happen, but whatever)
                             {
                                 local.Sha256_Base = remote.ServerSha256;
                                 local.FileUpdatedAtUtc = remote.ServerFileUpdatedAt;
-                                local.Sha256_State = MetadataState.Synced;
+                                local.Sha256_State = MetadataState.Clean;
                                 local.Sha256_Remote = null;
                                 local.FileUpdatedAtUtc_Remote = null;
                             }
                             else
                             {
-                                local.Sha256_State = MetadataState.Conflicted;
+                                local.Sha256_State = MetadataState.Conflict_PendingDecision;
                                 local.Sha256_Remote = remote.ServerSha256;
                                 local.FileUpdatedAtUtc_Remote = remote.ServerFileUpdatedAt;
                             }
@@ -883,7 +883,7 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
         {
             return await db.UserCourses
                 .AsNoTracking()
-                .AnyAsync(c => c.UserId == userId && c.CourseId == courseId && c.Sha256_State == MetadataState.Conflicted);
+                .AnyAsync(c => c.UserId == userId && c.CourseId == courseId && c.Sha256_State == MetadataState.Conflict_PendingDecision);
         });
 
     }
@@ -897,7 +897,7 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
         {
             return await db.UserCourses
                 .AsNoTracking()
-                .CountAsync(c => c.UserId == userId && c.Sha256_State == MetadataState.Conflicted)
+                .CountAsync(c => c.UserId == userId && c.Sha256_State == MetadataState.Conflict_PendingDecision)
                 .ConfigureAwait(false);
         }).ConfigureAwait(false);
     }

@@ -4,7 +4,7 @@ namespace Renroza.UndoRedo;
 
 public class ChangeFillColorCommand : MultiNoteCommand
 {
-    public NotepanColor NewBackground;
+    public RenrozaColor NewBackground;
 
     protected override void ExecuteCore(TablatureNote note)
     {

@@ -31,7 +31,7 @@ namespace Renroza.UndoRedo
         public bool IsFingerRoll;
 
         [JsonInclude]
-        public NotepanColor Background;
+        public RenrozaColor Background;
 
         [JsonInclude] 
         public MusicNote DesiredNote;

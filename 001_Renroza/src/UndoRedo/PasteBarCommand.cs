@@ -90,7 +90,8 @@ namespace Renroza.UndoRedo
             // change.
             int fromBarIndex = System.Math.Min(_fromBarIndex, _structureSnapshot?.UpdateFromBarIndex() ?? _fromBarIndex);
             int toBarIndex = System.Math.Min(_toBarIndex, TempoTrack.Bars.Count - 1);
-            Track.UpdateSubdivisions(fromBarIndex);
+            // Every track took the bars added and the beat counts changed by the paste.
+            Tablature.UpdateSubdivisions(fromBarIndex);
             RedrawBars(_fromBarIndex, toBarIndex);
             RedrawTempo(_structureSnapshot);
             int firstSubdivision = Track.Bars[_fromBarIndex].FirstSubdivisionIndex;

@@ -41,7 +41,7 @@ namespace Renroza.UndoRedo
             }
             // Counts existing beat subdivisions from the start point, stopping once enough have
             // been found to hold the paste.
-            foreach (BeatSubdivision subdivision2 in Track.IterateBeatSubdivisions(_fromSubdivisionIndex))
+            foreach (BeatSubdivision subdivision2 in Track.IterateBeatSubdivisions(_fromSubdivisionIndex, Track.Subdivisions.Count))
             {
                 _remainingBeatSubdivisions++;
                 if (_remainingBeatSubdivisions >= SubdivisionsToPaste.Count)
@@ -68,7 +68,8 @@ namespace Renroza.UndoRedo
 
         private Selection Update()
         {
-            Track.UpdateSubdivisions(SelectedBarIndex);
+            // Every track took the bars added for the paste.
+            Tablature.UpdateSubdivisions(SelectedBarIndex);
             RedrawBars(SelectedBarIndex, _toBarIndex);
             RedrawTempo(_structureSnapshot);
             int lastSubdivisionIndex = System.Math.Min(_toSubdivisionIndex, Track.Subdivisions.Count - 1);
@@ -84,9 +85,9 @@ namespace Renroza.UndoRedo
                 return;
             }
             _structureSnapshot ??= new TabStructureSnapshot(TabStructureChangeType.AddBar);
-            // Adds bars while the paste count is at least the total available; each bar adds the
+            // Adds bars while the paste count exceeds the total available; each bar adds the
             // default subdivision count per bar.
-            while (SubdivisionsToPaste.Count >= totalSubdivisions)
+            while (SubdivisionsToPaste.Count > totalSubdivisions)
             {
                 var snap = this.TempoTrack.AddBar();
                 
@@ -147,7 +148,7 @@ namespace Renroza.UndoRedo
             };
             // Walks forward from the selected bar, beat and subdivision, replacing one subdivision
             // for each source item.
-            for (int barIndex = FromBarIndex; barIndex < Track.Bars.Count; barIndex++)
+            for (int barIndex = SelectedBarIndex; barIndex < Track.Bars.Count; barIndex++)
             {
                 Bar startBar = Track.Bars[barIndex];
                 bool isStart = barIndex == SelectedBarIndex;

@@ -163,7 +163,7 @@ namespace Renroza.UndoRedo
                 TabStructureChangeType.AddBar => System.Linq.Enumerable.Last(AddedBars).Key,
                 TabStructureChangeType.PasteBar => AddedBars.Count > 0
                     ? UpdatedNumberOfBeatsBars.Count > 0
-                        ? System.Math.Min(
+                        ? System.Math.Max(
                             System.Linq.Enumerable.Last(AddedBars).Key, 
                             System.Linq.Enumerable.Last(UpdatedNumberOfBeatsBars).Key)
                         : System.Linq.Enumerable.Last(AddedBars).Key

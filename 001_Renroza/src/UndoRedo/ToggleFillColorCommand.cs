@@ -6,7 +6,7 @@ namespace Renroza.UndoRedo
 {
     public class ToggleFillColorCommand : ToggleNotePropertyCommand
     {
-        public NotepanColor NewBackground;
+        public RenrozaColor NewBackground;
 
         /// <summary>
         /// Only notes whose background differs from the requested colour are changed, so applying
@@ -27,7 +27,7 @@ namespace Renroza.UndoRedo
         /// </summary>
         protected override void RevertPropertyValueImpl()
         {
-            NewBackground = NotepanColor.Default;
+            NewBackground = RenrozaColor.None;
         }
 
         /// <summary>

@@ -157,6 +157,7 @@ public class BundleTablatureViewModel : BundleItemViewModel
     /// </summary>
     public void UpdateLinkState()
     {
+        VisitLinkCommand = new UriCommand(Link);
         if (_editLinkItem != null)
             _editLinkItem.Header = string.IsNullOrEmpty(Link)
                 ? Editor.Bundle_Option_AddLink

@@ -25,7 +25,7 @@ public class BundleViewModel : BundleItemViewModel
 
     public BundleViewModel(string author, string name)
     {
-        ItemType = BundleItemType.Root;
+        ItemType = BundleItemType.Bundle;
         Name = name;
         Author = author;
     }

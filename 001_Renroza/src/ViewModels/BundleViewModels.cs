@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Avalonia.Markup.Xaml.MarkupExtensions;
 using Renroza.Core;
 using Renroza.Localization;
-using Notepan.Models;
 using ReactiveUI;
 
 namespace Renroza.ViewModels;
@@ -397,7 +396,7 @@ public abstract class BundleItemViewModel : EditableNameViewModel
     public void AddChild(BundleItemViewModel item)
     {
         // Files cannot have children, so a request to add one is ignored without an error.
-        if (ItemType == BundleItemType.File) return;
+        if (ItemType == BundleItemType.Tablature) return;
 
         Items.Add(item);
         item.Parent = this;

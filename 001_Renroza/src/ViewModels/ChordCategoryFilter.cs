@@ -33,6 +33,8 @@ public class ChordCategoryFilter : BaseViewModel
     ChordChartViewModel _chordChart;
     EChordCategory _chordCategory;
 
+    public EChordCategory ChordCategory => _chordCategory;
+
     bool _isVisible;
 
     public bool IsVisible

@@ -1,6 +1,5 @@
 using Renroza.Core.Localization;
 using Renroza.Services;
-using Renroza.Services.Abstraction;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -65,7 +64,7 @@ namespace Renroza.ViewModels
             _userManager = userManager;
             _apiClient = apiClient;
             _toastManager = toastNotification;
-            ConfirmEmailCommand = new AsyncCommand(ConfirmEmailAsync, canExecute: true);
+            ConfirmEmailCommand = new AsyncCommand(ConfirmEmailAsync, observeCanExecute: false);
             SendConfirmationEmailCommand = new AsyncCommand(SendConfirmationEmailAsync);
 
             // The signed-in user's email pre-fills the field, so SetPage leaves it unchanged

@@ -1,4 +1,3 @@
-using Renroza.Core.Models;
 using Renroza.Core.Services;
 
 namespace Renroza.ViewModels
@@ -31,7 +30,7 @@ namespace Renroza.ViewModels
             if (SelectedItem is BundleTablatureViewModel tabItemVm)
             {
                 // Design-only: just set the tablature
-                SetSelectedTablature(tabItemVm, save: false);
+                SetSelectedTablature(tabItemVm, setOnEditor: false);
             }
         }
     }

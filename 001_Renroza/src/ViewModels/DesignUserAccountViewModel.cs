@@ -57,9 +57,9 @@ namespace Renroza.ViewModels
         public DesignUserAccountViewModel_AllNotifications()
         {
             ConfirmEmail = new ConfirmEmailViewModel { Email = "jane.doe@mail.example" };
-            // The discount here is 6000, while the monthly sample uses 1000. The unit of the
-            // discount value comes from SetCurrentPlan.
-            SetCurrentPlan(PremiumPlan.Annual_Sub, false, new DateTime(2025, 10, 28), freeTrialDays: 14, discountPermanentPercent: 6000);
+            // The subscription amount here is 6000 (annual), while the monthly sample uses 1000; both
+            // are in cents, as SetCurrentPlan reads them.
+            SetCurrentPlan(PremiumPlan.AnnualSubscription, false, new DateTime(2025, 10, 28), trialDays: 14, subscriptionAmount: 6000);
             Notification = new DesignAccountNotification();
         }
     }
@@ -69,7 +69,7 @@ namespace Renroza.ViewModels
         public DesignUserAccountViewModel_ConfirmEmail()
         {
             ConfirmEmail = new ConfirmEmailViewModel { Email = "jane.doe@mail.example" };
-            SetCurrentPlan(PremiumPlan.Free, false);
+            SetCurrentPlan(PremiumPlan.FreeAccount, false);
         }
     }
 
@@ -77,7 +77,7 @@ namespace Renroza.ViewModels
     {
         public DesignUserAccountViewModel_Discount()
         {
-            SetCurrentPlan(PremiumPlan.Free, false);
+            SetCurrentPlan(PremiumPlan.FreeAccount, false);
             PricingTable = new DesignPricingTableViewModel_Discount();
         }
     }
@@ -86,7 +86,7 @@ namespace Renroza.ViewModels
     {
         public DesignUserAccountViewModel_FreeAccount()
         {
-            SetCurrentPlan(PremiumPlan.Free, false);
+            SetCurrentPlan(PremiumPlan.FreeAccount, false);
         }
     }
 
@@ -94,21 +94,21 @@ namespace Renroza.ViewModels
     {
         public DesignUserAccountViewModel_Trial()
         {
-            SetCurrentPlan(PremiumPlan.Free_Trial, false, new DateTime(2025, 10, 28), freeTrialDays: 0);
+            SetCurrentPlan(PremiumPlan.TrialPeriod, false, new DateTime(2025, 10, 28), trialDays: 0);
         }
     }
     public class DesignUserAccountViewModel_MonthlySub : DesignUserAccountViewModel
     {
         public DesignUserAccountViewModel_MonthlySub()
         {
-            SetCurrentPlan(PremiumPlan.Monthly_Sub, true, new DateTime(2025, 10, 28), freeTrialDays: 0, discountPermanentPercent: 1000);
+            SetCurrentPlan(PremiumPlan.MonthlySubscription, true, new DateTime(2025, 10, 28), trialDays: 0, subscriptionAmount: 1000);
         }
     }
     public class DesignUserAccountViewModel_AnnualSub : DesignUserAccountViewModel
     {
         public DesignUserAccountViewModel_AnnualSub()
         {
-            SetCurrentPlan(PremiumPlan.Annual_Sub, false, new DateTime(2025, 10, 28), freeTrialDays: 0, discountPermanentPercent: 6000);
+            SetCurrentPlan(PremiumPlan.AnnualSubscription, false, new DateTime(2025, 10, 28), trialDays: 0, subscriptionAmount: 6000);
         }
     }
 
@@ -116,18 +116,18 @@ namespace Renroza.ViewModels
     {
         public DesignUserAccountViewModel_LifetimeAccess()
         {
-            SetCurrentPlan(PremiumPlan.Lifetime_Access, false);
+            SetCurrentPlan(PremiumPlan.LifetimeAccess, false);
         }
     }
 
     /// <summary>
-    /// Built the same way as the monthly sample, with the discount left out.
+    /// Built the same way as the monthly sample, with the subscription amount left out.
     /// </summary>
     public class DesignUserAccountViewModel_PendingSubscription : DesignUserAccountViewModel
     {
         public DesignUserAccountViewModel_PendingSubscription()
         {
-            SetCurrentPlan(PremiumPlan.Monthly_Sub, true, new DateTime(2025, 10, 28), freeTrialDays: 0);
+            SetCurrentPlan(PremiumPlan.MonthlySubscription, true, new DateTime(2025, 10, 28), trialDays: 0);
         }
     }
 }

@@ -2,7 +2,6 @@ using Avalonia.Media;
 using Renroza.Core;
 using Renroza.Services;
 using Renroza.Services.TabLibrary;
-using Renroza.ViewModels.Partials;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -77,9 +76,8 @@ namespace Renroza.ViewModels
             if (!result.IsSuccess) return;
 
             var dto = result.Content;
-            // updateFilterFromValue is true, so the filter state is taken from the values the
-            // server returned.
-            Library.UpdateFacets(dto.Filters, updateFilterFromValue: true);
+            // These are the default facets, shown again whenever a search is reset.
+            Library.UpdateFacets(dto.Filters, isDefaultFacets: true);
             await BuildDiscoverSectionsAsync(dto.DiscoverSections);
             Library.TransposeDiscoverSections();
         }
@@ -162,7 +160,7 @@ namespace Renroza.ViewModels
                  Title = "Game of Thrones Theme",
                  Artist = "Ramin Djawadi",
                  Scale = "D Kurd 9",
-                 Difficulty = Difficulty.Noob,
+                 Difficulty = Difficulty.Easy,
                  Author = "Alex Sample",
                  Views = 667,
                  Likes = 32,
@@ -178,7 +176,7 @@ namespace Renroza.ViewModels
                     Title = "When The Wind Talks",
                     Artist = "Malte Marten",
                     Scale = "C# Annaziska 13",
-                    Difficulty = Difficulty.Advanced,
+                    Difficulty = Difficulty.Hard,
                     Author = "Renroza",
                     Views = 5699,
                     Likes = 132,
@@ -191,7 +189,7 @@ namespace Renroza.ViewModels
                     Title = "New York",
                     Artist = "Sam Maher",
                     Scale = "C# Annaziska 9",
-                    Difficulty = Difficulty.Advanced,
+                    Difficulty = Difficulty.Hard,
                     Author = "Renroza",
                     Views = 4051,
                     Likes = 61,
@@ -203,7 +201,7 @@ namespace Renroza.ViewModels
                     Title = "Novapan D Kurd",
                     Artist = "Chris Example",
                     Scale = "D Kurd 9",
-                    Difficulty = Difficulty.Advanced,
+                    Difficulty = Difficulty.Hard,
                     Author = "Renroza",
                     Views = 3626,
                     Likes = 87,
@@ -261,30 +259,30 @@ namespace Renroza.ViewModels
             {
                 DiscoverSections =
                 [
-                    new(Localization.Library.Discover_LastUploads, topLast, null),
-                    new(Localization.Library.Discover_MostPopular, topPopular, null),
-                    new(Localization.Library.Discover_Trending, trending, null)
+                    new(Core.Localization.Library.Discover_LastUploads, topLast, null),
+                    new(Core.Localization.Library.Discover_MostPopular, topPopular, null),
+                    new(Core.Localization.Library.Discover_Trending, trending, null)
                 ],
                 Filters =
                 [
                     new FilterCategory()
                     {
-                        Name = Localization.Library.FilterCategory_Free,
+                        Name = Core.Localization.Library.FilterCategory_Free,
                         Filters = [Filter.FreeTabs(43)]
                     },
                     new FilterCategory()
                     {
-                        Name = Localization.Library.FilterCategory_Difficulty,
+                        Name = Core.Localization.Library.FilterCategory_Difficulty,
                         Filters =
                         [
-                            new Filter(Difficulty.Noob, 57),
+                            new Filter(Difficulty.Easy, 57),
                             new Filter(Difficulty.Intermediate, 279),
-                            new Filter(Difficulty.Advanced, 82)
+                            new Filter(Difficulty.Hard, 82)
                         ]
                     },
                     new FilterCategory()
                     {
-                        Name = Localization.Library.FilterCategory_AuthorType,
+                        Name = Core.Localization.Library.FilterCategory_AuthorType,
                         Filters =
                         [
                             Filter.OfficialTabs(295),
@@ -293,7 +291,7 @@ namespace Renroza.ViewModels
                     },
                     new FilterCategory()
                     {
-                        Name = Localization.Library.FilterCategory_Scales,
+                        Name = Core.Localization.Library.FilterCategory_Scales,
                         Filters =
                         [
                             new Filter(FilterType.Scale, "", "Kurd / Annaziska", 237),

@@ -1,5 +1,4 @@
 using Renroza.Core;
-using Renroza.ViewModels.Partials;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
@@ -82,8 +81,8 @@ namespace Renroza.ViewModels
             // option for Artists and Contributors, and search params for SearchResults. Other
             // types leave ShowMoreCommand null.
             if ((Type == DiscoverSectionType.Artists && _filterSortOption.HasValue) ||
-                (Type == DiscoverSectionType.Contributors && _filterSortOption.HasValue) ||
-                (Type == DiscoverSectionType.SearchResults && _tablatureSearchParams != null))
+                (Type == DiscoverSectionType.Authors && _filterSortOption.HasValue) ||
+                (Type == DiscoverSectionType.Tablatures && _tablatureSearchParams != null))
             {
                 // The command runs ShowMoreAsync. The false argument is passed to AsyncCommand
                 // unchanged.
@@ -99,7 +98,7 @@ namespace Renroza.ViewModels
         {
             switch (Type) 
             {
-                case DiscoverSectionType.SearchResults:
+                case DiscoverSectionType.Tablatures:
                     {
                         if (_tablatureSearchParams != null)
                         {
@@ -113,7 +112,7 @@ namespace Renroza.ViewModels
                 case DiscoverSectionType.Artists:
                     _library.SelectPage(TabLibraryPage.Artists, _filterSortOption.Value);
                     break;
-                case DiscoverSectionType.Contributors:
+                case DiscoverSectionType.Authors:
                     _library.SelectPage(TabLibraryPage.Contributors, _filterSortOption.Value);
                     break;
             }
@@ -129,7 +128,7 @@ namespace Renroza.ViewModels
         {
             ShowMoreCommand = new DummyCommand();
             Name = "Last Uploads";
-            Type = DiscoverSectionType.SearchResults;
+            Type = DiscoverSectionType.Tablatures;
             Tablatures =
             [
                 new DesignPublishedTablatureViewModel(),
@@ -181,12 +180,12 @@ namespace Renroza.ViewModels
         public DesignDiscoverDifficultySection()
         {
             Type = DiscoverSectionType.Difficulty;
-            Name = Localization.Library.Discover_Difficulty;
+            Name = Core.Localization.Library.Discover_Difficulty;
             Filters = [
-                TabLibraryHelpers.GetFilter(Difficulty.Noob, 28),
+                TabLibraryHelpers.GetFilter(Difficulty.Easy, 28),
                 TabLibraryHelpers.GetFilter(Difficulty.Intermediate, 50),
-                TabLibraryHelpers.GetFilter(Difficulty.Advanced, 17),
-                TabLibraryHelpers.GetFilter(Difficulty.Virtuoso, 8),
+                TabLibraryHelpers.GetFilter(Difficulty.Hard, 17),
+                TabLibraryHelpers.GetFilter(Difficulty.Expert, 8),
             ];
         }
     }

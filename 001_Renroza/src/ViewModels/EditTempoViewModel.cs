@@ -269,7 +269,7 @@ public class EditTempoViewModel : ErrorBaseViewModel, IDialogContent
         // Text that is not an integer, such as "120.5", is refused.
         if (!int.TryParse(value, out var tempo))
         {
-            AddError(propertyName, Editor.Tempo_Error_Range);
+            AddError(propertyName, string.Format(Editor.Tempo_Error_Range, _maxTempo.ToString()));
             return;
         }
 

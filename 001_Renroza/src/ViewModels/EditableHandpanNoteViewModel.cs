@@ -504,7 +504,7 @@ public class EditableHandpanNoteViewModel : HandpanNoteViewModel
         // In the Germanic H/T/B naming a lone "b" must match only names starting with it, not
         // every name containing a flat or a b.
         if (searchText.Length == 1 && searchText[0] == 'b' &&
-            StaticSettings.NoteNameConvention == NoteNameConvention.GermanicHTB)
+            Services.IoC.Get<EditorSettingsViewModel>().NoteNameConvention == NoteNameConvention.GermanicHTB)
         {
             return sample.DisplayName.StartsWith(searchText, StringComparison.OrdinalIgnoreCase);
         }
@@ -536,9 +536,9 @@ public class EditableHandpanNoteViewModel : HandpanNoteViewModel
     private EditableNoteItemsType GetIntendedItemsType()
     {
         // Ding, tuning and web notes get no numbering list and no sample list.
-        if (NoteType == EHandpanNoteType.Ding ||
-            NoteType == EHandpanNoteType.Tuning ||
-            NoteType == EHandpanNoteType.Web)
+        if (NoteType == EHandpanNoteType.DingTonefield ||
+            NoteType == EHandpanNoteType.TakSlap ||
+            NoteType == EHandpanNoteType.Fist)
         {
             return EditableNoteItemsType.None;
         }
@@ -547,10 +547,10 @@ public class EditableHandpanNoteViewModel : HandpanNoteViewModel
         {
             switch (NoteType)
             {
-                case EHandpanNoteType.Top:
-                case EHandpanNoteType.BottomUpper:
+                case EHandpanNoteType.CircleNote:
+                case EHandpanNoteType.MutantNote:
                     return EditableNoteItemsType.Numbering_Top;
-                case EHandpanNoteType.Bottom:
+                case EHandpanNoteType.BottomNote:
                     return EditableNoteItemsType.Numbering_Bottom;
                 case EHandpanNoteType.DingDome:
                     return EditableNoteItemsType.Numbering_Ding;

@@ -13,7 +13,7 @@ public class DesignEditableHandpanNoteViewModel : EditableHandpanNoteViewModel
         Width = 42;
         Height = 42;
         Notation = "B1";
-        NoteType = Core.EHandpanNoteType.Bottom;
+        NoteType = Core.EHandpanNoteType.BottomNote;
 
         Editor = new DesignHandpanEditorViewModel();
     }

@@ -7,11 +7,9 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Renroza.Localization;
 using Renroza.Core;
-using Renroza.Core.MusicTheory;
 using Renroza.Services;
 using Renroza.Services.Audio;
 using Renroza.Services.FileSync;
-using Renroza.Services.IoC;
 using DynamicData;
 using Renroza.Views;
 using Avalonia.Threading;
@@ -292,7 +290,7 @@ public class EditorModule_BundleManager : TablatureEditorModule
             if (item is BundleTablatureViewModel tablatureItem)
                 tablatureItem.BuildMenu(CanEffectivelyEdit);
 
-        }, includeThis: true);
+        }, includeSelf: true);
 
         Bundle = bundle;
 
@@ -560,7 +558,7 @@ public class EditorModule_BundleManager : TablatureEditorModule
         // rejected with a toast.
         if (result.Value.AccessToken != "DefaultAccessToken")
         {
-            ToastManager.Error(Renroza.Core.Localization.Notifications.Authorization_NoAccessToFile, NotificationDuration.ABitLonger, width: 450);
+            IoC.ToastManager.Error(Renroza.Core.Localization.Notifications.Authorization_NoAccessToFile, NotificationDuration.ABitLonger, width: 450);
             return;
         }
 
@@ -653,7 +651,7 @@ public class EditorModule_BundleManager : TablatureEditorModule
         if (Bundle == null || !CanEffectivelyEdit)
             return;
 
-        // Children are collected with includeThis, so deleting a section gathers every nested
+        // Children are collected with includeSelf, so deleting a section gathers every nested
         // tablature and subsection. The Contains checks drop duplicates when both a parent and its
         // child are passed.
         var tabsToDelete = new List<BundleTablatureViewModel>();
@@ -671,7 +669,7 @@ public class EditorModule_BundleManager : TablatureEditorModule
                 {
                     sectionsToDelete.Add(subItem);
                 }
-            }, includeThis: true);
+            }, includeSelf: true);
         }
 
         // Make sure we always have one tablature to display
@@ -1002,7 +1000,7 @@ public class EditorModule_BundleManager : TablatureEditorModule
     {
         if (!_isCourse) return null;
 
-        using var scope = LoadingService.Load();
+        using var scope = IoC.LoadingService.Load();
 
         var getUrl = ApiRoutes.DownloadCourseUrl(FileInfo.RelevantId);
         var result = await _apiClient.GetAsync<string>(getUrl, JsonContext.Default.String);
@@ -1087,7 +1085,7 @@ public class EditorModule_BundleManager : TablatureEditorModule
         // Intro".
         var fileName = bundleInfo + " - " + tablature.Name;
 
-        var folderSortOption = AppSettings.Get<FolderSortOption>(s => s.FolderSortOption);
+        var folderSortOption = IoC.AppSettings.Get<FolderSortOption>(s => s.FolderSortOption);
         var folderVms = await _fileSync.GetFolderViewModels(folderSortOption, true);
         var saveDialog = new SaveNewFileViewModel(folderVms, fileName, FileInfo.FolderId);
         var dialog = new DialogViewModel
@@ -1108,11 +1106,11 @@ public class EditorModule_BundleManager : TablatureEditorModule
         var portalFile = await _fileSync.SaveNewFileAsync(file, saveDialog.FileName, saveDialog.FolderId);
         if (portalFile == null)
         {
-            ToastManager.Error(Renroza.Core.Localization.Notifications.SaveFile_Fail);
+            IoC.ToastManager.Error(Renroza.Core.Localization.Notifications.SaveFile_Fail);
             return;
         }
 
-        ToastManager.Success(Renroza.Core.Localization.Notifications.SaveFile_Success);
+        IoC.ToastManager.Success(Renroza.Core.Localization.Notifications.SaveFile_Success);
     }
 
     private void Duplicate(object? parameter)

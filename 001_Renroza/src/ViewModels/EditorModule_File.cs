@@ -5,7 +5,6 @@ using Renroza.PDF;
 using Renroza.Localization;
 using Renroza.Services;
 using Renroza.Services.Audio;
-using Renroza.Services.IoC;
 using Renroza.Services.Notification;
 
 namespace Renroza.ViewModels;
@@ -22,6 +21,7 @@ public class EditorModule_File : TablatureEditorModule
     private readonly SyncEngine _fileSync = null!;
     private readonly IUserCourseSyncService _userCourseService = null!;
     private readonly ToastManager _toastManager = null!;
+    private readonly AutoSaveService _autoSaveService = null!;
 
     private ICommand _exportPdfCommand = null!;
     private ICommand _exportMp3Command = null!;
@@ -40,13 +40,14 @@ public class EditorModule_File : TablatureEditorModule
     }
 
     public EditorModule_File(IDialogManager dialogManager, IEncodingService encodingService, SyncEngine fileSync,
-        IUserCourseSyncService userCourseService, ToastManager toastManager)
+        IUserCourseSyncService userCourseService, ToastManager toastManager, AutoSaveService autoSaveService)
     {
         _dialogManager = dialogManager;
         _encodingService = encodingService;
         _fileSync = fileSync;
         _userCourseService = userCourseService;
         _toastManager = toastManager;
+        _autoSaveService = autoSaveService;
     }
 
         /// <summary>
@@ -69,7 +70,25 @@ public class EditorModule_File : TablatureEditorModule
             SaveAsCommand = new AsyncCommand(async parameter => await SaveFileAsync(true), observeCanExecute: false);
 
             TablatureInfoCommand = new AsyncCommand(TablatureInfoAsync, observeCanExecute: false);
+
+            // The file of this editor is autosaved while it has unsaved changes.
+            _autoSaveService.Add(editor);
         }
+
+    /// <summary>
+    /// A closed editor keeps no autosaved copy; it is deleted in the background.
+    /// </summary>
+    public override async void Dispose()
+    {
+        try
+        {
+            await _autoSaveService.RemoveAsync(Editor);
+        }
+        catch (Exception e)
+        {
+            e.Report();
+        }
+    }
 
         /// <summary>
         /// Setters skip equal values so no change notice goes out when a command is reassigned
@@ -252,7 +271,7 @@ public class EditorModule_File : TablatureEditorModule
                 return;
             }
 
-            using (LoadingService.Load())
+            using (IoC.LoadingService.Load())
             {
                 // Only tracks ticked for export in the dialog are written; the order of
                 // content.Tracks is kept.
@@ -269,7 +288,7 @@ public class EditorModule_File : TablatureEditorModule
         // the current file name.
         string filename = Tablature.GetDefaultFileName();
         string title = wavExport ? Dialog.Title_ExportWav : Dialog.Title_ExportMp3;
-        ExportAsPageViewModel content = new ExportAsPageViewModel(Tablature, Selection, supportsMetronome: true);
+        ExportAsPageViewModel content = new ExportAsPageViewModel(Tablature, Selection, showSelectionChoice: true);
 
         DialogViewModel dialog = new DialogViewModel
         {
@@ -292,7 +311,7 @@ public class EditorModule_File : TablatureEditorModule
             return;
         }
 
-        using (LoadingService.Load())
+        using (IoC.LoadingService.Load())
         {
             // The delay starts before encoding, so the loading indicator shows for at least 2000
             // ms: a 500 ms encode still waits 2 s, a 3 s encode adds nothing.
@@ -401,7 +420,7 @@ public class EditorModule_File : TablatureEditorModule
         {
             if (notify)
             {
-                _toastManager.Error(Notifications.SaveFile_Fail, expirationTime: 5, minWidth: 450);
+                _toastManager.Error(Notifications.SaveFile_Fail, duration: 5, width: 450);
             }
 
             return;
@@ -428,7 +447,7 @@ public class EditorModule_File : TablatureEditorModule
 
     private async Task<bool> SaveNewFileAsync(string defaultFileName, string? folderId, bool notify)
     {
-        FolderSortOption folderSortOption = AppSettings.Get(s => s.FolderSortOption);
+        FolderSortOption folderSortOption = IoC.AppSettings.Get(s => s.FolderSortOption);
         // Folders are listed in the user's chosen sort order.
         var folderViewModels = await _fileSync.GetFolderViewModels(folderSortOption);
         SaveNewFileViewModel saveDialog = new SaveNewFileViewModel(folderViewModels, defaultFileName, folderId);
@@ -469,7 +488,7 @@ public class EditorModule_File : TablatureEditorModule
         {
             if (notify)
             {
-                _toastManager.Error(Notifications.SaveFile_Fail, expirationTime: 5, minWidth: 450);
+                _toastManager.Error(Notifications.SaveFile_Fail, duration: 5, width: 450);
             }
 
             return;
@@ -505,7 +524,7 @@ public class EditorModule_File : TablatureEditorModule
             }
 
             // The flag is true when the user lacks premium, despite its name.
-            bool premium = !Authorization.HasPremium();
+            bool premium = !IoC.Authorization.HasPremium();
             TablatureInfoViewModel content = new TablatureInfoViewModel(Tablature, premium);
 
             DialogViewModel info = new DialogViewModel

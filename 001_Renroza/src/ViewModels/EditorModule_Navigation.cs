@@ -333,7 +333,7 @@ public class EditorModule_Navigation : TablatureEditorModule
         // track's bar at the same index. With no later section nothing happens.
         for (int i = SelectedBarIndex + 1; i < TempoTrack.Bars.Count; i++)
         {
-            Bar bar = TempoTrack.Bars[i];
+            TempoBar bar = TempoTrack.Bars[i];
 
             if (!bar.HasSection()) continue;
 
@@ -349,7 +349,7 @@ public class EditorModule_Navigation : TablatureEditorModule
         // unchanged.
         for (int i = SelectedBarIndex - 1; i >= 0; i--)
         {
-            Bar bar = TempoTrack.Bars[i];
+            TempoBar bar = TempoTrack.Bars[i];
 
             if (!bar.HasSection()) continue;
 

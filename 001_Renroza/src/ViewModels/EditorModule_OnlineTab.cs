@@ -394,14 +394,14 @@ public class EditorModule_OnlineTab : TablatureEditorModule
 
 		TablatureSearchParams searchParams = new()
 		{
-			SortOption = TablatureSortOption.Hot,
+			SortOption = TablatureSortOption.MostPopular,
 			Filters =
 			[
 				new Filter(FilterType.Author, _tablature.AuthorId, Author)
 			]
 		};
 
-		await library.NewSearchAsync(searchParams, TablatureSearchOrigin.TabLibraryPage);
+		await library.NewSearchAsync(searchParams, TablatureSearchOrigin.Editor);
 	}
 
 	private async Task ArtistClickedAsync()
@@ -414,14 +414,14 @@ public class EditorModule_OnlineTab : TablatureEditorModule
 
 		TablatureSearchParams searchParams = new()
 		{
-			SortOption = TablatureSortOption.Hot,
+			SortOption = TablatureSortOption.MostPopular,
 			Filters =
 			[
 				new Filter(FilterType.Artist, Artist, Artist)
 			]
 		};
 
-		await library.NewSearchAsync(searchParams, TablatureSearchOrigin.TabLibraryPage);
+		await library.NewSearchAsync(searchParams, TablatureSearchOrigin.Editor);
 	}
 
 	private async Task TagClickedAsync(object parameter)
@@ -435,14 +435,14 @@ public class EditorModule_OnlineTab : TablatureEditorModule
 
 		TablatureSearchParams searchParams = new()
 		{
-			SortOption = TablatureSortOption.Hot,
+			SortOption = TablatureSortOption.MostPopular,
 			Filters =
 			[
-				new Filter(FilterType.Tag, tag, tag)
+				new Filter(FilterType.Category, tag, tag)
 			]
 		};
 
-		await library.NewSearchAsync(searchParams, TablatureSearchOrigin.TabLibraryPage);
+		await library.NewSearchAsync(searchParams, TablatureSearchOrigin.Editor);
 	}
 
 	private async Task UpdateInfoAsync()
@@ -539,7 +539,7 @@ public class EditorModule_OnlineTab : TablatureEditorModule
 			await _notificationBus.MarkUserNotificationSeenAsync(reviewData.NotificationId);
 		}
 		else
-			apiResult.Notify(ToastType.Error);
+			apiResult.Notify();
 	}
 
 	private async Task UnpublishAsync()

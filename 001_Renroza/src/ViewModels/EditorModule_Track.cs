@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Notepan.Controls.Overlays;
 using Renroza.Services.Notification;
 using Renroza.Core;
 using Renroza.Core.Handpans;
@@ -272,7 +271,7 @@ public class EditorModule_Track : TablatureEditorModule, ITrackHost
                 var intValue = MusicStatics.GetNumericValue(sample.Note, octave);
                 // A ding at or below HighestDingValue uses the default ding sample. A higher ding
                 // passes null, so its main sample name is built without a ding type.
-                EDingSampleType? dingSampleType = intValue <= HandpanStatics.HighestDingValue ? EDingSampleType.Default : null;
+                EDingSampleType? dingSampleType = intValue <= HandpanStatics.HighestDingValue ? EDingSampleType.Ding : null;
 
                 track.NotationToSampleName[dingMain] = SoundSamples.GetSampleName(sample.Note, octave, dingSampleType);
                 track.NotationToVisual_NoteNumber[dingMain] = new VisualNotation(note.Notation);
@@ -288,9 +287,9 @@ public class EditorModule_Track : TablatureEditorModule, ITrackHost
                     intValue = MusicStatics.GetNumericValue(sample.Note, octave);
                 }
 
-                var dingLinkedDomeSampleName = SoundSamples.GetSampleName(sample.Note, octave, EDingSampleType.Dome);
-                var dingLinkedPalmMuteSampleName = SoundSamples.GetSampleName(sample.Note, octave, EDingSampleType.Palmmute);
-                var dingLinkedTonefieldSampleName = SoundSamples.GetSampleName(sample.Note, octave, EDingSampleType.Tonefield);
+                var dingLinkedDomeSampleName = SoundSamples.GetSampleName(sample.Note, octave, EDingSampleType.DingShoulder);
+                var dingLinkedPalmMuteSampleName = SoundSamples.GetSampleName(sample.Note, octave, EDingSampleType.DingPalmMute);
+                var dingLinkedTonefieldSampleName = SoundSamples.GetSampleName(sample.Note, octave, EDingSampleType.DingTonefield);
 
                 AddPercussiveSoundNotation(track, dingMain.GetLinkedDingTonefield(), dingLinkedTonefieldSampleName);
                 AddPercussiveSoundNotation(track, dingMain.GetLinkedDingShoulder(), dingLinkedDomeSampleName);
@@ -300,14 +299,14 @@ public class EditorModule_Track : TablatureEditorModule, ITrackHost
 
         // Specials
         AddPercussiveSoundNotation(track, ENotation.Fist, handpan.GetFistSoundName());
-        AddPercussiveSoundNotation(track, ENotation.SidePalm, SoundSamples.GetSampleName(PercussiveSound.Slap));
+        AddPercussiveSoundNotation(track, ENotation.TakSlap, SoundSamples.GetSampleName(PercussiveSound.Slap));
         AddPercussiveSoundNotation(track, ENotation.Knock, SoundSamples.GetSampleName(PercussiveSound.Knock));
         AddPercussiveSoundNotation(track, ENotation.GhostNote, SoundSamples.GetSampleName(PercussiveSound.GhostNote));
     }
 
     private void AddPercussiveSoundNotation(TrackViewModel track, ENotation notation, string sampleName)
     {
-        var visualNotation = notation.GetVisualNotation(StaticSettings.UseNotepanNotation);
+        var visualNotation = notation.GetVisualNotation(Services.IoC.Get<EditorSettingsViewModel>().UseNotepanNotation);
         track.NotationToVisual_NoteNumber[notation] = new VisualNotation(visualNotation);
         track.NotationToVisual_NoteName[notation] = new NoteNameVisualNotation(visualNotation);
         track.NotationToSampleName[notation] = sampleName;
@@ -477,9 +476,9 @@ public class EditorModule_Track : TablatureEditorModule, ITrackHost
         if (SelectedTrack == null)
             return;
 
-        // skipEdition is passed as true. AlreadyExists only shows information, and nothing else is
+        // checkIfExists is passed as true. AlreadyExists only shows information, and nothing else is
         // changed.
-        var result = await _handpanStore.SaveNewAsync(SelectedTrack.Instrument, skipEdition: true);
+        var result = await _handpanStore.SaveNewAsync(SelectedTrack.Instrument, checkIfExists: true);
         switch (result)
         {
             case HandpanSaveResult.Saved:
@@ -535,7 +534,7 @@ public class EditorModule_Track : TablatureEditorModule, ITrackHost
         if (!HandpanStatics.CanTuneUpOrDown(SelectedTrack.Instrument.Notes, tuneUp))
         {
             var message = HandpanStatics.GetTuneUpOrDownErrorMessage(tuneUp);
-            _toastManager.Error(message, durationInSeconds: 5, widthOverride: 450);
+            _toastManager.Error(message, duration: 5, width: 450);
             if (tuneUp)
                 Editor.TuneUpMenuItem.IsEnabled = false;
             else
@@ -558,15 +557,17 @@ public class EditorModule_Track : TablatureEditorModule, ITrackHost
             return;
         }
 
-        if (Editor.IsPlaying || SelectedTrack == null || parameter is not Guid handpanId)
+        // The menu item carries the handpan's Guid, or the UserHandpanItem once the handpan was
+        // updated.
+        Guid? handpanId = parameter switch { Guid id => id, UserHandpanItem item => item.Id, _ => null };
+        if (Editor.IsPlaying || SelectedTrack == null || handpanId == null)
             return;
 
-        // The parameter must be a Guid. A handpan missing from the store shows an error instead of
-        // changing the track.
-        var userHandpan = await _handpanStore.GetAsync(handpanId);
+        // A handpan missing from the store shows an error instead of changing the track.
+        var userHandpan = await _handpanStore.GetAsync(handpanId.Value);
         if (userHandpan == null)
         {
-            _toastManager.Error(Localization.Editor.Handpan_Error_NotFound, durationInSeconds: 6, widthOverride: 450);
+            _toastManager.Error(Localization.Editor.Handpan_Error_NotFound, duration: 6, width: 450);
             return;
         }
 
@@ -792,21 +793,21 @@ public class EditorModule_Track : TablatureEditorModule, ITrackHost
         }
 
         noteTranspositionResults.Add(ENotation.GhostNote, new NoteTranspositionResult(ENotation.GhostNote));
-        noteTranspositionResults.Add(ENotation.SidePalm, new NoteTranspositionResult(ENotation.SidePalm));
+        noteTranspositionResults.Add(ENotation.TakSlap, new NoteTranspositionResult(ENotation.TakSlap));
         noteTranspositionResults.Add(ENotation.Fist, new NoteTranspositionResult(ENotation.Fist));
         noteTranspositionResults.Add(ENotation.Knock, new NoteTranspositionResult(ENotation.Knock));
 
         if (page.NewNotes.Any(n => n.Notation.IsDingNotation()))
         {
-            noteTranspositionResults.Add(ENotation.DingDome, new NoteTranspositionResult(ENotation.DingDome));
-            noteTranspositionResults.Add(ENotation.LinkedDingPalmMute, new NoteTranspositionResult(ENotation.LinkedDingPalmMute));
-            noteTranspositionResults.Add(ENotation.DingPalmMute, new NoteTranspositionResult(ENotation.DingPalmMute));
+            noteTranspositionResults.Add(ENotation.DingShoulder, new NoteTranspositionResult(ENotation.DingShoulder));
+            noteTranspositionResults.Add(ENotation.DingTonefield, new NoteTranspositionResult(ENotation.DingTonefield));
+            noteTranspositionResults.Add(ENotation.PalmMute, new NoteTranspositionResult(ENotation.PalmMute));
         }
         else
         {
-            noteTranspositionResults.Add(ENotation.DingDome, new NoteTranspositionResult(ENotation.None));
-            noteTranspositionResults.Add(ENotation.LinkedDingPalmMute, new NoteTranspositionResult(ENotation.None));
-            noteTranspositionResults.Add(ENotation.DingPalmMute, new NoteTranspositionResult(ENotation.None));
+            noteTranspositionResults.Add(ENotation.DingShoulder, new NoteTranspositionResult(ENotation.None));
+            noteTranspositionResults.Add(ENotation.DingTonefield, new NoteTranspositionResult(ENotation.None));
+            noteTranspositionResults.Add(ENotation.PalmMute, new NoteTranspositionResult(ENotation.None));
         }
 
         return new Transposer(noteTranspositionResults, semitoneMod: transposition.SemitoneMod, useSharp: page.NewNotesUseSharp, customNotes: page.NewNotes);

@@ -223,6 +223,21 @@ public class EditorSettingsViewModel : BaseViewModel
         }
     }
 
+    /// <summary>
+    /// The note colour chosen by the three flags.
+    /// </summary>
+    public NoteColorSetting TablatureNoteColor =>
+        Color_Black ? NoteColorSetting.Black : Color_Custom ? NoteColorSetting.Custom : NoteColorSetting.Default;
+
+    public bool UseNotepanNotation => SelectedNotationConvention?.UseNotepanNotation ?? false;
+
+    public HandpanNumberingConvention NumberingConvention => SelectedNumberingConvention.Convention;
+
+    /// <summary>
+    /// Set on the account page, read here for the note names the editor draws.
+    /// </summary>
+    public NoteNameConvention NoteNameConvention => _appSettings?.Get(s => s.NoteNameConvention) ?? NoteNameConvention.Alphabetical;
+
     private readonly IAudioEngine _audioEngine;
     private readonly ApplicationSettings _appSettings;
 
@@ -438,4 +453,27 @@ public class CountdownDuration : StringInt
 {
     public CountdownDuration(int duration)
         : base(string.Format(Editor.Settings_Countdown_Duration_Beats, duration), duration) { }
+}
+
+/// <summary>
+/// How notes are coloured in the tablature: by hand, all black, or custom. Stored in the settings.
+/// </summary>
+public enum NoteColorSetting : byte { Default, Black, Custom }
+
+/// <summary>
+/// One of the two ways to write the percussive sounds (T for the ding shoulder or for the tak),
+/// with the text the display settings show for it.
+/// </summary>
+public class NotationConvention
+{
+    public bool UseNotepanNotation { get; }
+    public string DisplayName { get; }
+
+    public NotationConvention(bool useNotepanNotation, string displayName)
+    {
+        UseNotepanNotation = useNotepanNotation;
+        DisplayName = displayName;
+    }
+
+    public override string ToString() => DisplayName;
 }

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Avalonia;
 using Avalonia.Media.Imaging;
 using Renroza.Core;
-using Renroza.Views.UserPanels;
 using Renroza.ViewModels;
 using ReactiveUI;
 using System.Reactive;

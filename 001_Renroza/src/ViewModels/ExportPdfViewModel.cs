@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Input;
 using Renroza.Localization;
 using Renroza.PDF;
+using Renroza.Services;
 using SkiaSharp;
 
 namespace Renroza.ViewModels;
@@ -25,7 +26,17 @@ public class ExportPdfViewModel : ErrorBaseViewModel, IDialogContent
     private static bool _isLandscape = false;
     private static bool _isBlackAndWhite = false;
 
-    public double MinColumnWidth { get => _minColumnWidth; }
+    public double MinColumnWidth
+    {
+        get => _minColumnWidth;
+        set
+        {
+            if (_minColumnWidth == value)
+                return;
+            _minColumnWidth = value;
+            OnPropertyChanged();
+        }
+    }
 
     #endregion
 
@@ -70,7 +81,7 @@ public class ExportPdfViewModel : ErrorBaseViewModel, IDialogContent
     #region global rendering settings
     // Use the same properties as the PDFSettings class, but use Binding to trigger the drawing event
 
-    private bool _showNoteNames = StaticSettings.ShowNoteNames;
+    private bool _showNoteNames = IoC.Get<EditorSettingsViewModel>().ShowNoteNames;
     public bool ShowNoteNames
     {
         get => _showNoteNames;
@@ -83,7 +94,7 @@ public class ExportPdfViewModel : ErrorBaseViewModel, IDialogContent
         }
     }
 
-    private bool _useSubscriptForOctave = StaticSettings.UseSubscriptForOctave;
+    private bool _useSubscriptForOctave = IoC.Get<EditorSettingsViewModel>().UseSubscriptForOctave;
     public bool ShowOctaveAsSubscript
     {
         get => _useSubscriptForOctave;
@@ -171,8 +182,29 @@ public class ExportPdfViewModel : ErrorBaseViewModel, IDialogContent
         }
     }
 
-    public double Scale => _scale;
-    public double FontScale => _fontScale;
+    public double Scale
+    {
+        get => _scale;
+        set
+        {
+            if (_scale == value)
+                return;
+            _scale = value;
+            OnPropertyChanged();
+        }
+    }
+
+    public double FontScale
+    {
+        get => _fontScale;
+        set
+        {
+            if (_fontScale == value)
+                return;
+            _fontScale = value;
+            OnPropertyChanged();
+        }
+    }
 
     // One can zoom with zoom into -> Draw --> Show 2 times bigger than before
 
@@ -306,9 +338,10 @@ public class ExportPdfViewModel : ErrorBaseViewModel, IDialogContent
 
         RestoreDefaultCommand = new RelayCommand(() =>
         {
-            _minColumnWidth = 27;
-            _scale = MinFontScale;
-            _fontScale = 1;
+            // Through the properties, so the preview is drawn again with the defaults.
+            MinColumnWidth = 27;
+            Scale = MinFontScale;
+            FontScale = 1;
         });
     }
 

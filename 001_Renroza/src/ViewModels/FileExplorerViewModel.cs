@@ -1,3 +1,4 @@
+using Avalonia.Threading;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -63,7 +64,7 @@ public class FileExplorerViewModel : MyTabsPageViewModel, IFileActions, IClickab
         new() { Name = Common.SortOption_Folder_ZA, SortOption = MyTabsSortOption.Folder_ZA }
     ];
 
-    public NotificationCard ConflictNotification
+    public NotificationToast ConflictNotification
     {
         get;
         set => RaiseAndSetIfChanged(ref field, value);
@@ -283,7 +284,7 @@ public class FileExplorerViewModel : MyTabsPageViewModel, IFileActions, IClickab
         }
         else if (await _fileSync.HasConflictsAsync())
         {
-            ConflictNotification = NotificationCard.FileConflict(_conflictResolver.ResolveConflictsAsync);
+            ConflictNotification = NotificationToast.FileConflict(_conflictResolver.ResolveConflictsAsync);
         }
     }
 
@@ -397,10 +398,17 @@ public class FileExplorerViewModel : MyTabsPageViewModel, IFileActions, IClickab
 
     private void OnConflictsChanged(int count)
     {
+        // Sync raises this on a background thread; the card is set on the UI thread.
+        if (!Dispatcher.UIThread.CheckAccess())
+        {
+            Dispatcher.UIThread.Post(() => OnConflictsChanged(count));
+            return;
+        }
+
         if (count > 0)
         {
             // ??= keeps the existing card when the count changes between non-zero values.
-            ConflictNotification ??= NotificationCard.FileConflict(_conflictResolver.ResolveConflictsAsync);
+            ConflictNotification ??= NotificationToast.FileConflict(_conflictResolver.ResolveConflictsAsync);
         }
         else
         {
@@ -414,12 +422,18 @@ public class FileExplorerViewModel : MyTabsPageViewModel, IFileActions, IClickab
     /// </summary>
     private async void OnSyncEnded()
     {
+        if (!Dispatcher.UIThread.CheckAccess())
+        {
+            Dispatcher.UIThread.Post(OnSyncEnded);
+            return;
+        }
+
         IsSyncing = false;
         _fileSync.FirstSyncEnded -= OnSyncEnded;
 
         if (await _fileSync.HasConflictsAsync())
         {
-            ConflictNotification = NotificationCard.FileConflict(_conflictResolver.ResolveConflictsAsync);
+            ConflictNotification = NotificationToast.FileConflict(_conflictResolver.ResolveConflictsAsync);
         }
     }
 

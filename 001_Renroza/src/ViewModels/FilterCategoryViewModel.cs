@@ -33,7 +33,7 @@ public class ActiveFilter
         Display = filter.Type switch
         {
             FilterType.Artist => string.Format(Core.Localization.Library.FilterFormat_Artist, filter.Display),
-            FilterType.Transcriber => string.Format(Core.Localization.Library.FilterFormat_Transcriber, filter.Display),
+            FilterType.Author => string.Format(Core.Localization.Library.FilterFormat_Transcriber, filter.Display),
             _ => filter.Display
         };
     }

@@ -1,8 +1,6 @@
 using Renroza.Core;
 using Renroza.Services;
-using Renroza.Services.IoC;
 using Renroza.Services.TabLibrary;
-using Renroza.ViewModels.Partials;
 using ReactiveUI;
 using System;
 using System.Collections.Generic;
@@ -21,10 +19,10 @@ namespace Renroza.ViewModels
         private readonly ILibraryService _libraryService;
         private List<Filter> _items = [];
         private List<FilterSortOptionItem> _filterSortOptions = [
-            new FilterSortOptionItem() { Name = Localization.Common.SortOption_MostPopular, Option = FilterSortOption.MostPopular },
-            new FilterSortOptionItem() { Name = Localization.Common.SortOption_MostTablature, Option = FilterSortOption.MostTablatures },
-            new FilterSortOptionItem() { Name = Localization.Common.SortOption_Name_AZ, Option = FilterSortOption.AlphabeticalCrescent },
-            new FilterSortOptionItem() { Name = Localization.Common.SortOption_Name_ZA, Option = FilterSortOption.AlphabeticalDecrescent }
+            new FilterSortOptionItem() { Name = Core.Localization.Common.SortOption_MostPopular, Option = FilterSortOption.MostPopular },
+            new FilterSortOptionItem() { Name = Core.Localization.Common.SortOption_MostTablature, Option = FilterSortOption.MostTablature },
+            new FilterSortOptionItem() { Name = Core.Localization.Common.SortOption_Name_AZ, Option = FilterSortOption.Alphabetical },
+            new FilterSortOptionItem() { Name = Core.Localization.Common.SortOption_Name_ZA, Option = FilterSortOption.ReverseAlphabetical }
         ];
 
         public FilterType FilterType;
@@ -76,7 +74,7 @@ namespace Renroza.ViewModels
 
         public FiltersResultsViewModel(TabLibraryViewModel library, ILibraryService libraryService, FilterType type, FilterSortOption? sortOption = null) 
         {
-            if (type != FilterType.Contributor && type != FilterType.Artist) 
+            if (type != FilterType.Author && type != FilterType.Artist) 
                 throw new NotImplementedException($"Page for filter of type {type} is not supported.");
 
             _libraryService = libraryService;
@@ -85,7 +83,7 @@ namespace Renroza.ViewModels
 
             PaginationManager = new PaginationManager(this);
 
-            if (type == FilterType.Contributor)
+            if (type == FilterType.Author)
             {
                 // An explicit sortOption overwrites the remembered one. A null sortOption falls
                 // back to it, so opening from a discover section sets the sort that later opens
@@ -128,7 +126,7 @@ namespace Renroza.ViewModels
         {
             if (value != null)
             {
-                if (FilterType == FilterType.Contributor)
+                if (FilterType == FilterType.Author)
                 {
                     _contributorSortOption = value.Option;
                 }
@@ -174,8 +172,8 @@ namespace Renroza.ViewModels
 
                 string translationTemplate = FilterType switch
                 {
-                    FilterType.Artist => Localization.Library.ArtistCount,
-                    FilterType.Contributor => Localization.Library.CreatorCount,
+                    FilterType.Artist => Core.Localization.Library.ArtistCount,
+                    FilterType.Author => Core.Localization.Library.CreatorCount,
                     _ => throw new NotImplementedException($"{FilterType.ToString()} filter type is not supported for search queries.")
                 };
                 // The count text shows the total across all pages, not just this page.
@@ -184,7 +182,7 @@ namespace Renroza.ViewModels
             catch (Exception ex)
             {
                 ExceptionExtensions.Report(ex);
-                ToastManager.AutomaticReport();
+                IoC.ToastManager.AutomaticReport();
             }
         }
     }

@@ -90,7 +90,7 @@ public class FindAndReplaceViewModel : BaseViewModel, IDialogContent
         ReplaceChoices = new List<FindNoteViewModel>(FindChoices);
         // Silence stands for deleting the found note. It sits at index 0, so it is the default
         // replacement for new rows.
-        ReplaceChoices.Insert(0, new FindNoteViewModel(ENotation.Silence, Common.Delete));
+        ReplaceChoices.Insert(0, new FindNoteViewModel(ENotation.None, Common.Delete));
 
         Items = new ObservableCollection<FindAndReplaceItemViewModel>
         {
@@ -285,14 +285,14 @@ public class DesignFindAndReplaceViewModel : FindAndReplaceViewModel
         {
             new FindAndReplaceItemViewModel()
             {
-                Find = new FindNoteViewModel(ENotation.Plus03, "3"),
-                Replace = new FindNoteViewModel(ENotation.Plus04, "4"),
+                Find = new FindNoteViewModel(ENotation.Tonefield3, "3"),
+                Replace = new FindNoteViewModel(ENotation.Tonefield4, "4"),
                 ShowDeleteButton = false
             },
             new FindAndReplaceItemViewModel()
             {
-                Find = new FindNoteViewModel(ENotation.Plus51, "D"),
-                Replace = new FindNoteViewModel(ENotation.Silence, "Delete")
+                Find = new FindNoteViewModel(ENotation.Ding, "D"),
+                Replace = new FindNoteViewModel(ENotation.None, "Delete")
             }
         };
     }

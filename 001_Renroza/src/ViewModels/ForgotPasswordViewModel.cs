@@ -1,6 +1,5 @@
 using Renroza.Core.Localization;
 using Renroza.Services;
-using Renroza.Services.Abstraction;
 using System.Threading.Tasks;
 using System.Windows.Input;
 

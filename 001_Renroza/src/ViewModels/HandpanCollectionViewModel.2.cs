@@ -28,7 +28,7 @@ public class NumberingConventionItem
                 DisplayName = Localization.Handpan.NumberingConvention_LowestToHighest_DForDing_Label;
                 Description = Localization.Handpan.NumberingConvention_LowestToHighest_DForDing_Description;
                 break;
-            case HandpanNumberingConvention.TopBeforeBottom:
+            case HandpanNumberingConvention.TopThenBottom:
                 DisplayName = Localization.Handpan.NumberingConvention_TopBeforeBottom_Label;
                 Description = Localization.Handpan.NumberingConvention_TopBeforeBottom_Description;
                 break;
@@ -42,7 +42,7 @@ public class NumberingConventionItem
     {
         return new List<NumberingConventionItem>
         {
-            new(HandpanNumberingConvention.TopBeforeBottom),
+            new(HandpanNumberingConvention.TopThenBottom),
             new(HandpanNumberingConvention.BForBottom),
             new(HandpanNumberingConvention.LowestToHighest),
             new(HandpanNumberingConvention.LowestToHighest_DForDing),

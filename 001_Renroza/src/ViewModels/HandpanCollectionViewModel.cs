@@ -11,6 +11,7 @@ using Renroza.Core.Handpans;
 using Renroza.Localization;
 using Renroza.Services;
 using Renroza.Services.Handpan;
+using Handpan = Renroza.Localization.Handpan;
 
 namespace Renroza.ViewModels;
 
@@ -703,18 +704,18 @@ public class HandpanCollectionViewModel : HomePageViewModel, IDialogContent, IHa
     {
         if (note.NoteSample != null)
         {
-            _audioEngine.Play(note.NoteSample!, vol: 0.7f);
+            _audioEngine.Play(note.NoteSample!, volume: 0.7f);
             return;
         }
 
         string sampleName = note.NoteType switch
         {
-            EHandpanNoteType.TuningReference => Renroza.Services.Audio.SoundSamples.GetSampleName(Renroza.Services.Audio.PercussiveSound.Slap),
-            EHandpanNoteType.Tak => SelectedHandpan?.GetFistSoundName() ?? string.Empty,
-            EHandpanNoteType.Ding => SelectedHandpan?.GetDingTonefieldSoundName() ?? string.Empty,
+            EHandpanNoteType.TakSlap => Renroza.Services.Audio.SoundSamples.GetSampleName(Renroza.Services.Audio.PercussiveSound.Slap),
+            EHandpanNoteType.Fist => SelectedHandpan?.GetFistSoundName() ?? string.Empty,
+            EHandpanNoteType.DingTonefield => SelectedHandpan?.GetDingTonefieldSoundName() ?? string.Empty,
             _ => string.Empty
         };
-        _audioEngine.Play(sampleName, vol: 1);
+        _audioEngine.Play(sampleName, volume: 1);
     }
 
     public override async Task LoadPageAsync()
@@ -1027,7 +1028,7 @@ public class HandpanCollectionViewModel : HomePageViewModel, IDialogContent, IHa
         if (!HandpanStatics.CanTuneUpOrDown(SelectedHandpan.Notes, tuneUp))
         {
             string message = HandpanStatics.GetTuneUpOrDownErrorMessage(tuneUp);
-            _toastManager.Error(message, duration: 5, maxWidth: 450);
+            _toastManager.Error(message, duration: 5, width: 450);
             if (tuneUp)
             {
                 CanTuneUp = false;

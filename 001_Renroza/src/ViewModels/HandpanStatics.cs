@@ -51,7 +51,7 @@ public static class HandpanStatics
     public static void UpdateBottomNotePolarCoordinates(this EditableHandpanNoteViewModel note, double polarAngle)
     {
         // Only bottom-dome notes follow polar placement; other note types keep their position.
-        if (note.NoteType != EHandpanNoteType.Bottomdome)
+        if (note.NoteType != EHandpanNoteType.BottomNote)
             return;
 
         var bounds = new Bounds(note.X, note.Y, note.Width, note.Height);
@@ -95,8 +95,8 @@ public static class HandpanStatics
     public static string GetTuneUpOrDownErrorMessage(bool tuneUp)
     {
         return tuneUp
-            ? string.Format(Localization.Handpan.TuneUp_Error, MusicStatics.GetNoteDisplayName(HighestNote, NoteNameConvention.Alphabetic))
-            : string.Format(Localization.Handpan.TuneDown_Error, MusicStatics.GetNoteDisplayName(LowestDing, NoteNameConvention.Alphabetic));
+            ? string.Format(Localization.Handpan.TuneUp_Error, MusicStatics.GetNoteDisplayName(HighestNote, NoteNameConvention.Alphabetical))
+            : string.Format(Localization.Handpan.TuneDown_Error, MusicStatics.GetNoteDisplayName(LowestDing, NoteNameConvention.Alphabetical));
     }
 
     /// <summary>
@@ -146,13 +146,13 @@ public static class HandpanStatics
                 }
                 else
                 {
-                    if (newNote.HandpanPart == EHandpanPart.Ding)
+                    if (newNote.HandpanPart == EHandpanPart.DingDome)
                         isHighDings = newNote.NoteSample.Octave == 2;
                 }
             }
         }
         var notes = noteSamples.Select(n => n.Note).ToHashSet();
-        var dingNote = newHandpan.Notes.FirstOrDefault(n => n.HandpanPart == EHandpanPart.Ding);
+        var dingNote = newHandpan.Notes.FirstOrDefault(n => n.HandpanPart == EHandpanPart.DingDome);
         // Sharp or flat spelling is chosen once for the whole set of tuned notes, the ding and the
         // old name, so every note and the new name are spelled the same way.
         var useSharp = MusicStatics.UseSharp(notes, dingNote?.NoteSample.Note, handpan.Name, tuneUp);
@@ -268,7 +268,7 @@ public static class HandpanStatics
                 var note = _parsingMap_Alphabetical[item];
                 var tunedNote = tuneUp ? MusicStatics.TuneUp(note) : MusicStatics.TuneDown(note);
                 var adaptedAlterationNote = MusicStatics.UpdateAlteration(tunedNote, useSharp);
-                var tunedName = MusicStatics.GetNoteDisplayName(adaptedAlterationNote, NoteNameConvention.Alphabetic);
+                var tunedName = MusicStatics.GetNoteDisplayName(adaptedAlterationNote, NoteNameConvention.Alphabetical);
                 if (isDingInSecondOctave)
                     tunedName += "2";
                 result.Add(tunedName);

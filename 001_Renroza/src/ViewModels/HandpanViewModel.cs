@@ -157,7 +157,7 @@ public class HandpanViewModel : BaseViewModel
 
     protected void SetCustomNumbering()
     {
-        var numberingConvention = StaticSettings.NumberingConvention;
+        var numberingConvention = Services.IoC.Get<EditorSettingsViewModel>().NumberingConvention;
         var canUseCustomNumbering = true;
         
         // Percussive sounds are exempt because they carry no pitch that needs a label.
@@ -315,7 +315,7 @@ public class HandpanViewModel : BaseViewModel
         // not refresh it.
         if (string.IsNullOrEmpty(_fistSoundName))
         {
-            var dingNote = Notes.FirstOrDefault(x => x.HandpanPart == EHandpanPart.Ed)?.NoteSample;
+            var dingNote = Notes.FirstOrDefault(x => x.HandpanPart == EHandpanPart.DingDome)?.NoteSample;
 
             if (dingNote != null)
             {
@@ -330,7 +330,7 @@ public class HandpanViewModel : BaseViewModel
                 }
 
                 _fistSoundName =
-                    SoundSamples.GetSampleName(dingNote.Note, octave, EDingSampleType.FistFromTonefield);
+                    SoundSamples.GetSampleName(dingNote.Note, octave, EDingSampleType.Fist);
             }
             else
             {
@@ -340,14 +340,14 @@ public class HandpanViewModel : BaseViewModel
                     var rootNote = scales[0].RootNote;
                     // Roots above F sharp use octave 2, others octave 3, keeping the fallback fist
                     // sound in a similar register.
-                    var octave = (int)rootNote > (int)ENote.Fs ? 2 : 3;
+                    var octave = (int)rootNote > (int)ENote.Fsharp ? 2 : 3;
                     _fistSoundName =
-                        SoundSamples.GetSampleName(rootNote, octave, EDingSampleType.FistFromTonefield);    
+                        SoundSamples.GetSampleName(rootNote, octave, EDingSampleType.Fist);    
                 }
                 else
                 {
                     _fistSoundName =
-                        SoundSamples.GetSampleName(ENote.C, 3, EDingSampleType.FistFromTonefield);
+                        SoundSamples.GetSampleName(ENote.C, 3, EDingSampleType.Fist);
                 }
             }
         }
@@ -363,7 +363,7 @@ public class HandpanViewModel : BaseViewModel
         if (_dingTonefieldSoundName == null)
         {
             _dingTonefieldSoundName = string.Empty;
-            var dingNote = Notes.FirstOrDefault(x => x.HandpanPart == EHandpanPart.Ed)?.NoteSample;
+            var dingNote = Notes.FirstOrDefault(x => x.HandpanPart == EHandpanPart.DingDome)?.NoteSample;
 
             if (dingNote != null)
             {
@@ -376,7 +376,7 @@ public class HandpanViewModel : BaseViewModel
                 }
 
                 _dingTonefieldSoundName =
-                    SoundSamples.GetSampleName(dingNote.Note, octave, EDingSampleType.PianoFromTonefield);
+                    SoundSamples.GetSampleName(dingNote.Note, octave, EDingSampleType.DingTonefield);
             }
             else
             {
@@ -406,7 +406,7 @@ public class HandpanViewModel : BaseViewModel
             // it is among the candidates.
             if (_potentialScales.Count > 1)
             {
-                var ding = Notes.FirstOrDefault(n => n.HandpanPart == EHandpanPart.Ed)?.NoteSample?.Note;
+                var ding = Notes.FirstOrDefault(n => n.HandpanPart == EHandpanPart.DingDome)?.NoteSample?.Note;
                 if (ding != null)
                 {
                     var scaleFromName = MusicStatics.GetScaleFromHandpanName(Name, ding.Value);
@@ -624,28 +624,28 @@ public class DesignHandpanViewModel : HandpanViewModel
 
         // The sample ding uses index 1 of the generated dings and is marked as carrying the ding
         // pitch.
-        SetNote(dings[1], "D", ENote.Fs, octave: 3, isDingPitch:true);
-        SetNote(tonefieldNotes[0], "1", ENote.Cs, 4);
+        SetNote(dings[1], "D", ENote.Fsharp, octave: 3, isDingPitch:true);
+        SetNote(tonefieldNotes[0], "1", ENote.Csharp, 4);
         SetNote(tonefieldNotes[1], "2", ENote.D, 4);
         SetNote(tonefieldNotes[2], "3", ENote.E, 4);
-        SetNote(tonefieldNotes[3], "4", ENote.Fs, 4);
-        SetNote(tonefieldNotes[4], "5", ENote.Gs, 4);
+        SetNote(tonefieldNotes[3], "4", ENote.Fsharp, 4);
+        SetNote(tonefieldNotes[4], "5", ENote.Gsharp, 4);
         SetNote(tonefieldNotes[5], "6", ENote.A, 4);
         SetNote(tonefieldNotes[6], "7", ENote.B, 4);
-        SetNote(tonefieldNotes[7], "8", ENote.Cs, 5);
+        SetNote(tonefieldNotes[7], "8", ENote.Csharp, 5);
         SetNote(tonefieldNotes[8], "9", ENote.D, 5);
         SetNote(tonefieldNotes[9], "10", ENote.E, 5);
 
-        SetNote(mutantNotes[0], "11", ENote.Fs, 5);
-        SetNote(mutantNotes[1], "12", ENote.Gs, 5);
+        SetNote(mutantNotes[0], "11", ENote.Fsharp, 5);
+        SetNote(mutantNotes[1], "12", ENote.Gsharp, 5);
         SetNote(mutantNotes[2], "13", ENote.A, 5);
 
         SetNote(bottomNotes[0], "B6", ENote.B, octave: 3);
-        SetNote(bottomNotes[1], "B1", ENote.Cs, octave: 3);
+        SetNote(bottomNotes[1], "B1", ENote.Csharp, octave: 3);
         SetNote(bottomNotes[2], "B5", ENote.A, octave: 3);
         SetNote(bottomNotes[3], "B3", ENote.E, octave: 3);
         SetNote(bottomNotes[4], "B2", ENote.D, octave: 3);
-        SetNote(bottomNotes[5], "B4", ENote.Gs, octave: 3);
+        SetNote(bottomNotes[5], "B4", ENote.Gsharp, octave: 3);
 
         var allNotes = dings
             .Concat(tonefieldNotes)

@@ -6,7 +6,6 @@ using System;
 using Renroza.Services;
 using Renroza.Services.Notification;
 using Renroza.Core;
-using Renroza.Models;
 using System.Windows.Input;
 using Renroza.Views;
 
@@ -184,8 +183,8 @@ public class HomeViewModel : MainContentViewModel
     }
 
     /// <summary>
-    /// Unseen notifications raise a count; seen ones lower it. Global ones go to Explore; ratings
-    /// and comments go to the account entry. Other types are ignored.
+    /// Unseen notifications raise a count; seen ones lower it. Global ones go to Explore; payment
+    /// failures go to the account entry. Other types are ignored.
     /// </summary>
     private void OnNotificationsEvent(object sender, NotificationsEventArgs args)
     {
@@ -193,12 +192,12 @@ public class HomeViewModel : MainContentViewModel
         {
            switch (args.Type)
            {
-               case ENotificationType.Global:
+               case ENotificationType.Global_NewTablaturePublished:
                    GetMenuItem(HomePage.Explore).AddNotifications(args.Notifications);
                    break;
-               case ENotificationType.TabWasRated:
-               case ENotificationType.TutorialWasRated:
-               case ENotificationType.TabWasCommented:
+               case ENotificationType.User_PaymentFailed_PendingPaymentMethodUpdate:
+               case ENotificationType.User_PaymentFailed_SubscriptionCancelled:
+               case ENotificationType.User_PaymentFailed_OneTimePayment:
                    GetMenuItem(HomePage.UserAccount).AddNotifications(args.Notifications);
                    break;
            }
@@ -207,12 +206,12 @@ public class HomeViewModel : MainContentViewModel
         {
             switch (args.Type)
             {
-                case ENotificationType.Global:
+                case ENotificationType.Global_NewTablaturePublished:
                     GetMenuItem(HomePage.Explore).RemoveNotifications(args.Notifications);
                     break;
-                case ENotificationType.TabWasRated:
-                case ENotificationType.TutorialWasRated:
-                case ENotificationType.TabWasCommented:
+                case ENotificationType.User_PaymentFailed_PendingPaymentMethodUpdate:
+                case ENotificationType.User_PaymentFailed_SubscriptionCancelled:
+                case ENotificationType.User_PaymentFailed_OneTimePayment:
                     GetMenuItem(HomePage.UserAccount).RemoveNotifications(args.Notifications);
                     break;
             } 

@@ -109,12 +109,12 @@ public class DesignInteractiveHandpanNoteViewModel : InteractiveHandpanNoteViewM
     {
         // Design-time note with a no-op host and highlighted state for previewing.
         Host = new DummyHandpanHost();
-        NoteType = EHandpanNoteType.TonefieldNotes;
+        NoteType = EHandpanNoteType.CircleNote;
         Width = 42;
         Height = 42;
         IsPlayed = true;
         Notation = "12";
-        NoteSample = new(ENote.Cs, 3, false);
+        NoteSample = new(ENote.Csharp, 3, false);
         ShowChord = true;
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using Renroza.Localization;
 
 namespace Renroza.ViewModels;

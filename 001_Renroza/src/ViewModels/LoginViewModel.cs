@@ -1,8 +1,6 @@
 using Renroza.Core;
 using Renroza.Core.API;
 using Renroza.Core.Localization;
-using Renroza.Core.Models;
-using Notepan.Extensions;
 using Renroza.Services;
 using System;
 using System.Threading.Tasks;
@@ -89,9 +87,9 @@ namespace Renroza.ViewModels
         {
             _userManager = userManager;
 
-            // canExecute is fixed, so the button stays enabled and repeat clicks are not blocked
-            // here.
-            LoginCommand = new AsyncCommand(LoginAsync, canExecute: true);
+            // The command does not observe its execution, so the button stays enabled and repeat
+            // clicks are not blocked here.
+            LoginCommand = new AsyncCommand(LoginAsync, observeCanExecute: false);
             RegisterPageCommand = new RelayCommand(() =>
             {
                 RequestAuthenticationPage?.Invoke(AppPage.Register);

@@ -61,14 +61,13 @@ public static class MVVMConverter
         BundleItemViewModel item;
         if (model is BundleFileModel file)
         {
-            // Loaded tablatures are built with showEmptyTrack off.
-            item = new BundleTablatureViewModel(file.Name, file.Tablature.ToViewModel(), parent, file.Id, showEmptyTrack: false, link: file.Link);
+            item = new BundleTablatureViewModel(file.Name, file.Tablature.ToViewModel(), parent, file.Id, link: file.Link);
         }
         else
         {
-            // A plain section model whose item type is File becomes a section view model with the
+            // A plain section model whose item type is Section becomes a section view model with the
             // flag false; any other type gets true.
-            if (model.ItemType == BundleItemType.File)
+            if (model.ItemType == BundleItemType.Section)
             {
                 item = new BundleSectionViewModel(model.Name, false, parent);
             }
@@ -205,7 +204,7 @@ public static class MVVMConverter
 				{
 					notes.Add(note.ToModel(saveOnlyBackgroundAndDesiredNote: false));
 				}
-				else if (note.Background != NotepanColor.None || note.HasDesiredNote())
+				else if (note.Background != RenrozaColor.None || note.HasDesiredNote())
 				{
                     notes.Add(note.ToModel(saveOnlyBackgroundAndDesiredNote: true));
                 }
@@ -265,7 +264,7 @@ public static class MVVMConverter
         {
             // A lookup that finds no subdivision yields null and the split is dropped rather than
             // throwing.
-            track[splitSubdivisionModel.BarIndex, splitSubdivisionModel.BeatIndex, splitSubdivisionModel.BeatSubdivisionIndex]?.Update(stringCount: 2);
+            track[splitSubdivisionModel.BarIndex, splitSubdivisionModel.BeatIndex, splitSubdivisionModel.BeatSubdivisionIndex]?.Update(2);
         }
 
         // The flat subdivision list is rebuilt only after the bars exist and the splits are

@@ -28,11 +28,11 @@ public class MyTabsTabItem : TabItemWithNotifications, IDragDropTarget
     
     
     /// <summary>
-    /// Only file entries can be dropped, and only onto the Documents or Trash tabs; other sources
+    /// Only file entries can be dropped, and only onto the personal tablatures or Trash tabs; other sources
     /// and tabs refuse.
     /// </summary>
     public bool CanDropItem(IDragDropSource source)
     {
-        return source is LocalFileViewModel && ( Tab == MyTabsPage.Documents || Tab == MyTabsPage.Trash);
+        return source is LocalFileViewModel && ( Tab == MyTabsPage.PersonalTablatures || Tab == MyTabsPage.Trash);
     }
 }

@@ -261,7 +261,7 @@ public class MyTabsViewModel : HomePageViewModel, IFolderActions, IDragDropHost,
 
         fileSync.FolderCreated += OnFolderCreated;
         fileSync.StateChanged += OnStateChanged;
-        _notificationBus.Subscribe(OnNotificationsEvent, replay: true);
+        _notificationBus.Subscribe(OnNotificationsEvent, broadcastImmediately: true);
         libraryUploadService.UserPublishedTabsCountChanged += OnUserPublishedTabsCountChanged;
 
         var persistedSortOption =
@@ -308,6 +308,13 @@ public class MyTabsViewModel : HomePageViewModel, IFolderActions, IDragDropHost,
     /// </summary>
     private async void OnStateChanged()
     {
+        // Sync raises this on a background thread; the lists are rebuilt on the UI thread.
+        if (!Dispatcher.UIThread.CheckAccess())
+        {
+            Dispatcher.UIThread.Post(OnStateChanged);
+            return;
+        }
+
         try
         {
             string? selectedFolderId = SelectedFolder?.Id;
@@ -450,11 +457,11 @@ public class MyTabsViewModel : HomePageViewModel, IFolderActions, IDragDropHost,
     {
         switch (args.Type)
         {
-            case Renroza.Core.ENotificationType.TablatureMention:
-            case Renroza.Core.ENotificationType.RequestApproval:
-            case Renroza.Core.ENotificationType.RequestApproved:
-            case Renroza.Core.ENotificationType.RequestRejected:
-            case Renroza.Core.ENotificationType.NewComments:
+            case Renroza.Core.ENotificationType.User_TablatureSubmitted:
+            case Renroza.Core.ENotificationType.User_TablatureUpdated:
+            case Renroza.Core.ENotificationType.User_TablatureSubmissionAccepted:
+            case Renroza.Core.ENotificationType.User_TablatureSubmissionRejected:
+            case Renroza.Core.ENotificationType.User_TablatureDeleted:
 
                 // First throws when no item matches, so the null checks below never take effect.
                 // The published tab item is always present in TabItems.

@@ -39,12 +39,12 @@ public class NoteSampleViewModel : BaseViewModel {
     public void SetDisplayName() {
         // The octave number is appended straight after the note name, so a note named "D" in
         // octave 3 shows as "D3".
-        DisplayName = MusicStatics.GetNoteDisplayName(Note, StaticSettings.NoteNameConvention) + Octave;
+        DisplayName = MusicStatics.GetNoteDisplayName(Note, Services.IoC.Get<EditorSettingsViewModel>().NoteNameConvention) + Octave;
     }
 
     public string GetSampleName() {
-        // Ding notes look up the Normal ding sample variant; all other notes pass null.
-        EDingSampleType? ding = IsDingPitch ? EDingSampleType.Normal : null;
+        // Ding notes look up the plain Ding sample variant; all other notes pass null.
+        EDingSampleType? ding = IsDingPitch ? EDingSampleType.Ding : null;
         return SoundSamples.GetSampleName(Note, Octave, ding);
     }
     public int GetNumericValue() { return MusicStatics.GetNumericValue(Note, Octave); }

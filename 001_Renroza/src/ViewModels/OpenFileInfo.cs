@@ -246,16 +246,16 @@ public class OpenFileInfo : BaseViewModel
         CanEditIfPremium = true;
         switch (Access)
         {
-            case TablatureWritePermission.None:
+            case TablatureWritePermission.CanNeverEdit:
                 CanEdit = false;
                 CanEditStructure = false;
                 CanEditIfPremium = false;
                 break;
-            case TablatureWritePermission.Premium:
+            case TablatureWritePermission.CanEditIfPremium:
                 CanEdit = hasPremium;
                 CanEditStructure = hasPremium;
                 break;
-            case TablatureWritePermission.Editable:
+            case TablatureWritePermission.CanAlwaysEdit:
                 CanEdit = true;
                 CanEditStructure = true;
                 break;

@@ -4,13 +4,12 @@ using System.Text;
 using System.Text.Json;
 using System.Windows.Input;
 using Microsoft.EntityFrameworkCore;
+using Renroza.Core;
+using Renroza.Localization;
+using Renroza.Services;
+using Renroza.Services.Notification;
 
 namespace Renroza.ViewModels;
-
-public interface IPaginationHost
-{
-    Task SelectPageAsync(int pageIndex);
-}
 
 public abstract class PaginationItem : BaseViewModel
 {
@@ -132,7 +131,7 @@ public class CoursePresenterViewModel : HomePageViewModel, ICourseHost
     private bool _nothingToDisplay = true;
     private bool _isAdminMode;
     private bool _showLocalContent;
-    private NotificationCard _conflictNotification;
+    private NotificationToast _conflictNotification;
     private CourseCategoryViewModel _renrozaCourses = new("Renroza");  
     private ObservableCollection<CourseCategoryViewModel> _partnerCourses = [];
     private NoContentViewModel _noContent = new();
@@ -175,7 +174,7 @@ public class CoursePresenterViewModel : HomePageViewModel, ICourseHost
         }
     }
 
-    public NotificationCard ConflictNotification
+    public NotificationToast ConflictNotification
     {
         get => _conflictNotification;
         set
@@ -371,7 +370,7 @@ public class CoursePresenterViewModel : HomePageViewModel, ICourseHost
         // ConflictsCountChanged event reaches this instance.
         if (await _userCourseService.HasConflictsAsync())
         {
-            ConflictNotification = NotificationCard.CourseConflict(_conflictResolver.ResolveConflictsAsync);
+            ConflictNotification = NotificationToast.CourseConflict(_conflictResolver.ResolveConflictsAsync);
         }
     }
 
@@ -528,7 +527,7 @@ public class CoursePresenterViewModel : HomePageViewModel, ICourseHost
         {
             // Keeps an existing card instead of recreating it each time the count changes while
             // still positive.
-            ConflictNotification ??= NotificationCard.CourseConflict(_conflictResolver.ResolveConflictsAsync);
+            ConflictNotification ??= NotificationToast.CourseConflict(_conflictResolver.ResolveConflictsAsync);
         }
         else
         {
@@ -617,7 +616,7 @@ public class CoursePresenterViewModel : HomePageViewModel, ICourseHost
         if (parameter is not CourseViewModel viewModel)
             return;
 
-        using var scope = LoadingService.Load();
+        using var scope = IoC.LoadingService.Load();
         var response = await _apiClient.DeleteAsync(ApiRoutes.DeleteCourseUrl(viewModel.CourseId));
         // Ends the loading indicator before the toast and view updates; the using statement
         // disposes the scope a second time at method exit.
@@ -723,7 +722,7 @@ public class CoursePresenterViewModel : HomePageViewModel, ICourseHost
             return null;
         }
 
-        using var _ = LoadingService.Load();
+        using var _ = IoC.LoadingService.Load();
 
         var course = form.GetCourse();
         var filePath = form.GetFilePath(_authorizationService.GetUserId());
@@ -774,7 +773,7 @@ public class DesignCoursePresenterViewModel : CoursePresenterViewModel
     public DesignCoursePresenterViewModel()
     {
         ConflictNotification = new NotificationToast(
-            NotificationCardType.Conflict,
+            NotificationCardType.Warning,
             Core.Localization.Notifications.Conflict_Generic_Title,
             Core.Localization.Notifications.Conflict_Course_Message)
             .WithPrimaryAction(Core.Localization.Notifications.Conflict_CTA_Primary, () => { });

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Renroza.Core;
 using Renroza.Core.Localization;
-using Notepan.LinkParsers;
 using Renroza.Services;
 
 namespace Renroza.ViewModels

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Renroza.Core;
 using Renroza.Core.Localization;
-using Notepan.LinkParsers;
 using Renroza.WebServer.Services;
 
 namespace Renroza.ViewModels

@@ -442,7 +442,7 @@ ICommand _artistClickedCommand;
         _disposables.Add(this.WhenAnyValue(x => x.SelectedSortOption)
             .Skip(1).Subscribe(async value => await SelectedSortOptionChangedAsync()));
 
-        _notificationBus.Subscribe(OnNotificationsEvent, everyTime: true);
+        _notificationBus.Subscribe(OnNotificationsEvent, broadcastImmediately: true);
         _submissionRecentHistoryStore.Subscribe(SubmissionRecentHistoryChanged);
 
         _libraryService.TablatureLikedChanged += _libraryService_TablatureLikedChanged;
@@ -497,7 +497,7 @@ ICommand _artistClickedCommand;
 
     async Task LoadPageAsync()
     {
-        NoContent.Loading((int)LoadingMessages.MyPublishedTabs);
+        NoContent.Loading();
 
         // The load runs alongside this 500 ms delay, so the loading state stays visible for at
         // least that long and does not flicker on a fast response.
@@ -521,7 +521,7 @@ ICommand _artistClickedCommand;
         UpdatePublishedTabs(apiResult.Content.PublishedTabs, isNewSearch: true);
 
         var pendingSubmissions = apiResult.Content.PendingSubmissions
-            .Select(t => new PublishedTablatureViewModel(t, isMyTabs: true, host: this, clickHost: this));
+            .Select(t => new PublishedTablatureViewModel(t, canUpdate: true, host: this, clickableHost: this));
         PendingSubmissions = new ObservableCollection<PublishedTablatureViewModel>(pendingSubmissions);
         // Pending submissions are numbered from 1 on their own, apart from the paged published
         // list.
@@ -560,7 +560,7 @@ ICommand _artistClickedCommand;
     void UpdatePublishedTabs(TablatureSearchResults searchResults, bool isNewSearch)
     {
         var publishedTabs = searchResults.Results
-            .Select(t => new PublishedTablatureViewModel(t, isMyTabs: true, host: this, clickHost: this))
+            .Select(t => new PublishedTablatureViewModel(t, canUpdate: true, host: this, clickableHost: this))
             .ToList();
         PublishedTabs = new ObservableCollection<PublishedTablatureViewModel>(publishedTabs);
 
@@ -691,7 +691,7 @@ ICommand _artistClickedCommand;
             return;
         }
 
-        var viewModel = new PublishedTablatureViewModel(publishedTablature, isMyTabs: true, host: this, clickHost: this);
+        var viewModel = new PublishedTablatureViewModel(publishedTablature, canUpdate: true, host: this, clickableHost: this);
         if (publishedTablature.IsPendingValidation)
         {
             PendingSubmissions.Insert(0, viewModel);
@@ -734,7 +734,7 @@ ICommand _artistClickedCommand;
     {
         if (parameter is PublishedTablatureViewModel tablature)
         {
-            var downloaded = await _openFileService.DownloadTabLibraryFileAsync(tablature.Id, tablature.GetDefaultFileName(), tablature.IsFree);
+            var downloaded = await _openFileService.DownloadTabLibraryFileAsync(tablature.Id, tablature.GetDefaultFileName(), tablature.IsFree, null);
             if (downloaded)
             {
                 // Assumes a parent with a PersonalTablatures tab; First throws if there is none.
@@ -891,9 +891,9 @@ ICommand _artistClickedCommand;
         {
             switch (args.Type)
             {
-                case ENotificationType.SubmissionApproved:
-                case ENotificationType.SubmissionDeclined:
-                case ENotificationType.UserNotificationsPending:
+                case ENotificationType.User_TablatureSubmitted:
+                case ENotificationType.User_TablatureUpdated:
+                case ENotificationType.User_TablatureDeleted:
                     AddSubmissionsEntries(args.Notifications);
                     break;
             }
@@ -902,9 +902,9 @@ ICommand _artistClickedCommand;
         {
             switch (args.Type)
             {
-                case ENotificationType.SubmissionApproved:
-                case ENotificationType.SubmissionDeclined:
-                case ENotificationType.UserNotificationsPending:
+                case ENotificationType.User_TablatureSubmitted:
+                case ENotificationType.User_TablatureUpdated:
+                case ENotificationType.User_TablatureDeleted:
                     if (TabUpdates is null)
                     {
                         return;
@@ -917,7 +917,7 @@ ICommand _artistClickedCommand;
                         var entry = TabUpdates[i];
                         if (entryIds.Contains(entry.NotificationId))
                         {
-                            if (entry.NotificationType == ENotificationType.SubmissionApproved)
+                            if (entry.NotificationType == ENotificationType.User_TablatureSubmitted)
                             {
                                 TabUpdates.RemoveAt(i);
                             }
@@ -956,7 +956,7 @@ ICommand _artistClickedCommand;
 
         switch (entry.NotificationType)
         {
-            case ENotificationType.SubmissionApproved:
+            case ENotificationType.User_TablatureSubmitted:
                 if (!entry.Seen)
                 {
                     // Only open review page if this is the first time
@@ -964,14 +964,14 @@ ICommand _artistClickedCommand;
                 }
                 break;
 
-            case ENotificationType.SubmissionDeclined:
+            case ENotificationType.User_TablatureUpdated:
                 // Marking as seen is not awaited here, unlike the pending case, so the tablature
                 // opens without waiting for the server.
                 _notificationBus.MarkUserNotificationSeenAsync(entry.NotificationId);
-                await _openFileService.OpenTabLibraryFileAsync(entry.TablatureId, $"{entry.Title} - {entry.Artist}");
+                await _openFileService.OpenTabLibraryFileAsync(entry.TablatureId, $"{entry.Title} - {entry.Artist}", null);
                 break;
 
-            case ENotificationType.UserNotificationsPending:
+            case ENotificationType.User_TablatureDeleted:
                 await _notificationBus.MarkUserNotificationSeenAsync(entry.NotificationId);
                 break;
         }

@@ -81,7 +81,7 @@ public class ResolveConflictViewModel : BaseViewModel, IConflictHost, IDialogCon
             };
             
             // For courses only the content hash can conflict, and keeping both is not offered.
-            if (course.Sha256_State == MetadataState.Conflicted)
+            if (course.Sha256_State == MetadataState.Conflict_PendingDecision)
             {
                 var modifiedLocal = course.FileUpdatedAtUtc.ToLocalTime().ToString(phoneMonthFormat, cultureInfo);
                 var modifiedLocalAgo = GenericHelpers.Ago(course.FileUpdatedAtUtc);
@@ -134,7 +134,7 @@ public class ResolveConflictViewModel : BaseViewModel, IConflictHost, IDialogCon
                     
             // One file can produce up to three items (name, folder, content), and they are
             // resolved independently within the same group.
-            if (file.Name_State == MetadataState.Conflicted)
+            if (file.Name_State == MetadataState.Conflict_PendingDecision)
             {
                 conflictGroup.Conflicts.Add(new()
                 {
@@ -151,7 +151,7 @@ public class ResolveConflictViewModel : BaseViewModel, IConflictHost, IDialogCon
                 });
             }
 
-            if (file.FolderId_State == MetadataState.Conflicted)
+            if (file.FolderId_State == MetadataState.Conflict_PendingDecision)
             {
                 conflictGroup.Conflicts.Add(new()
                 {
@@ -168,7 +168,7 @@ public class ResolveConflictViewModel : BaseViewModel, IConflictHost, IDialogCon
                 });
             }
 
-            if (file.Sha256_State == MetadataState.Conflicted)
+            if (file.Sha256_State == MetadataState.Conflict_PendingDecision)
             {
                 var modifiedLocal = file.FileUpdatedAtUtc.ToLocalTime().ToString(phoneMonthFormat, cultureInfo);
                 var modifiedLocalAgo = GenericHelpers.Ago(file.FileUpdatedAtUtc);

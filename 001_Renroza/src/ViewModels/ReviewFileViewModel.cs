@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Renroza.Core;
 using Renroza.Localization;
-using Renroza.Services.IoC;
+using Renroza.Services;
 
 namespace Renroza.ViewModels;
 
@@ -196,7 +196,7 @@ public class ReviewFileViewModel : PublishFileViewModel
     /// </summary>
     private async Task CopyEmailAsync(object parameter)
     {
-        await Clipboard.CopyAsync(_email);
+        await IoC.Clipboard.CopyAsync(_email);
         CopyEmailSuccess = true;
         await Task.Delay(1000);
         CopyEmailSuccess = false;
@@ -205,7 +205,7 @@ public class ReviewFileViewModel : PublishFileViewModel
     private async Task CopyUserIdAsync(object parameter)
     {
         // Copies the form's Id, not anything taken from the notification.
-        await Clipboard.CopyAsync(this.Id);
+        await IoC.Clipboard.CopyAsync(this.Id);
         CopyIdSuccess = true;
         await Task.Delay(1000);
         CopyIdSuccess = false;

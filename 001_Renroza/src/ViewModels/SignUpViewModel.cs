@@ -219,7 +219,7 @@ public class SignUpViewModel : AuthenticationPageViewModel
         {
             switch (kvp.Key)
             {
-                case global::Renroza.Core.API.SignupField.Username:
+                case global::Renroza.Core.API.SignupField.DisplayName:
                     AddError(nameof(Username), kvp.Value);
                     break;
                 case global::Renroza.Core.API.SignupField.Email:

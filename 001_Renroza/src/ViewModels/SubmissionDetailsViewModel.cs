@@ -57,12 +57,12 @@ public class SubmissionDetailsViewModel : BaseViewModel, IDialogContent
         
         foreach (var notification in notifications)
         {
-            if (notification.Type == ENotificationType.TablatureSubmissionAccepted)
+            if (notification.Type == ENotificationType.User_TablatureSubmissionAccepted)
             {
                 var payload = notification.GetPayload<SubmissionStatusChangedNotification>(JsonContext.Default.SubmissionStatusChangedNotification);
                 allItems.Add(new SubmissionResultViewModel(payload, true));
             }
-            else if (notification.Type == ENotificationType.TablatureSubmissionRejected)
+            else if (notification.Type == ENotificationType.User_TablatureSubmissionRejected)
             {
                 var payload = notification.GetPayload<SubmissionStatusChangedNotification>(JsonContext.Default.SubmissionStatusChangedNotification);
                 allItems.Add(new SubmissionResultViewModel(payload, false));

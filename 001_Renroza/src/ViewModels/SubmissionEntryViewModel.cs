@@ -165,7 +165,7 @@ public class SubmissionEntryViewModel : BaseViewModel
         // For any other type, title, status and tablature id stay unset.
         switch (this.NotificationType)
         {
-            case ENotificationType.TablatureSubmitted:
+            case ENotificationType.User_TablatureSubmitted:
             {
                 Status = "Submitted";
                 IsNewSubmission = true;
@@ -175,7 +175,7 @@ public class SubmissionEntryViewModel : BaseViewModel
                 Locale = notif.Locale ?? "";
                 break;
             }
-            case ENotificationType.TablatureUpdated:
+            case ENotificationType.User_TablatureUpdated:
             {
                 var notif = notification.GetPayload<TablatureUpdatedNotification>(JsonContext.Default.TablatureUpdatedNotification);
                 this.SetValues(notif);
@@ -184,7 +184,7 @@ public class SubmissionEntryViewModel : BaseViewModel
                 Status = "Updated";
                 break;
             }
-            case ENotificationType.TablatureDeleted:
+            case ENotificationType.User_TablatureDeleted:
             {
                 var notif = notification.GetPayload<TablatureDeletedNotification>(JsonContext.Default.TablatureDeletedNotification);
                 this.SetValues(notif);

@@ -197,10 +197,10 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
 
     private List<LibraryTabItem> _tabItems = new()
     {
-        new LibraryTabItem() { Header = Localization.Library.Section_Discover, Tab = TabLibraryPage.Discover },
-        new LibraryTabItem() { Header = Localization.Library.Section_Tablatures, Tab = TabLibraryPage.AllTabs },
-        new LibraryTabItem() { Header = Localization.Library.Section_Artists, Tab = TabLibraryPage.Artists },
-        new LibraryTabItem() { Header = Localization.Library.Section_Community, Tab = TabLibraryPage.Contributors }
+        new LibraryTabItem() { Header = Core.Localization.Library.Section_Discover, Tab = TabLibraryPage.Discover },
+        new LibraryTabItem() { Header = Core.Localization.Library.Section_Tablatures, Tab = TabLibraryPage.AllTabs },
+        new LibraryTabItem() { Header = Core.Localization.Library.Section_Artists, Tab = TabLibraryPage.Artists },
+        new LibraryTabItem() { Header = Core.Localization.Library.Section_Community, Tab = TabLibraryPage.Contributors }
     };
 
     public List<LibraryTabItem> TabItems
@@ -663,7 +663,7 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
             return;
         }
 
-        await AddFilterAsync(filter, TablatureSearchOrigin.TabLibrary);
+        await AddFilterAsync(filter, TablatureSearchOrigin.TablatureClick);
     }
 
     private async Task AuthorClickedAsync(object? parameter)
@@ -680,7 +680,7 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
             return;
         }
 
-        await AddFilterAsync(filter, TablatureSearchOrigin.TabLibrary);
+        await AddFilterAsync(filter, TablatureSearchOrigin.TablatureClick);
     }
 
     private async Task ArtistClickedAsync(object? parameter)
@@ -697,7 +697,7 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
             return;
         }
 
-        await AddFilterAsync(filter, TablatureSearchOrigin.TabLibrary);
+        await AddFilterAsync(filter, TablatureSearchOrigin.TablatureClick);
     }
 
     private async Task ScaleClickedAsync(object? parameter)
@@ -714,7 +714,7 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
             return;
         }
 
-        await AddFilterAsync(filter, TablatureSearchOrigin.TabLibrary);
+        await AddFilterAsync(filter, TablatureSearchOrigin.TablatureClick);
     }
 
     /// <summary>
@@ -924,7 +924,7 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
 
             if (!apiResult.IsSuccess)
             {
-                apiResult.Notify(NoResultAction.Toast);
+                apiResult.Notify();
                 return;
             }
             //fetch full data
@@ -1250,7 +1250,7 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
         if (searchText != _lastSearchText)
         {
             _lastSearchText = searchText;
-            await SearchAsync(p => p.SearchText = searchText, TablatureSearchOrigin.Empty);
+            await SearchAsync(p => p.SearchText = searchText, TablatureSearchOrigin.SearchBar);
         }
     }
 
@@ -1286,7 +1286,7 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
 
     public async Task RemoveFilterAsync(Filter filter)
     {
-        await SearchAsync(p => p.RemoveFilter(filter), TablatureSearchOrigin.SearchResultsPage);
+        await SearchAsync(p => p.RemoveFilter(filter), TablatureSearchOrigin.Facet);
     }
 
     public async Task RemoveActiveFilterAsync(ActiveFilter filter)
@@ -1320,7 +1320,7 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
             {
                 p.RemoveFilter(filter.Filter);
             }
-        }, TablatureSearchOrigin.SearchResultsPage);
+        }, TablatureSearchOrigin.Facet);
     }
 
     private async Task SearchAsync(Action<TablatureSearchParams> action, TablatureSearchOrigin origin, string? header = null)
@@ -1415,5 +1415,20 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
         CurrentPageName = results.PageHeader;
         ShowBackButton = NavigationStack.Count > 0;
         ScrollToTop();
+    }
+}
+
+/// <summary>
+/// Sample library for the designer: the dummy service's filters and a few discover rows, with no
+/// service behind it.
+/// </summary>
+public class DesignTabLibraryViewModel : TabLibraryViewModel
+{
+    public DesignTabLibraryViewModel()
+    {
+        var library = new DummyLibrarySearchService().GetLibraryData().Content!;
+        Filters = library.Filters.Where(f => f.Filters.Count > 0).Select(c => new FilterCategoryViewModel(c)).ToList();
+        DiscoverSections = [new DesignDiscoverSectionViewModel(), new DesignDiscoverSectionViewModel_Filters(), new DesignDiscoverDifficultySection()];
+        CurrentPageName = Core.Localization.Library.Section_Discover;
     }
 }

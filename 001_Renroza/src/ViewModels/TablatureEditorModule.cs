@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Renroza.Core.Models;
+using Renroza.UndoRedo;
 
 namespace Renroza.ViewModels;
 
@@ -68,6 +68,7 @@ public abstract class TablatureEditorModule : BaseViewModel
     protected EditorCommand EditorCommand(Func<object?, Task> execute) => new(execute, Editor);
     protected EditorCommand EditorCommand(Action<object?> execute) => new(execute, Editor);
     protected EditorCommand EditorCommand(Action execute) => new(execute, Editor);
+    protected EditorCommand<T> EditorCommand<T>(Action<T> execute) => new(execute, Editor);
 
     protected void Focus() => Editor.Focus();
 

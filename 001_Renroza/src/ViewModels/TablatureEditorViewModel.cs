@@ -9,12 +9,9 @@ using Avalonia;
 using Avalonia.Controls;
 using DynamicData;
 using Renroza.Core;
-using Renroza.Helpers;
 using Renroza.Localization;
 using Renroza.Services;
 using Renroza.Services.Handpan;
-using Renroza.Views.Modals;
-using ScaleEditor.Helpers;
 using Editor = Renroza.Localization.Editor;
 
 namespace Renroza.ViewModels;
@@ -850,7 +847,7 @@ public class TablatureEditorViewModel : MainContentViewModel
         Playback.StopPlayback();
         Edition.Activate();
 
-        var useRenrozaNotation = _appSettings.Get(s => s.UseRenrozaNotationConvention);
+        var useRenrozaNotation = _appSettings.Get(s => s.UseNotepanNotationConvention);
         UpdatePercussiveSoundsTags(useRenrozaNotation);
         
         _appSettings.NotationConventionChanged += NotationConventionChanged;

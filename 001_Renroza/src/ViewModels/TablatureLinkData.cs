@@ -6,14 +6,8 @@ using Avalonia.Platform.Storage;
 using Avalonia.VisualTree;
 using Renroza.Core.Localization;
 using Renroza.Services;
-using Renroza.Services.NativeInterop;
 using Renroza.ViewModels;
 using Renroza.Views;
-using Renroza.Views.AudioPlayers;
-using Renroza.Views.Dialogs;
-using Renroza.Views.Dialogs.Player;
-using Renroza.Views.Dialogs.Singles;
-using Renroza.Views.UserPanels;
 using ReactiveUI;
 
 namespace Renroza.ViewModels

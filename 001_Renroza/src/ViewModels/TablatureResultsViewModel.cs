@@ -15,7 +15,7 @@ public class TablatureResultsViewModel : TabLibraryPageViewModel, IPaginationHos
     /// <summary>
     /// Static, so the last chosen sort is shared by every results page in the process.
     /// </summary>
-    public static TablatureSortOption LastSortOption = TablatureSortOption.MostDownloaded;
+    public static TablatureSortOption LastSortOption = TablatureSortOption.MostPopular;
 
     TablatureSearchResults _searchResults;
     TablatureResultsContext _context;
@@ -44,7 +44,7 @@ public class TablatureResultsViewModel : TabLibraryPageViewModel, IPaginationHos
     public TablatureResultsViewModel(TabLibraryViewModel library, ILibraryService searchService, TablatureSearchParams searchParams, TablatureResultsContext context, string? header = null)
     {
         _searchService = searchService;
-        PageHeader = header ?? Localization.Library.SearchResults;
+        PageHeader = header ?? Core.Localization.Library.SearchResults;
         Library = library;
         Context = context;
         SearchParams = searchParams;
@@ -60,19 +60,19 @@ public class TablatureResultsViewModel : TabLibraryPageViewModel, IPaginationHos
 
     public override async Task InitializeAsync()
     {
-        await SearchAsync(true, TablatureSearchOrigin.LibraryLoading);
+        await SearchAsync(true, TablatureSearchOrigin.TablaturesPage);
     }
 
     public async Task SelectPageAsync(int pageIndex)
     {
         SearchParams.PageIndex = pageIndex;
-        await SearchAsync(false, TablatureSearchOrigin.ResultPagination);
+        await SearchAsync(false, TablatureSearchOrigin.PageNavigation);
         Library.ScrollToTop();
     }
 
     protected override async Task InternalRefreshAsync()
     {
-        await SearchAsync(false, TablatureSearchOrigin.LibraryLoading);
+        await SearchAsync(false, TablatureSearchOrigin.TablaturesPage);
     }
 
     /// <summary>
@@ -94,7 +94,7 @@ public class TablatureResultsViewModel : TabLibraryPageViewModel, IPaginationHos
         {
             SearchParams.SortOption = SelectedTablatureSortOption.Option;
         }
-        _ = SearchAsync(true, TablatureSearchOrigin.SortOptionUpdated);
+        _ = SearchAsync(true, TablatureSearchOrigin.SortOptionChanged);
     }
 
     /// <summary>
@@ -155,8 +155,8 @@ public class TablatureResultsViewModel : TabLibraryPageViewModel, IPaginationHos
             }
             // Zero and one both use the singular text.
             HeaderText = searchResults.TotalCount <= 1
-                                       ? string.Format(Localization.Library.TablatureCount_Singular, searchResults.TotalCount)
-                                       : string.Format(Localization.Library.TablatureCount_Plural, searchResults.TotalCount);
+                                       ? string.Format(Core.Localization.Library.TablatureCount_Singular, searchResults.TotalCount)
+                                       : string.Format(Core.Localization.Library.TablatureCount_Plural, searchResults.TotalCount);
 
             Library.TransposeSearchResults(this);
         }
@@ -265,7 +265,7 @@ public class DesignTablatureResultsViewModel : TablatureResultsViewModel
             new DesignPublishedTablatureViewModel(),
             new DesignPublishedTablatureViewModel
             {
-                Difficulty = Difficulty.Beginner
+                Difficulty = Difficulty.Easy
             },
             new DesignPublishedTablatureViewModel(),
 
@@ -283,7 +283,7 @@ public class DesignTablatureResultsViewModel : TablatureResultsViewModel
             },
             new DesignPublishedTablatureViewModel
             {
-                Difficulty = Difficulty.Medium
+                Difficulty = Difficulty.Intermediate
             },
             new DesignPublishedTablatureViewModel(),
 
@@ -303,9 +303,9 @@ public class DesignTablatureResultsViewModel : TablatureResultsViewModel
         [
             new ActiveFilter("Search text"),
             new ActiveFilter(new Filter(FilterType.Author, "", "Lena Holt")),
-            new ActiveFilter(new Filter(FilterType.Journal, "", "Notepan")),
-            new ActiveFilter(new Filter(FilterType.Tag, "", "Rock")),
-            new ActiveFilter(new Filter(FilterType.Tag, "", "Zen")),
+            new ActiveFilter(new Filter(FilterType.AuthorType, "", "Notepan")),
+            new ActiveFilter(new Filter(FilterType.Category, "", "Rock")),
+            new ActiveFilter(new Filter(FilterType.Category, "", "Zen")),
             new ActiveFilter(new Filter(FilterType.Difficulty, "", "Easy")),
             new ActiveFilter(new Filter(FilterType.Scale, "", "D Kurd 10")),
             ActiveFilter.ResetFilter

@@ -5,9 +5,8 @@ using System.Text.Json.Serialization;
 using System.Threading.Tasks;
 using Renroza.Core;
 using Renroza.Core.Localization;
-using Renroza.Core.Localization.Controls;
-using Renroza.Core.Tablature;
 using Renroza.Localization;
+using Renroza.UndoRedo;
 
 namespace Renroza.ViewModels;
 

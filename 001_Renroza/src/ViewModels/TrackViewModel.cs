@@ -5,7 +5,6 @@ using System.Linq;
 using Avalonia;
 using Renroza.Core;
 using Renroza.Localization;
-using Notepan.Models;
 using Renroza.UndoRedo;
 using ReactiveUI;
 
@@ -189,7 +188,7 @@ public class TrackViewModel : BaseViewModel, ISnapshot<TrackSnapshot>, ISnapshot
 
     public bool IsValidNotation(Core.ENotation notation)
     {
-        return notation == ENotation.Silence || NotationToVisual_NoteNumber.ContainsKey(notation);
+        return notation == ENotation.None || NotationToVisual_NoteNumber.ContainsKey(notation);
     }
 
     public int GetNoteAnimationId(EHandpanPart part)

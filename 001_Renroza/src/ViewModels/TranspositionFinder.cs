@@ -8,7 +8,7 @@ namespace Renroza.ViewModels;
 
 /// <summary>
 /// Holds either a new notation or a desired note. The note constructor also sets the notation to
-/// FrenchPitch.
+/// None, so the tablature note keeps only the desired note.
 /// </summary>
 public class NoteTranspositionResult
 {
@@ -29,7 +29,7 @@ public class NoteTranspositionResult
     public NoteTranspositionResult(MusicNote desiredNote)
     {
         DesiredNote = desiredNote;
-        NewNotation = ENotation.FrenchPitch;
+        NewNotation = ENotation.None;
     }
 }
 

@@ -64,7 +64,7 @@ public class NoteTranspositionData
     /// </summary>
     public static NoteTranspositionData DeleteItem()
     {
-        return new NoteTranspositionData(Renroza.Core.Localization.Common.Delete) { Notation = ENotation.n0_Delete };
+        return new NoteTranspositionData(Renroza.Core.Localization.Common.Delete) { Notation = ENotation.None };
     }
 }
 
@@ -192,7 +192,7 @@ public class TranspositionPageViewModel : BaseViewModel, IDialogContent
         if (sharps == flats)
         {
             var allNotes = NewNotes.Select(n => n.Note).ToHashSet();
-            var foundItem = NewNotes.FirstOrDefault(n => n.Notation == ENotation.n51_Ding);
+            var foundItem = NewNotes.FirstOrDefault(n => n.Notation == ENotation.Ding);
             NewNotesUseSharp = MusicStatics.UseSharp(
                 allNotes,
                 foundItem?.Note,
@@ -406,7 +406,7 @@ public class TranspositionViewModel : BaseViewModel
         for (int i = 0; i < Notes.Count; i++)
         {
             if (Notes[i].SelectedNote != null &&
-                Notes[i].SelectedNote.Notation != ENotation.n0_Delete)
+                Notes[i].SelectedNote.Notation != ENotation.None)
             {
                 timesPlayedSum += _parent.SourceNotes[i].TimesPlayed;
                 notesTransposedCount++;
@@ -502,7 +502,7 @@ public class TransposedNoteViewModel : BaseViewModel
         DesiredNote = desiredNote;
         SourceNotation = sourceNotation;
         // Empty when a matching note was found, so the view shows nothing extra.
-        DesiredNoteDisplayName = DesiredNote?.GetNoteDisplayName(StaticSettings.NoteNameConvention) ?? String.Empty;
+        DesiredNoteDisplayName = DesiredNote?.GetNoteDisplayName(Services.IoC.Get<EditorSettingsViewModel>().NoteNameConvention) ?? String.Empty;
         AddValueChangedHandler(nameof(SelectedNote), () => { _transposition.ChildNoteChanged(); });
     }
 

@@ -1,6 +1,5 @@
 using Renroza.Core;
 using Renroza.Core.Localization;
-using Notepan.Models;
 using Renroza.Services;
 using Renroza.Services.Notification;
 using Renroza.WebServer.Services;
@@ -61,9 +60,9 @@ namespace Renroza.ViewModels
 
             // Starting an edit in one field cancels the other two, so only one account field is
             // ever in edit mode.
-            Email.EditStarted = () => { Username.CancelEdit(); Password.CancelEdit(); };
-            Username.EditStarted = () => { Email.CancelEdit(); Password.CancelEdit(); };
-            Password.EditStarted = () => { Username.CancelEdit(); Email.CancelEdit(); };
+            Email.EditStarted = () => { Username.CancelEdit(null); Password.CancelEdit(null); };
+            Username.EditStarted = () => { Email.CancelEdit(null); Password.CancelEdit(null); };
+            Password.EditStarted = () => { Username.CancelEdit(null); Email.CancelEdit(null); };
             _userManager.UserUpdated += OnUserUpdated;
             _notificationBus.Subscribe(OnNotificationsEvent, true);
 
@@ -546,9 +545,9 @@ namespace Renroza.ViewModels
             {
                 switch (args.Type)
                 {
-                    case ENotificationType.PaymentFailure_GenericIssue:
-                    case ENotificationType.PaymentFailure_CheckoutDeclined:
-                    case ENotificationType.PaymentFailure_NetworkError:
+                    case ENotificationType.User_PaymentFailed_PendingPaymentMethodUpdate:
+                    case ENotificationType.User_PaymentFailed_SubscriptionCancelled:
+                    case ENotificationType.User_PaymentFailed_OneTimePayment:
                         {
                             NotificationDto notification = args.Notifications
                                 .OrderByDescending(n => n.CreatedAt)
@@ -567,9 +566,9 @@ namespace Renroza.ViewModels
             {
                 switch (args.Type)
                 {
-                    case ENotificationType.PaymentFailure_GenericIssue:
-                    case ENotificationType.PaymentFailure_CheckoutDeclined:
-                    case ENotificationType.PaymentFailure_NetworkError:
+                    case ENotificationType.User_PaymentFailed_PendingPaymentMethodUpdate:
+                    case ENotificationType.User_PaymentFailed_SubscriptionCancelled:
+                    case ENotificationType.User_PaymentFailed_OneTimePayment:
                         // Clears the banner only when the batch marked seen contains the
                         // notification currently held. Seen events for other payment notifications
                         // leave it in place.
@@ -592,7 +591,7 @@ namespace Renroza.ViewModels
             }
             switch(_paymentNotification.Type)
             {
-                case ENotificationType.PaymentFailure_GenericIssue:
+                case ENotificationType.User_PaymentFailed_PendingPaymentMethodUpdate:
                     // This banner appears only for an auto-renewed subscription. For any other
                     // plan, Notification keeps whatever value it already had rather than being
                     // cleared.
@@ -603,11 +602,11 @@ namespace Renroza.ViewModels
                             .WithSecondaryCommand(UserAccount.AccountNotification_LastPaymentFailed_CancelSubscription, CancelPastDueSubscriptionAsync);
                     }
                     break;
-                case ENotificationType.PaymentFailure_CheckoutDeclined:
+                case ENotificationType.User_PaymentFailed_SubscriptionCancelled:
                     Notification = new AccountNotification(UserAccount.AccountNotification_SubscriptionCancelled_Label, UserAccount.AccountNotification_SubscriptionCancelled)
                         .WithPrimaryCommand(UserAccount.AccountNotification_Dismiss, DismissNotificationAsync);
                     break;
-                case ENotificationType.PaymentFailure_NetworkError:
+                case ENotificationType.User_PaymentFailed_OneTimePayment:
                     Notification = new AccountNotification(UserAccount.AccountNotification_OneTimePaymentFailed_Label, UserAccount.AccountNotification_OneTimePaymentFailed)
                         .WithPrimaryCommand(UserAccount.AccountNotification_OneTimePaymentFailed_CTA, PurchaseLifetimeAccessAsync)
                         .WithSecondaryCommand(UserAccount.AccountNotification_Dismiss, DismissNotificationAsync);
@@ -702,23 +701,23 @@ namespace Renroza.ViewModels
             SetCurrentPlan(currentPlan, isAutoRenewed, expirationDate, trialDays, subscriptionAmount);
         }
 
-        protected void SetCurrentPlan(PremiumPlan currentPlan, bool isAutoRenewed, DateTime expirationDate, int trialDays, int subscriptionAmount)
+        protected void SetCurrentPlan(PremiumPlan currentPlan, bool isAutoRenewed, DateTime expirationDate = default, int trialDays = 0, int subscriptionAmount = 0)
         {
             CurrentPlan = PricingHelpers.GetPlanName(currentPlan);
             CurrentPlanDetails = PricingHelpers.GetExpirationDetails(currentPlan, expirationDate, isAutoRenewed);
-            // True for every plan without auto-renewal, including None and LifetimeAccess, not
+            // True for every plan without auto-renewal, including FreeAccount and LifetimeAccess, not
             // only for cancelled subscriptions.
             SubCancelsAtPeriodEnd = !isAutoRenewed;
             // PricingTable is null until LoadPageAsync succeeds, so plan changes made before that
             // are not reflected in a table yet.
             PricingTable?.SelectCurrentPlan(currentPlan);
 
-            // Set to true up front; only the None case turns it off, so Trial, Monthly, Yearly and
-            // LifetimeAccess all count as premium.
+            // Set to true up front; only the FreeAccount case turns it off, so the trial, both
+            // subscriptions and LifetimeAccess all count as premium.
             HasPremium = true;
             switch (currentPlan)
             {
-                case PremiumPlan.None:
+                case PremiumPlan.FreeAccount:
                     // A trial is offered only when trialDays is positive. Zero or a negative count
                     // hides both the button and its description.
                     CanStartTrial = trialDays > 0;
@@ -729,7 +728,7 @@ namespace Renroza.ViewModels
                     HasPremium = false;
                     break;
 
-                case PremiumPlan.Trial:
+                case PremiumPlan.TrialPeriod:
                     CanStartTrial = false;
                     CanManageSubscription = false;
                     CanChangePlan = true;
@@ -737,8 +736,8 @@ namespace Renroza.ViewModels
                     SubscriptionDetails = "";
                     break;
 
-                case PremiumPlan.Monthly:
-                case PremiumPlan.Yearly:
+                case PremiumPlan.MonthlySubscription:
+                case PremiumPlan.AnnualSubscription:
                     CanStartTrial = false;
                     CanManageSubscription = true;
                     CanChangePlan = true;
@@ -787,7 +786,7 @@ namespace Renroza.ViewModels
                 Content = new MessageViewModel(Localization.Shared.Settings_Language_ConfirmMessage),
                 HasCancelButton = false
             };
-            _ = _dialogManager.Show(viewModel);
+            _dialogManager.Show(viewModel);
         }
     } // UserAccountViewModel
 } // Notepan.ViewModels

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Renroza.Core;
+using Renroza.Services;
 
 namespace Renroza.ViewModels;
 
@@ -71,7 +72,7 @@ public class NoteNameVisualNotation : VisualNotation
         if (_musicNote != null)
         {
             // The octave number goes in the subscript.
-            Main = MusicStatics.GetNoteDisplayName(_musicNote.Note, StaticSettings.NoteNameConvention);
+            Main = MusicStatics.GetNoteDisplayName(_musicNote.Note, IoC.Get<EditorSettingsViewModel>().NoteNameConvention);
             Subscript = _musicNote.Octave.ToString();
         }
     }

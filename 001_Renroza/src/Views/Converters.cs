@@ -32,7 +32,7 @@ public static class Converters
 	public static readonly IValueConverter Expanded = new FuncValueConverter<bool?, double>(x => x.HasValue && x.Value ? double.NaN : 0d);
 	public static readonly IValueConverter ToUppercase = new FuncValueConverter<string, string>(x => x.ToUpper());
 	public static readonly IValueConverter Loaded = new FuncValueConverter<PageLoadStatus, bool>(x => x == PageLoadStatus.Loaded);
-	public static readonly IValueConverter LoadedOrLoading = new FuncValueConverter<PageLoadStatus, bool>(x => x == PageLoadStatus.Created || x == PageLoadStatus.Loading);
+	public static readonly IValueConverter LoadedOrLoading = new FuncValueConverter<PageLoadStatus, bool>(x => x == PageLoadStatus.Loaded || x == PageLoadStatus.Loading);
 	/// <summary>
 	/// This maps a 0-100 percentage onto the 0-1 range, so 75 becomes 0.75.
 	/// </summary>

@@ -85,8 +85,8 @@ namespace Renroza.Views
         }
 
         public static GeometryDrawing? GetNoteBackground(Rect cellBounds, TablatureNote note){
-            // A Black background means no background is drawn, so nothing is returned.
-            if(note.Background == Renroza.Core.NotepanColor.Black)
+            // A note without a fill colour gets no background drawing.
+            if(note.Background == Renroza.Core.RenrozaColor.None)
                 return null;
             IBrush? noteBrush = DrawingHelpers.GetNoteBackgroundBrush(note.Background);
 
@@ -104,31 +104,31 @@ namespace Renroza.Views
         /// Theme brushes come from application resources. A missing resource, or one that is not a
         /// brush, gives null.
         /// </summary>
-        private static IBrush? GetNoteBackgroundBrush(Renroza.Core.NotepanColor background){
+        private static IBrush? GetNoteBackgroundBrush(Renroza.Core.RenrozaColor background){
             switch(background){
-                case Renroza.Core.NotepanColor.Black:
+                case Renroza.Core.RenrozaColor.None:
                     return null;
-                case Renroza.Core.NotepanColor.Blue:
+                case Renroza.Core.RenrozaColor.Blue:
                     return Application.Current.FindResource("NoteBackgroundBlue") as IBrush;
-                case Renroza.Core.NotepanColor.Orange:
+                case Renroza.Core.RenrozaColor.Orange:
                     return Application.Current.FindResource("NoteBackgroundOrange") as IBrush;
-                case Renroza.Core.NotepanColor.Red:
+                case Renroza.Core.RenrozaColor.Red:
                     return Application.Current.FindResource("NoteBackgroundRed") as IBrush;
-                case Renroza.Core.NotepanColor.Grey:
+                case Renroza.Core.RenrozaColor.Grey:
                     return Application.Current.FindResource("NoteBackgroundGrey") as IBrush;
-                case Renroza.Core.NotepanColor.Green:
+                case Renroza.Core.RenrozaColor.Green:
                     return Application.Current.FindResource("NoteBackgroundGreen") as IBrush;
-                case Renroza.Core.NotepanColor.White:
+                case Renroza.Core.RenrozaColor.Black:
                     return Brushes.Black;
-                case Renroza.Core.NotepanColor.LightBlue:
+                case Renroza.Core.RenrozaColor.LightBlue:
                     return Application.Current.FindResource("NoteBackgroundLightBlue") as IBrush;
-                case Renroza.Core.NotepanColor.LightOrange:
+                case Renroza.Core.RenrozaColor.LightOrange:
                     return Application.Current.FindResource("NoteBackgroundLightOrange") as IBrush;
-                case Renroza.Core.NotepanColor.LightRed:
+                case Renroza.Core.RenrozaColor.LightRed:
                     return Application.Current.FindResource("NoteBackgroundLightRed") as IBrush;
-                case Renroza.Core.NotepanColor.LightGrey:
+                case Renroza.Core.RenrozaColor.LightGrey:
                     return Application.Current.FindResource("NoteBackgroundLightGrey") as IBrush;
-                case Renroza.Core.NotepanColor.LightGreen:
+                case Renroza.Core.RenrozaColor.LightGreen:
                     return Application.Current.FindResource("NoteBackgroundLightGreen") as IBrush;
             }
             return null;
@@ -142,8 +142,9 @@ namespace Renroza.Views
         /// </summary>
         public static void Initialize()
         {
-            var font = new FontFamily(new Uri("avares://Notepan/Assets/Fonts/Nunito/Nunito-Regular.ttf"), "#Nunito");
-            var name = new Typeface("resm:Notepan.Assets.Fonts.Nunito.Nunito-Regular.ttf");
+            // The font files are not shipped with the sources: the family falls back to the default font.
+            var font = new FontFamily("avares://Notepan/Assets/Fonts#Nunito, $Default");
+            var name = new Typeface(font);
 
             customTypefaces = new Dictionary<string, CustomTypeface> {
                 { "Default", new CustomTypeface(Typeface.Default, 630, 000)},

@@ -23,11 +23,11 @@ public partial class LocalFileView
         var backgroundBorder = new Border { Name = "backgroundBorder" }.RegisterInNameScope(nameScope);
         // The border takes corner radius, background, border and padding from the templated
         // control, so styles set on the row reach the visible chrome.
-        backgroundBorder.Bind(Border.CornerRadiusProperty, new TemplateBinding(TemplatedControl.CornerRadiusProperty));
-        backgroundBorder.Bind(Border.BackgroundProperty, new TemplateBinding(TemplatedControl.BackgroundProperty));
-        backgroundBorder.Bind(Border.BorderThicknessProperty, new TemplateBinding(TemplatedControl.BorderThicknessProperty));
-        backgroundBorder.Bind(Border.BorderBrushProperty, new TemplateBinding(TemplatedControl.BorderBrushProperty));
-        backgroundBorder.Bind(Decorator.PaddingProperty, new TemplateBinding(TemplatedControl.PaddingProperty));
+        backgroundBorder.Bind(Border.CornerRadiusProperty, new TemplateBinding(TemplatedControl.CornerRadiusProperty).ProvideValue());
+        backgroundBorder.Bind(Border.BackgroundProperty, new TemplateBinding(TemplatedControl.BackgroundProperty).ProvideValue());
+        backgroundBorder.Bind(Border.BorderThicknessProperty, new TemplateBinding(TemplatedControl.BorderThicknessProperty).ProvideValue());
+        backgroundBorder.Bind(Border.BorderBrushProperty, new TemplateBinding(TemplatedControl.BorderBrushProperty).ProvideValue());
+        backgroundBorder.Bind(Decorator.PaddingProperty, new TemplateBinding(TemplatedControl.PaddingProperty).ProvideValue());
 
         // Columns: fixed 46 for the checkbox, then name, preview and date share the rest 5:3:2,
         // and 34 is fixed for the options button. At 1000 px left over, that gives 500, 300 and
@@ -56,24 +56,24 @@ public partial class LocalFileView
         // ZIndex 2 keeps the name editor above the folder line in the same grid cell area while it
         // is being edited.
         var editableName = new EditableName { ZIndex = 2 };
-        editableName.Bind(TemplatedControl.ForegroundProperty, new TemplateBinding(TemplatedControl.ForegroundProperty));
+        editableName.Bind(TemplatedControl.ForegroundProperty, new TemplateBinding(TemplatedControl.ForegroundProperty).ProvideValue());
         // The editor's text box follows the row foreground too, so typed text matches the shown
         // name.
-        editableName.Bind(EditableName.TextBoxForegroundProperty, new TemplateBinding(TemplatedControl.ForegroundProperty));
+        editableName.Bind(EditableName.TextBoxForegroundProperty, new TemplateBinding(TemplatedControl.ForegroundProperty).ProvideValue());
         editableName.FontWeight = FontWeight.Bold;
         nameGrid.Children.Add(editableName);
 
         var folderText = new TextBlock { TextTrimming = TextTrimming.CharacterEllipsis };
         Grid.SetRow(folderText, 1);
-        folderText.Bind(TextBlock.ForegroundProperty, new TemplateBinding(SecondaryForegroundProperty));
-        // The folder line shows only when ShowFolder is true and FolderName is not null or empty;
+        folderText.Bind(TextBlock.ForegroundProperty, new TemplateBinding(SecondaryForegroundProperty).ProvideValue());
+        // The folder line shows only when ShowFolderName is true and FolderName is not null or empty;
         // either alone hides it.
         folderText.Bind(Visual.IsVisibleProperty, new MultiBinding
         {
             Converter = BoolConverters.And,
             Bindings =
             {
-                new Binding("ShowFolder"),
+                new Binding("ShowFolderName"),
                 new Binding("FolderName") { Converter = StringConverters.IsNotNullOrEmpty }
             }
         });
@@ -100,9 +100,9 @@ public partial class LocalFileView
         nameGrid.Children.Add(folderText);
 
         var previewText = new TextBlock();
-        previewText.Bind(TextBlock.TextProperty, new Binding("Preview"));
-        previewText.Bind(TextBlock.ForegroundProperty, new TemplateBinding(SecondaryForegroundProperty));
-        previewText.Bind(ToolTip.ServiceEnabledProperty, new Binding("ShowPreviewToolTip"));
+        previewText.Bind(TextBlock.TextProperty, new Binding("ScaleShort"));
+        previewText.Bind(TextBlock.ForegroundProperty, new TemplateBinding(SecondaryForegroundProperty).ProvideValue());
+        previewText.Bind(ToolTip.ServiceEnabledProperty, new Binding("ShowScaleTooltip"));
         ToolTip.SetPlacement(previewText, PlacementMode.AnchorAndGravity);
         ToolTip.SetShowDelay(previewText, 200);
         ToolTip.SetVerticalOffset(previewText, 32);
@@ -119,19 +119,19 @@ public partial class LocalFileView
         Grid.SetColumn(previewText, 2);
 
         var previewToolTip = new TextBlock();
-        previewToolTip.Bind(TextBlock.TextProperty, new Binding("FullPreview"));
+        previewToolTip.Bind(TextBlock.TextProperty, new Binding("Scale"));
         previewToolTip.TextWrapping = TextWrapping.Wrap;
         previewToolTip.MaxWidth = 500;
-        // The tooltip shows FullPreview wrapped to at most 500 px, while the row shows the trimmed
-        // Preview; ShowPreviewToolTip can turn it off.
+        // The tooltip shows Scale wrapped to at most 500 px, while the row shows the trimmed
+        // ScaleShort; ShowScaleTooltip can turn it off.
         ToolTip.SetTip(previewText, previewToolTip);
         grid.Children.Add(previewText);
 
         var dateText = new TextBlock();
-        dateText.Bind(TextBlock.ForegroundProperty, new TemplateBinding(SecondaryForegroundProperty));
+        dateText.Bind(TextBlock.ForegroundProperty, new TemplateBinding(SecondaryForegroundProperty).ProvideValue());
         dateText.TextTrimming = TextTrimming.CharacterEllipsis;
         dateText.Margin = new Thickness(0, 0, 10, 0);
-        dateText.Bind(TextBlock.TextProperty, new Binding("LastModified") { Converter = Converters.DateToAgo });
+        dateText.Bind(TextBlock.TextProperty, new Binding("LastActivity") { Converter = Converters.DateToAgo });
         dateText.VerticalAlignment = VerticalAlignment.Center;
         Grid.SetColumn(dateText, 3);
         grid.Children.Add(dateText);
@@ -151,18 +151,18 @@ public partial class LocalFileView
             ShowMode = FlyoutShowMode.Transient,
             Placement = PlacementMode.BottomEdgeAlignedRight
         };
-        optionsFlyout.Items.Add(CreateMenuItem(Common.Open, "Owner.OpenCommand", true));
-        // Rename binds to the item's own command and takes no parameter; the others bind to Owner
+        optionsFlyout.Items.Add(CreateMenuItem(Common.Open, "FileActions.OpenFileCommand", true));
+        // Rename binds to the item's own command and takes no parameter; the others bind to FileActions
         // commands and get the item as their parameter.
         optionsFlyout.Items.Add(CreateMenuItem(Common.Rename, "RenameCommand", false));
-        optionsFlyout.Items.Add(CreateMenuItem(Common.Duplicate, "Owner.DuplicateCommand", true));
-        optionsFlyout.Items.Add(CreateMenuItem(Common.MoveToFolder, "Owner.MoveToFolderCommand", true));
+        optionsFlyout.Items.Add(CreateMenuItem(Common.Duplicate, "FileActions.DuplicateFileCommand", true));
+        optionsFlyout.Items.Add(CreateMenuItem(Common.MoveToFolder, "FileActions.MoveFileCommand", true));
         // A header of "-" renders as a separator.
         optionsFlyout.Items.Add(new MenuItem { Header = "-" });
-        optionsFlyout.Items.Add(CreateMenuItem(MyTabs.MoreOptions_Publish, "Owner.PublishCommand", true));
-        optionsFlyout.Items.Add(CreateMenuItem(MyTabs.MoreOptions_Export, "Owner.ExportCommand", true));
+        optionsFlyout.Items.Add(CreateMenuItem(MyTabs.MoreOptions_Publish, "FileActions.PublishFileCommand", true));
+        optionsFlyout.Items.Add(CreateMenuItem(MyTabs.MoreOptions_Export, "FileActions.ExportFileCommand", true));
         optionsFlyout.Items.Add(new MenuItem { Header = "-" });
-        var deleteItem = CreateMenuItem(Common.Delete, "Owner.DeleteCommand", true);
+        var deleteItem = CreateMenuItem(Common.Delete, "FileActions.DeleteFileCommand", true);
         deleteItem.Classes.Add("red");
         optionsFlyout.Items.Add(deleteItem);
 

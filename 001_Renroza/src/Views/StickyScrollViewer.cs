@@ -66,9 +66,14 @@ namespace Renroza.Views
         protected override void OnApplyTemplate(TemplateAppliedEventArgs e)
         {
             base.OnApplyTemplate(e);
+            // The wheel over the pinned header scrolls the content under it.
+            if (_stickyBorder != null)
+                _stickyBorder.PointerWheelChanged -= _stickyBorder_PointerWheelChanged;
+            _stickyBorder = e.NameScope.Get<Border>("PART_StickyBorder");
+            _stickyBorder.PointerWheelChanged += _stickyBorder_PointerWheelChanged;
         }
 
-        void _stickyBorder_PointerWheelChanged(object sender, PointerWheelEventArgs e)
+        void _stickyBorder_PointerWheelChanged(object? sender, PointerWheelEventArgs e)
         {
             e.Handled = true;
             var offset = Offset.Y - e.Delta.Y * 50;
@@ -86,7 +91,7 @@ namespace Renroza.Views
             // A new transform is only built when the clamped value actually changes.
             if (translation != _currentTranslation)
             {
-                // Requires _stickyBorder to be set before any scroll happens.
+                // The template's PART_StickyBorder.
                 _stickyBorder.RenderTransform = new TranslateTransform(0, -translation);
                 _currentTranslation = translation;
             }
@@ -106,6 +111,6 @@ namespace Renroza.Views
             }
         }
 
-        Border _stickyBorder;
+        Border _stickyBorder = null!;
     }
 }

@@ -12,8 +12,8 @@ namespace Renroza.Views
         public static readonly StyledProperty<string> TextProperty =
             AvaloniaProperty.Register<Tag, string>(nameof(Text));
         
-        public static readonly StyledProperty<NotepanColor> ColorProperty =
-            AvaloniaProperty.Register<Tag, NotepanColor>(nameof(Color), NotepanColor.None);
+        public static readonly StyledProperty<RenrozaColor> ColorProperty =
+            AvaloniaProperty.Register<Tag, RenrozaColor>(nameof(Color), RenrozaColor.None);
 
         public static readonly StyledProperty<bool> IsClickableProperty =
             AvaloniaProperty.Register<Tag, bool>(nameof(IsClickable));
@@ -30,9 +30,9 @@ namespace Renroza.Views
             set => SetValue(TextProperty, value);
         }
 
-        public NotepanColor Color
+        public RenrozaColor Color
         {
-            get => GetValue<NotepanColor>(ColorProperty);
+            get => GetValue<RenrozaColor>(ColorProperty);
             set => SetValue(ColorProperty, value);
         }
 

@@ -1,6 +1,5 @@
 using Avalonia;
 using Avalonia.Controls;
-using RR;
 using System.Globalization;
 
 namespace Renroza.Views

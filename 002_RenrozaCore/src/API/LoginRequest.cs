@@ -40,6 +40,15 @@ namespace Renroza.Core.API
         public string RefreshToken { get; set; }
 
         /// <summary>
+        /// What the client sends to refresh the session: id, secret and refresh token joined by
+        /// dots (none of them holds a dot).
+        /// </summary>
+        public string GetSessionToken()
+        {
+            return $"{SessionId}.{Secret}.{RefreshToken}";
+        }
+
+        /// <summary>
         /// Carries only the session id and secret. The refresh token stays on the client.
         /// </summary>
         public LogoutDto GetLogoutDto()

@@ -12,6 +12,7 @@ public class Errors
     public static System.Globalization.CultureInfo? Culture { get; set; }
 
     public static string ConfirmPassword => ResourceManager.GetString("ConfirmPassword", Culture)!;
+    public static string Count => ResourceManager.GetString("Count", Culture)!;
     public static string CurrentPassword => ResourceManager.GetString("CurrentPassword", Culture)!;
     public static string EmailRequired => ResourceManager.GetString("EmailRequired", Culture)!;
     public static string NewPassword => ResourceManager.GetString("NewPassword", Culture)!;

@@ -11,6 +11,10 @@ public class Pricing
 
     public static System.Globalization.CultureInfo? Culture { get; set; }
 
+    public static string CTA_Buy => ResourceManager.GetString("CTA_Buy", Culture)!;
+    public static string CTA_Subscribe => ResourceManager.GetString("CTA_Subscribe", Culture)!;
+    public static string ChangePlan => ResourceManager.GetString("ChangePlan", Culture)!;
+    public static string CurrentPlan => ResourceManager.GetString("CurrentPlan", Culture)!;
     public static string Features_CreateTabs => ResourceManager.GetString("Features_CreateTabs", Culture)!;
     public static string Features_Export => ResourceManager.GetString("Features_Export", Culture)!;
     public static string Features_Handpan => ResourceManager.GetString("Features_Handpan", Culture)!;
@@ -25,5 +29,12 @@ public class Pricing
     public static string PerMonth_Slash => ResourceManager.GetString("PerMonth_Slash", Culture)!;
     public static string PerYear => ResourceManager.GetString("PerYear", Culture)!;
     public static string PerYear_Slash => ResourceManager.GetString("PerYear_Slash", Culture)!;
+    public static string PremiumPlan_AnnualSubscription => ResourceManager.GetString("PremiumPlan_AnnualSubscription", Culture)!;
     public static string PremiumPlan_AnnualSubscription_Description => ResourceManager.GetString("PremiumPlan_AnnualSubscription_Description", Culture)!;
+    public static string PremiumPlan_LifetimeAccess => ResourceManager.GetString("PremiumPlan_LifetimeAccess", Culture)!;
+    public static string PremiumPlan_LifetimeAccess_Description => ResourceManager.GetString("PremiumPlan_LifetimeAccess_Description", Culture)!;
+    public static string PremiumPlan_MonthlySubscription => ResourceManager.GetString("PremiumPlan_MonthlySubscription", Culture)!;
+    public static string PremiumPlan_MonthlySubscription_Description => ResourceManager.GetString("PremiumPlan_MonthlySubscription_Description", Culture)!;
+    public static string PromotionText_Default => ResourceManager.GetString("PromotionText_Default", Culture)!;
+    public static string UpgradeToPremium => ResourceManager.GetString("UpgradeToPremium", Culture)!;
 }

@@ -3,10 +3,11 @@ namespace Renroza.Core.Sync;
 public enum SyncEntityType
 {
     /// <summary>
-    /// Implicit values run 0 through 3; reordering changes stored numbers.
+    /// Implicit values run 0 through 4; reordering changes stored numbers.
     /// </summary>
     Course,
     File,
     Folder,
-    Handpan
+    Handpan,
+    Setlist
 }

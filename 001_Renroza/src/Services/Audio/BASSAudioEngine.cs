@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection.Metadata;
 using Renroza.Core;
 using Renroza.Core.Handpans;
-using Notepan.Utils;
 using Renroza.ViewModels;
 using Renroza.Services.Playback;
 using Un4seen.Bass;
@@ -108,9 +107,9 @@ internal class BASSAudioEngine : IAudioEngine
     {
         if (sample == null) return;
 
-        // Ding notes use the plain Tone variant of the ding sample names.
+        // Ding notes use the plain Ding variant of the ding sample names.
         string sampleName = sample.IsDingPitch ? 
-            SoundSamples.GetSampleName(sample.Note, sample.Octave, EDingSampleType.Tone)
+            SoundSamples.GetSampleName(sample.Note, sample.Octave, EDingSampleType.Ding)
             : SoundSamples.GetSampleName(sample.Note, sample.Octave);
         
         Play(sampleName, volume);

@@ -45,22 +45,22 @@ public static class SoundSamples
         string noteName = note switch
         {
             ENote.A => "A",
-            ENote.ASharp => "A#",
-            ENote.BFlat => "A#",
+            ENote.Asharp => "A#",
+            ENote.Bflat => "A#",
             ENote.B => "B",
             ENote.C => "C",
-            ENote.CSharp => "C#",
-            ENote.DFlat => "C#",
+            ENote.Csharp => "C#",
+            ENote.Dflat => "C#",
             ENote.D => "D",
-            ENote.DSharp => "D#",
-            ENote.EFlat => "D#",
+            ENote.Dsharp => "D#",
+            ENote.Eflat => "D#",
             ENote.E => "E",
             ENote.F => "F",
-            ENote.FSharp => "F#",
-            ENote.GFlat => "F#",
+            ENote.Fsharp => "F#",
+            ENote.Gflat => "F#",
             ENote.G => "G",
-            ENote.GSharp => "G#",
-            ENote.AFlat => "G#",
+            ENote.Gsharp => "G#",
+            ENote.Aflat => "G#",
             _ => throw new NotImplementedException($"Note name {note} not implemented")
         };
 
@@ -68,11 +68,11 @@ public static class SoundSamples
         {
             var tagName = dingSound switch
             {
-                EDingSampleType.Tone => "",
+                EDingSampleType.Ding => "",
                 EDingSampleType.Fist => "_Fist",
-                EDingSampleType.Shoulder => "_Shoulder",
-                EDingSampleType.PalmMute => "_PalmMute",
-                EDingSampleType.Overtone => "_Tonefield",
+                EDingSampleType.DingShoulder => "_Shoulder",
+                EDingSampleType.DingPalmMute => "_PalmMute",
+                EDingSampleType.DingTonefield => "_Tonefield",
                 _ => throw new NotImplementedException($"Ding sound {dingSound} not implemented")
             };
             // Ding samples are prefixed with D and may carry a stroke tag, e.g. DC#3_Fist.wav.
@@ -86,10 +86,10 @@ public static class SoundSamples
     {
         string nameEffect = effect switch
         {
-            NoteEffect.Empty => ".wav",
-            NoteEffect.PalmMute => "_M.wav",
-            NoteEffect.OpenHand => "_OH.wav",
-            NoteEffect.FlatHand => "_FH.wav",
+            NoteEffect.None => ".wav",
+            NoteEffect.Muted => "_M.wav",
+            NoteEffect.OctaveHarmonic => "_OH.wav",
+            NoteEffect.FifthHarmonic => "_FH.wav",
             _ => throw new NotImplementedException($"Effect {effect} not implemented")
         };
         // Replaces every ".wav" in the name, so the base name is expected to contain it only as

@@ -15,7 +15,7 @@ namespace Renroza.Services.Handpan;
 
 public class HandpanUpdatedArgs(UserHandpanItem item, bool isUserAction)
 {
-    public UserHandpanItem UpdatedItem { get; } = item;
+    public UserHandpanItem Item { get; } = item;
     public bool IsUserAction { get; } = isUserAction;
 }
 
@@ -29,7 +29,7 @@ public class HandpanStore : BackgroundSync
     public Action<HandpanUpdatedArgs>? HandpanUpdated { get; set; }
 
     public HandpanStore(ApiClient apiClient, UserManager userManager, KeyValueStore keyValueStore)
-        : base(apiClient, userManager, debounceDelaySeconds: 20)
+        : base(apiClient, userManager, intervalMinutes: 20)
     {
         _keyValueStore = keyValueStore;
 
@@ -289,6 +289,11 @@ public class HandpanStore : BackgroundSync
                     // Handpan exists locally, so figure out whether we need to push changes upstream
                     //
 
+                    // Notes are loaded so the returned item carries them whether or not they change.
+                    db.Entry(existing)
+                        .Collection(h => h.Notes)
+                        .Load();
+
                     bool metadataChanged = existing.Name != viewModel.Name ||
                                             existing.UseCustomNumbering != viewModel.UseCustomNumbering ||
                                             existing.MutantNotesLayoutId != viewModel.MutantNotesLayoutId ||
@@ -317,10 +322,6 @@ public class HandpanStore : BackgroundSync
                         if (notesChanged)
                         {
                             // Notes - remove old ones and save
-                            db.Entry(existing)
-                                .Collection(h => h.Notes)
-                                .Load();
-
                             // Old note rows are deleted and new ones added with fresh ids, rather
                             // than edited in place, so the stored set always equals the hashed
                             // set.
@@ -508,7 +509,7 @@ public class HandpanStore : BackgroundSync
         ApiResult<HandpanPullResponse> result = await _apiClient.PostAsync(
             "api/cloud/handpans/pull",
             JsonContext.Default.HandpanPullResponse,
-            content: request,
+            form: request,
             token
         );
 
@@ -530,13 +531,13 @@ public class HandpanStore : BackgroundSync
             // only covers time after this request.
             await _keyValueStore.SaveAsync(key, result.Content.ServerTimeUtc, JsonContext.Default.DateTime);
 
-            return PullResult.Success(updated: false);
+            return PullResult.Success(hasChanged: false);
         }
 
         // Server has HandpanChanges and a new pull high-water mark, so update the DB
         await HandlePullResponseAsync(result.Content, userId, token);
 
-        return PullResult.Success(updated: true);
+        return PullResult.Success(hasChanged: true);
     }
 
     private async Task<HandpanPullRequest> BuildPullRequestAsync(string userId)
@@ -682,7 +683,7 @@ public class HandpanStore : BackgroundSync
         ApiResult<HandpanPushResponse> apiResult = await apiClient.PostAsync(
             "api/cloud/handpans/push",
             JsonContext.Default.HandpanPushResponse,
-            content: request,
+            form: request,
             token
         );
 

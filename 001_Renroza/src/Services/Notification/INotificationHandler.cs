@@ -9,6 +9,6 @@ namespace Renroza.Services.Notification
         /// Builds one toast from a list of notifications, so several notifications can end up in a
         /// single toast.
         /// </summary>
-        NotificationToast GetNotification(List<NotificationDto> notifications);
+        NotificationToast? GetNotification(List<NotificationDto> notifications);
     }
 }

@@ -8,6 +8,6 @@ namespace Renroza.Services.Notification
         /// <summary>
         /// Each provider produces the toast tied to its own notification type.
         /// </summary>
-        NotificationToast GetNotification();
+        NotificationToast? GetNotification();
     }
 }

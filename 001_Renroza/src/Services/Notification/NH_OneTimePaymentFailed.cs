@@ -29,7 +29,7 @@ public class NH_OneTimePaymentFailed : INotificationHandler
     // Kept for the button handlers; a later call replaces it.
     _notifications = notifications;
     _premiumService.GetPricingTableAsync();
-    var toast = new NotificationToast(NotificationCardType.Info, UserAccount.AccountNotification_OneTimePaymentFailed_Label, UserAccount.AccountNotification_OneTimePaymentFailed, 0)
+    var toast = new NotificationToast(NotificationCardType.Information, UserAccount.AccountNotification_OneTimePaymentFailed_Label, UserAccount.AccountNotification_OneTimePaymentFailed, 0)
       .WithPrimaryAction(UserAccount.AccountNotification_OneTimePaymentFailed_CTA, TryAgainAsync)
       .WithSecondaryAction(UserAccount.AccountNotification_Dismiss, Dismiss);
 
@@ -46,6 +46,6 @@ public class NH_OneTimePaymentFailed : INotificationHandler
   {
     // Marked seen before the retry starts, so the toast clears even if the upgrade fails.
     _notificationBus.MarkUserNotificationSeenAsync(_notifications);
-    await _premiumService.UpgradeToPremiumAsync(PremiumPlan.SINGLE_PURCHASE);
+    await _premiumService.UpgradeToPremiumAsync(PremiumPlan.LifetimeAccess);
   }
 }

@@ -33,7 +33,7 @@ public class NH_PendingPaymentMethodUpdate : INotificationHandler
     // Overwritten on each call; the buttons act on the most recent batch.
     _notifications = notifications;
 
-    var notif = new NotificationToast(NotificationCardType.Info, UserAccount.AccountNotification_LastPaymentFailed_Label, UserAccount.AccountNotification_LastPaymentFailed, 0)
+    var notif = new NotificationToast(NotificationCardType.Information, UserAccount.AccountNotification_LastPaymentFailed_Label, UserAccount.AccountNotification_LastPaymentFailed, 0)
       .WithPrimaryAction(UserAccount.AccountNotification_LastPaymentFailed_UpdatePaymentMethod, UpdatePaymentMethodAsync)
       .WithSecondaryAction(UserAccount.AccountNotification_LastPaymentFailed_CancelSubscription, CancelPastDueSubscriptionAsync);
 

@@ -27,7 +27,7 @@ public class NH_SubscriptionCancelled : INotificationHandler
     // The pricing table load is started early and not awaited, so plans are ready when the button
     // is pressed.
     _premiumService.GetPricingTableAsync();
-    var toast = new NotificationToast(NotificationCardType.Info, UserAccount.AccountNotification_SubscriptionCancelled_Label, UserAccount.AccountNotification_SubscriptionCancelled, 0)
+    var toast = new NotificationToast(NotificationCardType.Information, UserAccount.AccountNotification_SubscriptionCancelled_Label, UserAccount.AccountNotification_SubscriptionCancelled, 0)
       .WithPrimaryAction(UserAccount.AccountNotification_SubscriptionCancelled_CTA, _premiumService.SeePremiumPlansAsync)
       .WithSecondaryAction(UserAccount.AccountNotification_Dismiss);
 

@@ -37,7 +37,7 @@ public class NH_SubscriptionEnded : INotificationHandler
 
     // Pricing is prefetched for the See plans button.
     _premiumService.GetPricingTableAsync();
-    var toast = new NotificationToast(NotificationCardType.Message, UserAccount.SubscriptionEnded_Title, UserAccount.SubscriptionEnded_Message, 0)
+    var toast = new NotificationToast(NotificationCardType.Information, UserAccount.SubscriptionEnded_Title, UserAccount.SubscriptionEnded_Message, 0)
       .WithPrimaryAction(UserAccount.SeePremiumPlans, _premiumService.SeePremiumPlansAsync);
     toast.Notifications = notifications;
     return toast;

@@ -32,7 +32,7 @@ public class NH_TablatureSubmissionStatusChanged : INotificationHandler
       string message = "";
       string title = "";
 
-      if (notif.Type == ENotificationType.TablatureSubmissionApproved)
+      if (notif.Type == ENotificationType.User_TablatureSubmissionAccepted)
       {  
         message = string.Format(Notifications.TablatureSubmission_Accepted_Message, payload.Title, payload.Artist, payload.Scale);
         title = Notifications.TablatureSubmission_Accepted;  
@@ -50,7 +50,7 @@ public class NH_TablatureSubmissionStatusChanged : INotificationHandler
         _notificationBus.MarkUserNotificationSeenAsync(notif);
       }
 
-      var toast = new NotificationToast(NotificationCardType.Message, title, message);
+      var toast = new NotificationToast(NotificationCardType.Information, title, message);
       
       if (hasMessage)
       {
@@ -64,7 +64,7 @@ public class NH_TablatureSubmissionStatusChanged : INotificationHandler
     }
     
     // The count is not in the summary text; Details lists the items.
-    return new NotificationToast(NotificationCardType.Message, Notifications.TablatureSubmission_Multi, 0)
+    return new NotificationToast(NotificationCardType.Information, Notifications.TablatureSubmission_Multi, 0)
       .WithPrimaryAction(Notifications.TablatureSubmission_ViewDetails, () =>
       {
         ShowDetails(notifications); 
@@ -86,7 +86,7 @@ public class NH_TablatureSubmissionStatusChanged : INotificationHandler
         OkButtonText = Common.Close
       };
         
-      _dialogManager.Show(dialog, modal: true);
+      _dialogManager.Show(dialog, showOverlay: true);
 
       // Marked seen right after the dialog is shown.
       await _notificationBus.MarkUserNotificationSeenAsync(notifications);

@@ -22,9 +22,9 @@ public class NH_TablatureSubmitted : INotificationHandler
       var notification = notifications[0];
       var payload = notification.GetPayload<TablatureSubmittedNotification>(JsonContext.Default.TablatureSubmittedNotification);
       string message = string.Format(Renroza.Core.Localization.Notifications.TablatureUpdate_Message, payload.GetTablatureName(), payload.UserName, payload.UserEmail);
-      return new NotificationToast(NotificationCardType.Message, "New tablature submitted", message)
+      return new NotificationToast(NotificationCardType.Information, "New tablature submitted", message)
         .WithPrimaryAction("Review", async () => await _openFileService.ReviewTabLibraryFileAsync(payload, notification.Id));
     }
-    return new NotificationToast(NotificationCardType.Message, "New tablatures submitted", $"{notifications.Count} new tablatures have been submitted and require your attention.");
+    return new NotificationToast(NotificationCardType.Information, "New tablatures submitted", $"{notifications.Count} new tablatures have been submitted and require your attention.");
   }
 }

@@ -11,7 +11,7 @@ internal class NH_TablatureUpdated : INotificationHandler
   {
     if (notifications.Count > 1)
     {
-      return new NotificationToast(NotificationCardType.Message, "New tablature updates", $"{notifications.Count} tablatures from the library have been updated or deleted.");
+      return new NotificationToast(NotificationCardType.Information, "New tablature updates", $"{notifications.Count} tablatures from the library have been updated or deleted.");
     }
 
     // An empty list throws here, since only counts above one are handled first.
@@ -19,14 +19,14 @@ internal class NH_TablatureUpdated : INotificationHandler
     var payload = notification.GetPayload<TablatureUpdatedNotification>(JsonContext.Default.TablatureUpdatedNotification);
     string message = string.Format(Renroza.Core.Localization.Notifications.TablatureUpdate_Message, payload.GetTablatureName(), payload.UserName, payload.UserEmail);
 
-    if (notification.Type == ENotificationType.TablatureDeleted)
+    if (notification.Type == ENotificationType.User_TablatureDeleted)
     {
-      return new NotificationToast(NotificationCardType.Message, Renroza.Core.Localization.Notifications.TablatureUpdate_Deleted, message);
+      return new NotificationToast(NotificationCardType.Information, Renroza.Core.Localization.Notifications.TablatureUpdate_Deleted, message);
     }
 
-    if (notification.Type == ENotificationType.TablatureUpdated)
+    if (notification.Type == ENotificationType.User_TablatureUpdated)
     {
-      return new NotificationToast(NotificationCardType.Message, Renroza.Core.Localization.Notifications.TablatureUpdate_Updated, message);
+      return new NotificationToast(NotificationCardType.Information, Renroza.Core.Localization.Notifications.TablatureUpdate_Updated, message);
     }
 
     // Other types show no toast.

@@ -35,7 +35,7 @@ public class NH_TrialAvailable : INotificationHandler
 
     _premiumService.GetPricingTableAsync();
     string message = string.Format(UserAccount.Trial_TrialAvailable_Message, days);
-    var toast = new NotificationToast(NotificationCardType.Proposal, UserAccount.Trial_TrialAvailable_Title, message, 0)
+    var toast = new NotificationToast(NotificationCardType.Trial, UserAccount.Trial_TrialAvailable_Title, message, 0)
       .WithPrimaryAction(UserAccount.Trial_TrialAvailable_Start, _premiumService.StartTrialAsync)
       .WithSecondaryAction(UserAccount.Trial_TrialAvailable_Later);
     toast.Notifications = notifications;

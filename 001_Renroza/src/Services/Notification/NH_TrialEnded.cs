@@ -36,7 +36,7 @@ public class NH_TrialEnded : INotificationHandler
     }
     
     _premiumService.GetPricingTableAsync();
-    var toast = new NotificationToast(NotificationCardType.Message, UserAccount.Trial_TrialEnded_Title, UserAccount.Trial_TrialEnded_Message, 0)
+    var toast = new NotificationToast(NotificationCardType.Information, UserAccount.Trial_TrialEnded_Title, UserAccount.Trial_TrialEnded_Message, 0)
       .WithPrimaryAction(UserAccount.SeePremiumPlans, _premiumService.SeePremiumPlansAsync);
     toast.Notifications = notifications;
     return toast;

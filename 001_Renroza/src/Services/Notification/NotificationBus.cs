@@ -14,8 +14,8 @@ public class NotificationBus(ApiClient apiClient)
   private EventHandler<NotificationsEventArgs>? NotificationsEvent { get; set; }
 
   /// <summary>
-  /// Keyed by Id, so publishing the same notification twice keeps one entry here, while the
-  /// per-type lists below would hold it twice.
+  /// Keyed by Id; a notification already held is not published again, so fetching the unread ones
+  /// on each user update adds only the new ones.
   /// </summary>
   private Dictionary<Guid, NotificationDto> _unseen = new();
   private Dictionary<ENotificationType, List<NotificationDto>> _unseenTypes = new();
@@ -72,7 +72,7 @@ public class NotificationBus(ApiClient apiClient)
     foreach (NotificationDto dto in notifications)
     {
       // Read notifications are dropped; they never enter the unseen state.
-      if (!dto.IsRead)
+      if (!dto.IsRead && !_unseen.ContainsKey(dto.Id))
       {
         if (!newTypes.ContainsKey(dto.Type))
         {

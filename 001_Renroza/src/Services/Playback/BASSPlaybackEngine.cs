@@ -64,7 +64,7 @@ public class BASSPlaybackEngine : IPlaybackEngine {
         appSettings.MetronomeTickSoundChanged += value => {
             if (!_isPlaying) {
                 _metronomeSampleName = SoundSamples.GetMetronomeSampleName(value);
-                _ = _audioEngine.Play(_metronomeSampleName); // considering the work we've already done, let's ignore the returned stream for the sake of smoother playability
+                _audioEngine.Play(_metronomeSampleName);
             }
         };
         appSettings.MetronomeVolumeChanged += value => {

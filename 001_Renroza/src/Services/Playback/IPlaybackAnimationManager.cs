@@ -7,7 +7,8 @@ public interface IPlaybackAnimationManager
     event Action? RequestAnimationUpdate;
     event Action<NotePlayedArgs>? NotePlayed;
     /// <summary>
-    /// Gives the animation's current progression on demand, alongside the update events.
+    /// Gives the animation's current progression on demand, alongside the update events; null
+    /// while nothing plays.
     /// </summary>
-    PlaybackAnimationProgression GetCurrentProgression();
+    PlaybackAnimationProgression? GetCurrentProgression();
 }

@@ -155,14 +155,14 @@ namespace Renroza.Services.TabLibrary
 
             var scales = _tabs
                 .GroupBy(t => t.ScaleFilter)
-                .Select(g => new Filter(FilterType.Category, g.Key, g.Key, g.Count()))
+                .Select(g => new Filter(FilterType.Scale, g.Key, g.Key, g.Count()))
                 .OrderBy(filter => filter.Display)
                 .ToList();
 
             var tags = _tabs
                 .SelectMany(t => t.Tags)
                 .GroupBy(tag => tag)
-                .Select(g => new Filter(FilterType.Tag, g.Key, g.Key, g.Count()))
+                .Select(g => new Filter(FilterType.Category, g.Key, g.Key, g.Count()))
                 .OrderBy(filter => filter.Display)
                 .ToList();
 
@@ -226,7 +226,7 @@ namespace Renroza.Services.TabLibrary
             var contributorsList = _tabs
                 .Where(t => t.Author != "Renroza")
                 .GroupBy(t => (t.Author))
-                .Select(g => new Filter(FilterType.Contributor, g.Key, g.Key, g.Count(), g.Sum(t => t.Views)))
+                .Select(g => new Filter(FilterType.Author, g.Key, g.Key, g.Count(), g.Sum(t => t.Views)))
                 .OrderByDescending(x => x.Views)
                 .Take(12)
                 .ToList();
@@ -236,45 +236,45 @@ namespace Renroza.Services.TabLibrary
             var category = _tabs
                 .SelectMany(t => t.Tags)
                 .GroupBy(tag => tag)
-                .Select(g => new Filter(FilterType.Tag, g.Key, g.Key, g.Count()))
+                .Select(g => new Filter(FilterType.Category, g.Key, g.Key, g.Count()))
                 .OrderBy(filter => filter.Views)
                 .Take(24)
                 .ToList();
 
             var scalesList = _tabs
                 .GroupBy(t => t.ScaleFilter)
-                .Select(g => new Filter(FilterType.Category, g.Key, g.Key, g.Count()))
+                .Select(g => new Filter(FilterType.Scale, g.Key, g.Key, g.Count()))
                 .OrderBy(filter => filter.TablatureCount)
                 .Take(24)
                 .ToList();
 
             library.Filters = new List<FilterCategory>()
             {
-                new FilterCategory{Name = Localization.Library.FilterCategory_Free, Filters = free},
-                new FilterCategory{Name = Localization.Library.FilterCategory_Difficulty, Filters = difficulty},
-                new FilterCategory{Name = Localization.Library.FilterCategory_Scales, Filters = scales},
-                new FilterCategory{Name = Localization.Library.FilterCategory_Tags, Filters = tags}
+                new FilterCategory{Name = Core.Localization.Library.FilterCategory_Free, Filters = free},
+                new FilterCategory{Name = Core.Localization.Library.FilterCategory_Difficulty, Filters = difficulty},
+                new FilterCategory{Name = Core.Localization.Library.FilterCategory_Scales, Filters = scales},
+                new FilterCategory{Name = Core.Localization.Library.FilterCategory_Tags, Filters = tags}
             };
 
             // The order of this list is the order of the rows on the discover page. Rows built
             // with null search params are given no search parameters.
             library.DiscoverSections = new List<DiscoverSectionDto>()
             {
-                new DiscoverSectionDto(Localization.Library.Discover_Free, discoverFreeTabs, DiscoverTablaturesSearchParams.FreeTabs()),
+                new DiscoverSectionDto(Core.Localization.Library.Discover_Free, discoverFreeTabs, DiscoverTablaturesSearchParams.FreeTabs()),
 
-                new DiscoverSectionDto(Localization.Library.Discover_LastUploads, discoverLastUploads, DiscoverTablaturesSearchParams.LastUploads()),
-                new DiscoverSectionDto(Localization.Library.Discover_NewTrend, discoverNewAndTrend, null),
+                new DiscoverSectionDto(Core.Localization.Library.Discover_LastUploads, discoverLastUploads, DiscoverTablaturesSearchParams.LastUploads()),
+                new DiscoverSectionDto(Core.Localization.Library.Discover_NewTrend, discoverNewAndTrend, null),
 
-                new DiscoverSectionDto(Localization.Library.Discover_MostPopular, discoverMostPopular, DiscoverTablaturesSearchParams.MostPopular()),
-                new DiscoverSectionDto(Localization.Library.Discover_BestCommunityTabs, discoverContributions, DiscoverTablaturesSearchParams.CommunityTabs()),
-                new DiscoverSectionDto(Localization.Library.Discover_HiddenGems, discoverCommunity, DiscoverTablaturesSearchParams.HiddenGems()),
-                new DiscoverSectionDto(Localization.Library.Discover_ForgottenOnes, discoverForgotterOnes, null),
+                new DiscoverSectionDto(Core.Localization.Library.Discover_MostPopular, discoverMostPopular, DiscoverTablaturesSearchParams.MostPopular()),
+                new DiscoverSectionDto(Core.Localization.Library.Discover_BestCommunityTabs, discoverContributions, DiscoverTablaturesSearchParams.CommunityTabs()),
+                new DiscoverSectionDto(Core.Localization.Library.Discover_HiddenGems, discoverCommunity, DiscoverTablaturesSearchParams.HiddenGems()),
+                new DiscoverSectionDto(Core.Localization.Library.Discover_ForgottenOnes, discoverForgotterOnes, null),
 
-                new DiscoverSectionDto(Localization.Library.Discover_Difficulty, DiscoverSectionType.Filter, difficulty),
-                new DiscoverSectionDto(Localization.Library.Discover_Scales, DiscoverSectionType.Scale, scalesList),
-                new DiscoverSectionDto(Localization.Library.Discover_Categories, DiscoverSectionType.Category, category),
-                new DiscoverSectionDto(Localization.Library.Discover_Artists, DiscoverSectionType.Artist, artistsList, FilterSortOption.ViewsDescending),
-                new DiscoverSectionDto(Localization.Library.Discover_Contributors, DiscoverSectionType.Contributor, contributorsList, FilterSortOption.ViewsDescending)
+                new DiscoverSectionDto(Core.Localization.Library.Discover_Difficulty, DiscoverSectionType.Difficulty, difficulty),
+                new DiscoverSectionDto(Core.Localization.Library.Discover_Scales, DiscoverSectionType.Scales, scalesList),
+                new DiscoverSectionDto(Core.Localization.Library.Discover_Categories, DiscoverSectionType.Categories, category),
+                new DiscoverSectionDto(Core.Localization.Library.Discover_Artists, DiscoverSectionType.Artists, artistsList, FilterSortOption.MostPopular),
+                new DiscoverSectionDto(Core.Localization.Library.Discover_Contributors, DiscoverSectionType.Authors, contributorsList, FilterSortOption.MostPopular)
             };
 
             return new ApiResult<TabLibraryDTO>(library);
@@ -329,7 +329,7 @@ namespace Renroza.Services.TabLibrary
                         .GroupBy(t => t.Artist)
                         .Select(g => new Filter() {Type = searchParams.FilterType, Value = g.Key, Display = g.Key, TablatureCount = g.Count(), Views = g.Sum(t => t.Views)});
                     break;
-                case FilterType.Contributor:
+                case FilterType.Author:
                     // Groups by AuthorId and shows the first tab's Author. Both hold the same
                     // string here.
                     query = _tabs
@@ -344,12 +344,12 @@ namespace Renroza.Services.TabLibrary
             // alphabetical order.
             query = searchParams.SortOption switch
             {
-                FilterSortOption.ViewsDescending => query.OrderByDescending(x => x.Views),
-                FilterSortOption.ViewsAscending => query.OrderBy(x => x.Views),
-                FilterSortOption.TablatureCountDescending => query.OrderByDescending(x => x.TablatureCount),
-                FilterSortOption.TablatureCountAscending => query.OrderBy(x => x.TablatureCount),
-                FilterSortOption.DisplayAscending => query.OrderBy(x => x.Display),
-                FilterSortOption.DisplayDescending => query.OrderByDescending(x => x.Display),
+                FilterSortOption.MostPopular => query.OrderByDescending(x => x.Views),
+                FilterSortOption.LeastPopular => query.OrderBy(x => x.Views),
+                FilterSortOption.MostTablature => query.OrderByDescending(x => x.TablatureCount),
+                FilterSortOption.LeastTablature => query.OrderBy(x => x.TablatureCount),
+                FilterSortOption.Alphabetical => query.OrderBy(x => x.Display),
+                FilterSortOption.ReverseAlphabetical => query.OrderByDescending(x => x.Display),
                 _ => query.OrderBy(x => x.Display),
             };
 

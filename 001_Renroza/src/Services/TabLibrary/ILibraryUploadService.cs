@@ -15,7 +15,7 @@ public interface ILibraryUploadService
     /// <summary>
     /// Returns null when the upload does not produce a published tablature.
     /// </summary>
-    Task<PublishedTablatureDto?> UploadAsync(LocalFileViewModel localFile);
+    Task<PublishedTablatureDto?> UploadAsync(LocalFileViewModel? localFile = null);
     Task<PublishedTablatureDto?> UpdateAsync(PublishedTablatureDto tablature);
     /// <summary>
     /// Unlike UpdateAsync, this also sends new file content taken from the PanFile.

@@ -136,7 +136,7 @@ public class LibraryService : ILibraryService
     public async Task<bool> LikeTablatureAsync(string tablatureId, bool isLikedByMe, int likes)
     {
         var request = new LikeTablatureRequest { TablatureId = tablatureId, IsLikedByMe = isLikedByMe };
-        ApiResult result = await _apiClient.PostAsync("api/tablatures/{tablatureId}/like", request);
+        ApiResult result = await _apiClient.PostAsync(ApiRoutes.TabLibraryLike.Replace("{tablatureId}", tablatureId), request);
         if (result.IsSuccess)
         {
             // Subscribers are raised before the cache is updated, so a handler reading the cache

@@ -1,13 +1,9 @@
 using System.Net.Http.Headers;
 using Renroza.Core;
-using Renroza.Core.ApiRequestForms;
-using Renroza.Core.ApiResponses;
 using Renroza.Core.Localization;
 using Renroza.Core.TabLibrary;
-using Renroza.Services.DialogHandling;
 using Renroza.Services.Notification;
 using Renroza.ViewModels;
-using Notepan.Web;
 using Renroza.Core.Services;
 
 namespace Renroza.Services.TabLibrary
@@ -49,7 +45,7 @@ namespace Renroza.Services.TabLibrary
 			};
 		}
 
-		public async Task<PublishedTablatureDto?> UploadAsync(LocalFileViewModel localFile)
+		public async Task<PublishedTablatureDto?> UploadAsync(LocalFileViewModel? localFile = null)
 		{
 			if (!_authorizationService.HasPremium())
 			{

@@ -41,7 +41,7 @@ public class NewTablatureStore : INewTablaturesStore
     {
         // Only unseen TablaturePublished notifications add ids. Repeated ids are absorbed by the
         // set.
-        if (args.Unseen && args.Type == ENotificationType.TablaturePublished)
+        if (args.Unseen && args.Type == ENotificationType.Global_NewTablaturePublished)
         {
             foreach (NotificationDto n in args.Notifications)
             {

@@ -1,5 +1,6 @@
 using Avalonia;
 using Avalonia.Media;
+using Renroza.Core;
 using Renroza.ViewModels;
 using System.Collections.Generic;
 
@@ -76,7 +77,7 @@ namespace Renroza.Views.Tablature.SceneGraph
         /// Only notes with a background are drawn; the notation argument plays no part here.
         /// </summary>
         protected bool CanDraw(TablatureNote note, string tempNotation)
-            => note.Background != TablatureNoteBackground.None;
+            => note.Background != RenrozaColor.None;
 
         protected Drawing GetDrawing(Rect rect, TablatureNote note, string tempNotation)
             => DrawingHelpers.GetNoteBackground(rect, note);

@@ -45,6 +45,11 @@ namespace Renroza.Views.Tablature.SceneGraph
         public double TempoTop() =>
             ContentTop() - 50f;
 
+        /// <summary>
+        /// Section labels sit at the top of the header.
+        /// </summary>
+        public double SectionTop => Bounds.Top;
+
 
         /// <summary>
         /// Inside content's local top'n'height

@@ -2,6 +2,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Media;
 using Renroza.Core;
+using Renroza.Services;
 using Renroza.ViewModels;
 using System.Collections.Generic;
 
@@ -24,7 +25,12 @@ public class TablatureNoteDrawing
 
     public const double _fingerRollWidth = 18;
 
-    private double _horizontalSpacing => 1 * StaticSettings.TablatureFontScale;
+    private double _horizontalSpacing => 1 * Settings.TablatureFontScale;
+
+    /// <summary>
+    /// The editor's display settings, shared by every editor.
+    /// </summary>
+    private static EditorSettingsViewModel Settings => IoC.Get<EditorSettingsViewModel>();
 
     /// <summary>
     /// This clears both static caches. It must run whenever the font scale or note font changes,
@@ -56,7 +62,7 @@ public class TablatureNoteDrawing
         // A non-empty tempNotation overrides the note's own notation. An empty string counts as
         // absent.
         VisualNotation notation = string.IsNullOrEmpty(tempNotation)
-            ? note.GetVisualNotation(StaticSettings.ShowNoteNames)
+            ? note.GetVisualNotation(Settings.ShowNoteNames)
             : new(tempNotation);
 
         if (notation == null && note.DesiredNote == null)
@@ -99,7 +105,7 @@ public class TablatureNoteDrawing
         // Main
         if (string.IsNullOrEmpty(notation.Subscript))
             _main = GetTextDrawing(notation.Main, 17, brush);
-        else if (StaticSettings.UseSubscriptForOctave)
+        else if (Settings.UseSubscriptForOctave)
         {
             _main = GetTextDrawing(notation.Main, 17, brush);
             _subscript = GetTextDrawing(notation.Subscript, 13, brush);
@@ -114,7 +120,7 @@ public class TablatureNoteDrawing
             
             // Note-name text is wider, so the effect mark shrinks by half a point, from 12 to
             // 11.5.
-            if (StaticSettings.ShowNoteNames)
+            if (Settings.ShowNoteNames)
                 fontSize -= 0.5;
 
             _rightExponent = GetTextDrawing(note.GetEffectNotation(), fontSize, brush);
@@ -138,7 +144,7 @@ public class TablatureNoteDrawing
             if (_glyphCache.TryGetValue(key, out var cachedGlyphRun))
                 return new TextDrawing_GlpyhRun(cachedGlyphRun);
 
-            TextDrawing_GlpyhRun textDrawing = new(text, fontSize * StaticSettings.TablatureFontScale, RR.Fonts.TablatureNote, brush);
+            TextDrawing_GlpyhRun textDrawing = new(text, fontSize * Settings.TablatureFontScale, RR.Fonts.TablatureNote, brush);
             _glyphCache[key] = textDrawing.Text;
             return textDrawing;
         }
@@ -147,7 +153,7 @@ public class TablatureNoteDrawing
             if (_cache.TryGetValue(key, out var cachedFormattedText))
                 return new TextDrawing_FormattedText(cachedFormattedText);
 
-            TextDrawing_FormattedText textDrawing = new(text, fontSize * StaticSettings.TablatureFontScale, brush, RR.Fonts.TablatureNote);
+            TextDrawing_FormattedText textDrawing = new(text, fontSize * Settings.TablatureFontScale, brush, RR.Fonts.TablatureNote);
             _cache[key] = textDrawing.Text;
             return textDrawing;
         }
@@ -155,7 +161,7 @@ public class TablatureNoteDrawing
 
     private void AddGhostNote(IBrush brush, Rect cell)
     {
-        var radius = 2.5 * StaticSettings.TablatureFontScale;
+        var radius = 2.5 * Settings.TablatureFontScale;
         EllipseGeometry ellipseGeometry = new()
         {
             Center = cell.Center,
@@ -211,7 +217,7 @@ public class TablatureNoteDrawing
         if (_rightExponent != null)
         {
             // Adjust position up slightly if there is a subscript.
-            var adjustment = _subscript == null ? 0 : -3 * StaticSettings.TablatureFontScale;
+            var adjustment = _subscript == null ? 0 : -3 * Settings.TablatureFontScale;
 
             // The exponent rises a third of its ink height above the main ink top. With a
             // subscript present, it rises an extra 3 scaled units.
@@ -219,17 +225,17 @@ public class TablatureNoteDrawing
         }
 
         if (_leftExponent != null)
-            _leftExponent.SetLocation(new(_main.Left - _leftExponent.BlackBoxWidth - _horizontalSpacing, _main.BlackBoxTop - 2 * StaticSettings.TablatureFontScale), useBlackBox: true);
+            _leftExponent.SetLocation(new(_main.Left - _leftExponent.BlackBoxWidth - _horizontalSpacing, _main.BlackBoxTop - 2 * Settings.TablatureFontScale), useBlackBox: true);
     }
 
-    private static SolidColorBrush GetNoteForegroundBrush(NotepanColor background, bool isRightHand)
+    private static SolidColorBrush GetNoteForegroundBrush(RenrozaColor background, bool isRightHand)
     {
         switch (background)
         {
             // The default branch covers every background not listed below, including none. The
             // color then comes from the hand or from the black-note setting.
             default:
-                switch (StaticSettings.TablatureNoteColor)
+                switch (Settings.TablatureNoteColor)
                 {
                 default:
                     if (isRightHand)
@@ -241,39 +247,39 @@ public class TablatureNoteDrawing
                     return RR.Brushes.NoteBlack;
                 }
 
-            case NotepanColor.NoteBlue:
-            case NotepanColor.NotePurple:
-            case NotepanColor.NoteGreen:
-            case NotepanColor.NoteYellow:
-            case NotepanColor.NoteRed:
-            case NotepanColor.NoteGrey:
-            case NotepanColor.NoteBrown:
-            case NotepanColor.NoteDarkBlue:
-            case NotepanColor.NoteDarkGreen:
-            case NotepanColor.NoteDarkRed:
+            case RenrozaColor.Blue:
+            case RenrozaColor.Black:
+            case RenrozaColor.Green:
+            case RenrozaColor.Orange:
+            case RenrozaColor.Red:
+            case RenrozaColor.Grey:
+            case RenrozaColor.DarkGrey:
+            case RenrozaColor.DarkBlue:
+            case RenrozaColor.DarkGreen:
+            case RenrozaColor.DarkRed:
                 // Dark and saturated backgrounds get white text for contrast.
                 return RR.Brushes.White;
 
-            case NotepanColor.NoteWhite:
+            case RenrozaColor.LightBlue:
                 // These resources are looked up on every call. A missing key or
                 // non-SolidColorBrush resource will throw during the cast.
                 return (SolidColorBrush)Application.Current.FindResource("NoteForegroundBlue");
 
-            case NotepanColor.NotePeach:
+            case RenrozaColor.LightOrange:
                 return (SolidColorBrush)Application.Current.FindResource("NoteForegroundOrange");
 
-            case NotepanColor.NoteCyan:
+            case RenrozaColor.LightGreen:
                 return (SolidColorBrush)Application.Current.FindResource("NoteForegroundGreen");
 
-            case NotepanColor.NotePink:
+            case RenrozaColor.LightRed:
                 return (SolidColorBrush)Application.Current.FindResource("NoteForegroundRed");
 
-            case NotepanColor.NoteTurquoise:
+            case RenrozaColor.LightGrey:
                 return (SolidColorBrush)Application.Current.FindResource("NoteForegroundGrey");
         }
     }
 
-    private static SolidColorBrush GetPlaceholderForegroundBrush(NotepanColor background)
+    private static SolidColorBrush GetPlaceholderForegroundBrush(RenrozaColor background)
     {
         switch (background)
         {
@@ -281,20 +287,25 @@ public class TablatureNoteDrawing
             // variants, which the note brush handles as white.
             default:
                 return RR.Brushes.NotePlaceholder;
-            case NotepanColor.NoteBlue:
-            case NotepanColor.NotePurple:
-            case NotepanColor.NoteGreen:
-            case NotepanColor.NoteYellow:
-            case NotepanColor.NoteRed:
-            case NotepanColor.NoteGrey:
+            case RenrozaColor.Blue:
+            case RenrozaColor.Black:
+            case RenrozaColor.Green:
+            case RenrozaColor.Orange:
+            case RenrozaColor.Red:
+            case RenrozaColor.Grey:
                 return RR.Brushes.White;
 
-            case NotepanColor.NoteWhite:
-            case NotepanColor.NotePeach:
-            case NotepanColor.NoteCyan:
-            case NotepanColor.NotePink:
-            case NotepanColor.NoteTurquoise:
+            case RenrozaColor.LightBlue:
+            case RenrozaColor.LightOrange:
+            case RenrozaColor.LightGreen:
+            case RenrozaColor.LightRed:
+            case RenrozaColor.LightGrey:
                 return RR.Brushes.NoteBlack;
         }
     }
 }
+
+/// <summary>
+/// A note text as cached: its text, its unscaled font size and its colour.
+/// </summary>
+public readonly record struct TextCacheKey(string Text, double FontSize, Color Color);

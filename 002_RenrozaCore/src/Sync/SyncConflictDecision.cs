@@ -1,0 +1,9 @@
+namespace Renroza.Core.Sync;
+
+public enum SyncConflictDecision
+{
+    None,
+    KeepLocal,
+    KeepRemote,
+    KeepBoth
+}
