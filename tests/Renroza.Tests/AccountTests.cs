@@ -21,9 +21,8 @@ namespace Renroza.Tests;
 // program's classes, against the stand-in started in this process. Dialogs are answered by the test
 // (AnsweringDialogs); URLs go to a fake system opener on PATH, or to none (PATH, IoC and the
 // resource cultures are process-wide: these tests must not run beside others).
-public class AccountTests : IAsyncLifetime
+public class AccountTests : TestBase, IAsyncLifetime
 {
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "renroza-account-" + Guid.NewGuid().ToString("N"));
     private readonly string _savedPath = Environment.GetEnvironmentVariable("PATH") ?? "";
     private WebApplication _server = null!;
     private string _address = "";
@@ -31,7 +30,6 @@ public class AccountTests : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
-        Paths.AppDataFolder = _folder;
         await new DatabaseUpdater().UpdateAsync();
         (_server, _address) = await Renroza.ApiServer.Program.StartAsync();
     }
@@ -40,9 +38,6 @@ public class AccountTests : IAsyncLifetime
     {
         Environment.SetEnvironmentVariable("PATH", _savedPath);
         await _server.DisposeAsync();
-        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-        if (Directory.Exists(_folder))
-            Directory.Delete(_folder, true);
     }
 
     private class AnsweringDialogs : IDialogManager
@@ -94,8 +89,7 @@ public class AccountTests : IAsyncLifetime
         DependencyInjection.AddApiClient(services);
         DependencyInjection.AddNotificationServices(services);
 
-        var provider = services.BuildServiceProvider();
-        IoC.Init(provider);
+        var provider = Client(services.BuildServiceProvider());
         provider.GetRequiredService<INotificationService>();
         return provider;
     }
@@ -122,7 +116,7 @@ public class AccountTests : IAsyncLifetime
     /// </summary>
     private string? UseOpener(bool present)
     {
-        var dir = Path.Combine(_folder, "bin-" + Guid.NewGuid().ToString("N"));
+        var dir = Path.Combine(DataFolder, "bin-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("PATH", dir);
         if (!present)

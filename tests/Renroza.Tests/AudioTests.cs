@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using Renroza.Core;
-using Renroza.Core.Handpans;
 using Renroza.Services;
 using Renroza.Services.Audio;
 using Renroza.Services.Playback;
@@ -10,9 +9,8 @@ using Un4seen.Bass;
 namespace Renroza.Tests;
 
 // Needs the app and stubs/Bass referenced, and the app's internals visible to this assembly
-// (BASSAudioEngine is internal). BASS (the stand-in) is one process-wide library: these tests
-// share one init and run one after another.
-public class AudioTests : IClassFixture<AudioTests.BassFixture>
+// (BASSAudioEngine is internal). BASS (the stand-in) is one process-wide library, started once.
+public class AudioTests : TestBase
 {
     public class RecordingReporter : IExceptionReporter
     {
@@ -21,28 +19,17 @@ public class AudioTests : IClassFixture<AudioTests.BassFixture>
         public Task ReportAsync(Exception e) { Report(e); return Task.CompletedTask; }
     }
 
-    public class BassFixture : IDisposable
+    private readonly RecordingReporter _reporter = new();
+
+    public AudioTests()
     {
-        public readonly RecordingReporter Reporter = new();
-
-        public BassFixture()
-        {
-            IoC.Init(new ServiceCollection().AddSingleton<IExceptionReporter>(Reporter).BuildServiceProvider());
-            new BASSInitializer().InitializeAsync().GetAwaiter().GetResult();
-        }
-
-        public void Dispose() => Bass.BASS_Free();
+        InitIoC(services => services.AddSingleton<IExceptionReporter>(_reporter));
+        InitAudioAsync().GetAwaiter().GetResult();
     }
-
-    private readonly BassFixture _bass;
-    public AudioTests(BassFixture bass) => _bass = bass;
 
     /// <summary>Two bars of 4 beats, one subdivision a beat: a ding on even beats, tonefield 1 on odd ones.</summary>
     private static TablatureViewModel TwoBars(float tempo, string tonefieldSample = "A3.wav")
     {
-        var handpan = new TrackHandpan { Name = "D Kurd" };
-        handpan.Notes.Add(new HandpanNote(EHandpanPart.DingDome, 60, 60, 145, 150) { NoteName = ENote.D, Octave = 3, IsDingPitch = true });
-        handpan.Notes.Add(new HandpanNote(EHandpanPart.Tonefield1, 40, 40, 100, 200) { NoteName = ENote.A, Octave = 3 });
         var model = new TablatureModel
         {
             Name = "Two bars", Artist = "", Infos = "",
@@ -52,7 +39,7 @@ public class AudioTests : IClassFixture<AudioTests.BassFixture>
             [
                 new TrackModel
                 {
-                    Name = "Track", Volume = 100, HandpanModel = handpan, SplitSubdivisions = [], Annotations = [],
+                    Name = "Track", Volume = 100, HandpanModel = Kurd9(), SplitSubdivisions = [], Annotations = [],
                     Beats = [.. Enumerable.Range(0, 8).Select(i => new BeatModel { BarIndex = (short)(i / 4), BeatIndex = (byte)(i % 4), NumberOfSubdivision = 1 })],
                     Notes = [.. Enumerable.Range(0, 8).Select(i => new NoteModel { SubdivisionIndex = (short)i, Note = (byte)(i % 2 == 0 ? ENotation.Ding : ENotation.Tonefield1) })],
                 },
@@ -60,6 +47,8 @@ public class AudioTests : IClassFixture<AudioTests.BassFixture>
         };
         var tablature = model.ToViewModel();
         var track = tablature.Tracks[0];
+        // The track's maps (notations, animation ids) as the editor builds them at opening; then the samples played here.
+        new EditorModule_Track(null!, null!, null!, new ApplicationSettings(), null!).InitializeTrack(track);
         track.NotationToSampleName = new() { [ENotation.Ding] = "DD3.wav", [ENotation.Tonefield1] = tonefieldSample };
         tablature.SelectedTrack = track;
         tablature.Selection = new Selection(track, 0, 0);
@@ -71,6 +60,7 @@ public class AudioTests : IClassFixture<AudioTests.BassFixture>
         var engine = new BASSPlaybackEngine(new BASSAudioEngine(), new ApplicationSettings());
         var editor = new TablatureEditorViewModel { Tablature = tablature, FileInfo = new OpenFileInfo(), Playback = new EditorModule_Playback(engine) };
         editor.Playback.Init(editor);
+        editor.SelectedSubdivision = tablature.Selection!.SelectedSubdivision; // as the editor's Select sets it
         return (engine, editor);
     }
 
@@ -156,8 +146,8 @@ public class AudioTests : IClassFixture<AudioTests.BassFixture>
         var played = Play(engine, editor);
 
         Assert.Equal(new[] { 0, 2, 4, 6 }, played.Select(p => p.Subdivision)); // the dings still play
-        lock (_bass.Reporter.Reported)
-            Assert.Contains(_bass.Reporter.Reported, e => e is FileNotFoundException && e.Message.Contains("NoSuchSample.wav"));
+        lock (_reporter.Reported)
+            Assert.Contains(_reporter.Reported, e => e is FileNotFoundException && e.Message.Contains("NoSuchSample.wav"));
     }
 
     [Theory]

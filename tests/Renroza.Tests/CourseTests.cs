@@ -1,4 +1,3 @@
-using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless.XUnit;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
@@ -6,7 +5,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Renroza.ApiServer;
 using Renroza.Core;
 using Renroza.Core.API;
-using Renroza.Core.Handpans;
 using Renroza.Services;
 using Renroza.Services.DAL;
 using Renroza.Services.FileSync;
@@ -20,13 +18,12 @@ namespace Renroza.Tests;
 // against the stand-in: an admin uploads a course from a bundle of My Tabs, a user lists it and
 // opens it with its token, not without, and offline from the copy. Bundles in the editor: built,
 // reordered by drag and drop, saved and read back; a tab saved as its own file.
-public class CourseTests : IAsyncLifetime
+public class CourseTests : TestBase, IAsyncLifetime
 {
     private const string Password = "Password-1234";
     private WebApplication _server = null!;
     private string _address = "";
     private Accounts _accounts = null!;
-    private readonly List<string> _folders = [];
     private readonly ScriptedDialogs _dialogs = new();
 
     public async Task InitializeAsync()
@@ -35,13 +32,7 @@ public class CourseTests : IAsyncLifetime
         _accounts = _server.Services.GetRequiredService<Accounts>();
     }
 
-    public async Task DisposeAsync()
-    {
-        await _server.DisposeAsync();
-        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-        foreach (var folder in _folders)
-            if (Directory.Exists(folder)) Directory.Delete(folder, true);
-    }
+    public async Task DisposeAsync() => await _server.DisposeAsync();
 
     /// <summary>
     /// Answers every dialog with OK, after filling the forms the test expects.
@@ -104,9 +95,7 @@ public class CourseTests : IAsyncLifetime
     /// </summary>
     private async Task<ServiceProvider> SignInAsync(string email)
     {
-        var folder = Path.Combine(Path.GetTempPath(), "renroza-courses-" + Guid.NewGuid().ToString("N"));
-        _folders.Add(folder);
-        Paths.AppDataFolder = folder;
+        NewDataFolder();
         await new DatabaseUpdater().UpdateAsync();
 
         var services = new ServiceCollection();
@@ -136,8 +125,7 @@ public class CourseTests : IAsyncLifetime
         DependencyInjection.AddApiClient(services);
         DependencyInjection.AddNotificationServices(services);
 
-        var provider = services.BuildServiceProvider();
-        IoC.Init(provider);
+        var provider = Client(services.BuildServiceProvider());
         Assert.True(await provider.GetRequiredService<UserManager>().LoginAsync(email, Password));
         return provider;
     }
@@ -221,15 +209,6 @@ public class CourseTests : IAsyncLifetime
 
     private static TablatureModel Tab(string name)
     {
-        var handpan = new TrackHandpan { Name = "D Kurd 9", IsFirstNoteCentered = true };
-        handpan.Notes.Add(new HandpanNote(EHandpanPart.DingDome, 175, 175, 90, 90) { NoteName = ENote.D, Octave = 3, IsDingPitch = true });
-        for (int i = 0; i < 8; i++)
-            handpan.Notes.Add(new HandpanNote((EHandpanPart)((int)EHandpanPart.Tonefield1 + i), 175 + 110 * Math.Sin(i * Math.PI / 4), 175 + 110 * Math.Cos(i * Math.PI / 4), 60, 70)
-            {
-                NoteName = new[] { ENote.A, ENote.Bflat, ENote.C, ENote.D, ENote.E, ENote.F, ENote.G, ENote.A }[i],
-                Octave = i < 3 ? 3 : 4,
-            });
-
         return new TablatureModel
         {
             Name = name,
@@ -241,7 +220,7 @@ public class CourseTests : IAsyncLifetime
             [
                 new TrackModel
                 {
-                    Name = "D Kurd 9", Volume = 50, HandpanModel = handpan,
+                    Name = "D Kurd 9", Volume = 50, HandpanModel = Kurd9(),
                     Beats = Enumerable.Range(0, 4).Select(b => new BeatModel { BarIndex = 0, BeatIndex = (byte)b, NumberOfSubdivision = 4 }).ToList(),
                     SplitSubdivisions = [], Annotations = [], Notes = [],
                 },
@@ -261,14 +240,7 @@ public class CourseTests : IAsyncLifetime
     [AvaloniaFact]
     public async Task Bundle_BuiltReorderedSavedAndReadBack_AndATabSavedAsItsOwnFile()
     {
-        Paths.AppDataFolder = Path.Combine(Path.GetTempPath(), "renroza-bundles-" + Guid.NewGuid().ToString("N"));
-        _folders.Add(Paths.AppDataFolder);
-        Directory.CreateDirectory(Paths.AppDataFolder);
-        var services = DependencyInjection.AddDesktopServices(new ClassicDesktopStyleApplicationLifetime());
-        IoC.Init(services);
-        await services.GetRequiredService<ApplicationSettings>().LoadSettingsAsync();
-        await new DatabaseUpdater().UpdateAsync();
-        await new BASSInitializer().InitializeAsync();
+        var services = await DesktopServicesAsync();
 
         var sync = services.GetRequiredService<SyncEngine>();
         var bundles = new EditorModule_BundleManager(_dialogs, sync, services.GetRequiredService<ApiClient>(), services.GetRequiredService<SasClient>());

@@ -1,11 +1,8 @@
 using System.Text.Json;
-using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless.XUnit;
 using Microsoft.Extensions.DependencyInjection;
 using Renroza.Core;
-using Renroza.Core.Handpans;
 using Renroza.Services;
-using Renroza.Services.DAL;
 using Renroza.UndoRedo;
 using Renroza.ViewModels;
 
@@ -18,31 +15,11 @@ namespace Renroza.Tests;
 /// as they were. The editor comes from the program's services (needs the app referenced, its
 /// internals visible).
 /// </summary>
-public class EditionTests
+public class EditionTests : TestBase
 {
-    private static bool _initialized;
-
     private static async Task<TablatureEditorViewModel> NewTablatureAsync(bool canEditStructure = true)
     {
-        if (!_initialized)
-        {
-            Paths.AppDataFolder = Path.Combine(Path.GetTempPath(), "renroza-edition-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Paths.AppDataFolder);
-        }
-        var services = DependencyInjection.AddDesktopServices(new ClassicDesktopStyleApplicationLifetime());
-        IoC.Init(services);
-        await services.GetRequiredService<ApplicationSettings>().LoadSettingsAsync();
-        if (!_initialized)
-        {
-            await new DatabaseUpdater().UpdateAsync();
-            await new BASSInitializer().InitializeAsync();
-            _initialized = true;
-        }
-
-        var handpan = new TrackHandpan { Name = "D Kurd 9", IsFirstNoteCentered = true };
-        handpan.Notes.Add(new HandpanNote(EHandpanPart.DingDome, 175, 175, 90, 90) { NoteName = ENote.D, Octave = 3, IsDingPitch = true });
-        handpan.Notes.Add(new HandpanNote(EHandpanPart.Tonefield1, 175, 60, 60, 70) { NoteName = ENote.A, Octave = 3 });
-        handpan.Notes.Add(new HandpanNote(EHandpanPart.Tonefield2, 60, 175, 60, 70) { NoteName = ENote.Bflat, Octave = 3 });
+        var services = await DesktopServicesAsync();
 
         var content = new TablatureModel
         {
@@ -53,7 +30,7 @@ public class EditionTests
             [
                 new TrackModel
                 {
-                    Name = "D Kurd 9", Volume = 50, HandpanModel = handpan, SplitSubdivisions = [], Notes = [], Annotations = [],
+                    Name = "D Kurd 9", Volume = 50, HandpanModel = Kurd9(), SplitSubdivisions = [], Notes = [], Annotations = [],
                     // Four subdivisions a beat, as a new tablature has them.
                     Beats = [.. Enumerable.Range(0, TempoTrack.DefaultBarsCount * 4).Select(i => new BeatModel { BarIndex = (short)(i / 4), BeatIndex = (byte)(i % 4), NumberOfSubdivision = 4 })],
                 },

@@ -1,13 +1,10 @@
 using System.Text.Json;
-using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless.XUnit;
 using Microsoft.Extensions.DependencyInjection;
 using Renroza.Core;
-using Renroza.Core.Handpans;
 using Renroza.PDF;
 using Renroza.Services;
 using Renroza.Services.Audio;
-using Renroza.Services.DAL;
 using Renroza.Services.FileSync;
 using Renroza.Services.Notification;
 using Renroza.ViewModels;
@@ -21,10 +18,8 @@ namespace Renroza.Tests;
 /// program's services; its file module answers its dialogs with OK (needs the app referenced, its
 /// internals visible, and PdfPig 0.1.16 to read the PDF back).
 /// </summary>
-public class EditorFilesTests
+public class EditorFilesTests : TestBase
 {
-    private static bool _initialized;
-
     private class YesDialogs : IDialogManager
     {
         public readonly List<DialogViewModel> Shown = new();
@@ -46,9 +41,6 @@ public class EditorFilesTests
 
     private static TablatureModel Content(string name, int bars)
     {
-        var handpan = new TrackHandpan { Name = "D Kurd 9", IsFirstNoteCentered = true };
-        handpan.Notes.Add(new HandpanNote(EHandpanPart.DingDome, 175, 175, 90, 90) { NoteName = ENote.D, Octave = 3, IsDingPitch = true });
-        handpan.Notes.Add(new HandpanNote(EHandpanPart.Tonefield1, 175, 60, 60, 70) { NoteName = ENote.A, Octave = 3 });
         return new TablatureModel
         {
             Name = name, Artist = "Someone", Infos = "",
@@ -58,7 +50,7 @@ public class EditorFilesTests
             [
                 new TrackModel
                 {
-                    Name = "D Kurd 9", Volume = 50, HandpanModel = handpan, SplitSubdivisions = [], Annotations = [],
+                    Name = "D Kurd 9", Volume = 50, HandpanModel = Kurd9(), SplitSubdivisions = [], Annotations = [],
                     Beats = [.. Enumerable.Range(0, bars * 4).Select(i => new BeatModel { BarIndex = (short)(i / 4), BeatIndex = (byte)(i % 4), NumberOfSubdivision = 4 })],
                     Notes = [new NoteModel { SubdivisionIndex = 0, NoteIndex = 0, Note = (byte)ENotation.Ding, NuanceLevel = 2 }],
                 },
@@ -68,20 +60,7 @@ public class EditorFilesTests
 
     private static async Task<Open> OpenAsync(string name = "Song", int bars = 8)
     {
-        if (!_initialized)
-        {
-            Paths.AppDataFolder = Path.Combine(Path.GetTempPath(), "renroza-editor-files-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Paths.AppDataFolder);
-        }
-        var services = DependencyInjection.AddDesktopServices(new ClassicDesktopStyleApplicationLifetime());
-        IoC.Init(services);
-        await services.GetRequiredService<ApplicationSettings>().LoadSettingsAsync();
-        if (!_initialized)
-        {
-            await new DatabaseUpdater().UpdateAsync();
-            await new BASSInitializer().InitializeAsync();
-            _initialized = true;
-        }
+        var services = await DesktopServicesAsync();
 
         var dialogs = new YesDialogs();
         var autoSave = new AutoSaveService(dialogs);
@@ -99,10 +78,13 @@ public class EditorFilesTests
         return new Open { Services = services, Editor = editor, Dialogs = dialogs, AutoSave = autoSave };
     }
 
+    /// <summary>
+    /// The content as JSON; a .pan file keeps an absent text as an empty one.
+    /// </summary>
     private static string Json(IPanFileContent content) =>
-        JsonSerializer.Serialize(content, content.GetType(), new JsonSerializerOptions { IncludeFields = true });
+        JsonSerializer.Serialize(content, content.GetType(), new JsonSerializerOptions { IncludeFields = true }).Replace("\":null", "\":\"\"");
 
-    private static async Task<List<ClientUserFile>> FilesAsync(Open open) => await open.Sync.GetNonDeletedFilesAsync("", false, null);
+    private static async Task<List<ClientUserFile>> FilesAsync(Open open) => await open.Sync.GetNonDeletedFilesAsync("", false, null!);
 
     private static PanFile ReadStored(ClientUserFile file)
     {

@@ -1,6 +1,5 @@
 using Avalonia;
 using Avalonia.Controls;
-using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
@@ -9,9 +8,7 @@ using Avalonia.Media.Imaging;
 using Avalonia.Threading;
 using Microsoft.Extensions.DependencyInjection;
 using Renroza.Core;
-using Renroza.Core.Handpans;
 using Renroza.Services;
-using Renroza.Services.DAL;
 using Renroza.ViewModels;
 using Renroza.Views;
 using Renroza.Views.Tablature.SceneGraph;
@@ -23,56 +20,11 @@ namespace Renroza.Tests;
 /// in TablatureEditorViewModel and shown by TablatureEditorView in a headless window (the test
 /// application is the program's App, so the theme brushes the drawing reads are there).
 /// </summary>
-public class EditorTests
+public class EditorTests : TestBase
 {
     private const int BarsCount = 12;
     private const int ColumnsPerBar = 16;
     private const int SectionBar = 5;
-
-    private static bool _initialized;
-
-    /// <summary>
-    /// The program's services, on settings, database and audio of their own in a temp folder.
-    /// Every test runs in a new headless application and dispatcher, so each gets new services
-    /// (the playback animation's timer belongs to the dispatcher it was made on).
-    /// </summary>
-    private static async Task<ServiceProvider> CreateServicesAsync()
-    {
-        if (!_initialized)
-        {
-            Paths.AppDataFolder = Path.Combine(Path.GetTempPath(), "renroza-editor-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Paths.AppDataFolder);
-        }
-
-        var services = DependencyInjection.AddDesktopServices(new ClassicDesktopStyleApplicationLifetime());
-        IoC.Init(services);
-        await services.GetRequiredService<ApplicationSettings>().LoadSettingsAsync();
-
-        if (!_initialized)
-        {
-            await new DatabaseUpdater().UpdateAsync();
-            await new BASSInitializer().InitializeAsync();
-            _initialized = true;
-        }
-        return services;
-    }
-
-    private static TrackHandpan Handpan()
-    {
-        var handpan = new TrackHandpan { Name = "D Kurd 9", IsFirstNoteCentered = true };
-        handpan.Notes.Add(new HandpanNote(EHandpanPart.DingDome, 175, 175, 90, 90) { NoteName = ENote.D, Octave = 3, IsDingPitch = true });
-        var notes = new[] { ENote.A, ENote.Bflat, ENote.C, ENote.D, ENote.E, ENote.F, ENote.G, ENote.A };
-        for (int i = 0; i < notes.Length; i++)
-        {
-            var angle = i * Math.PI * 2 / notes.Length;
-            handpan.Notes.Add(new HandpanNote((EHandpanPart)((int)EHandpanPart.Tonefield1 + i), 175 + 110 * Math.Sin(angle), 175 + 110 * Math.Cos(angle), 60, 70)
-            {
-                NoteName = notes[i],
-                Octave = i < 3 ? 3 : 4,
-            });
-        }
-        return handpan;
-    }
 
     /// <summary>
     /// Twelve bars of four beats of four subdivisions at 240 bpm; bar 5 opens a section. The first
@@ -100,7 +52,7 @@ public class EditorTests
                 {
                     Name = "D Kurd 9",
                     Volume = 50,
-                    HandpanModel = Handpan(),
+                    HandpanModel = Kurd9(),
                     Beats = beats,
                     SplitSubdivisions = [],
                     Annotations = [],
@@ -127,7 +79,9 @@ public class EditorTests
 
     private static async Task<OpenEditor> OpenAsync()
     {
-        var services = await CreateServicesAsync();
+        // Every test runs in a new headless application and dispatcher, so each gets new services
+        // (the playback animation's timer belongs to the dispatcher it was made on).
+        var services = await DesktopServicesAsync();
 
         // Every test runs in a new headless application with its own fonts: the note texts and
         // glyphs cached from an earlier test must not be drawn with fonts that are gone.

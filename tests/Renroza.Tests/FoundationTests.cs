@@ -6,22 +6,8 @@ namespace Renroza.Tests;
 
 // Needs the app referenced. Each test works in its own temporary data folder (Paths.AppDataFolder
 // is process-wide, and the tests of one class run one after another).
-public class FoundationTests : IDisposable
+public class FoundationTests : TestBase
 {
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "renroza-tests-" + Guid.NewGuid().ToString("N"));
-
-    public FoundationTests()
-    {
-        Paths.AppDataFolder = _folder;
-    }
-
-    public void Dispose()
-    {
-        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-        if (Directory.Exists(_folder))
-            Directory.Delete(_folder, true);
-    }
-
     [Fact]
     public async Task DatabaseUpdater_CreatesDatabase_AndSavedFileReadsBack()
     {

@@ -9,7 +9,7 @@ namespace Renroza.Tests;
 
 // Needs the app referenced. The handpan is built through the handpan editor as a user would:
 // a D Kurd 9 (ding D3; A3 Bb3 C4 D4 E4 F4 G4 A4 around it).
-public class HandpanTests
+public class HandpanTests : TestBase
 {
     private static readonly (ENote Note, int Octave)[] KurdNotes =
     [
@@ -203,8 +203,6 @@ public class HandpanTests
     [Fact]
     public async Task Store_SavesEditsDuplicatesAndDeletes_AndTellsTheList()
     {
-        Paths.AppDataFolder = Path.Combine(Path.GetTempPath(), "renroza-handpans-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Paths.AppDataFolder);
         await new DatabaseUpdater().UpdateAsync();
 
         var store = new HandpanStore(null!, new UserManager(null!, null!, null!, null!, null!), new KeyValueStore());

@@ -4,12 +4,12 @@ using Microsoft.Extensions.DependencyInjection;
 using Renroza.ApiServer;
 using Renroza.Core;
 using Renroza.Core.API;
-using Renroza.Core.Handpans;
 using Renroza.Services;
 using Renroza.Services.DAL;
 using Renroza.Services.FileSync;
 using Renroza.Services.Notification;
 using Renroza.Services.TabLibrary;
+using Renroza.Services.User;
 using Renroza.ViewModels;
 
 namespace Renroza.Tests;
@@ -17,7 +17,7 @@ namespace Renroza.Tests;
 // Needs the app and stubs/ApiServer referenced. The tab library and publishing through the
 // program's services and view models, against the stand-in started in this process. Tabs are put
 // in the stand-in by the test's own call (api/test/tablatures); plans and roles by Accounts.
-public class LibraryTests : IAsyncLifetime
+public class LibraryTests : TestBase, IAsyncLifetime
 {
     private WebApplication _server = null!;
     private string _address = "";
@@ -27,8 +27,6 @@ public class LibraryTests : IAsyncLifetime
     {
         (_server, _address) = await Renroza.ApiServer.Program.StartAsync();
         _accounts = _server.Services.GetRequiredService<Accounts>();
-        Paths.AppDataFolder = Path.Combine(Path.GetTempPath(), "renroza-library-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Paths.AppDataFolder);
         await new DatabaseUpdater().UpdateAsync();
     }
 
@@ -54,12 +52,9 @@ public class LibraryTests : IAsyncLifetime
 
     private static byte[] Pan(string title)
     {
-        var handpan = new TrackHandpan { Name = "D Kurd 9" };
-        handpan.Notes.Add(new HandpanNote(EHandpanPart.DingDome, 60, 60, 145, 150) { NoteName = ENote.D, Octave = 3, IsDingPitch = true });
-        handpan.Notes.Add(new HandpanNote(EHandpanPart.Tonefield1, 40, 40, 100, 200) { NoteName = ENote.A, Octave = 3 });
         var track = new TrackModel
         {
-            Name = "Track", HandpanModel = handpan, Annotations = [], SplitSubdivisions = [],
+            Name = "Track", HandpanModel = Kurd9(), Annotations = [], SplitSubdivisions = [],
             Beats = [new BeatModel { BarIndex = 0, BeatIndex = 0, NumberOfSubdivision = 2 }],
             Notes = [new NoteModel { Note = (byte)ENotation.Ding }, new NoteModel { SubdivisionIndex = 1, Note = (byte)ENotation.Tonefield1 }]
         };

@@ -11,22 +11,8 @@ namespace Renroza.Tests;
 
 // My Tabs on a temporary database, through SyncEngine and the view models. Nobody is signed in,
 // so the rows belong to the empty user id and nothing is pushed.
-public class MyTabsTests : IDisposable
+public class MyTabsTests : TestBase
 {
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "renroza-mytabs-" + Guid.NewGuid().ToString("N"));
-
-    public MyTabsTests()
-    {
-        Paths.AppDataFolder = _folder;
-    }
-
-    public void Dispose()
-    {
-        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-        if (Directory.Exists(_folder))
-            Directory.Delete(_folder, true);
-    }
-
     internal static PanFile Tab(string name) => new()
     {
         Content = new TablatureModel

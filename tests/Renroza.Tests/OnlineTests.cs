@@ -20,28 +20,20 @@ namespace Renroza.Tests;
 // Needs the app and stubs/ApiServer referenced. Account access (issue 4) and notifications (issue 5)
 // through the program's classes, against the stand-in started in this process on a loopback port.
 // Each test has its own data folder (Paths.AppDataFolder and IoC are process-wide).
-public class OnlineTests : IAsyncLifetime
+public class OnlineTests : TestBase, IAsyncLifetime
 {
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "renroza-online-" + Guid.NewGuid().ToString("N"));
     private WebApplication _server = null!;
     private string _address = "";
     private Accounts _accounts = null!;
 
     public async Task InitializeAsync()
     {
-        Paths.AppDataFolder = _folder;
         await new DatabaseUpdater().UpdateAsync();
         (_server, _address) = await Renroza.ApiServer.Program.StartAsync();
         _accounts = _server.Services.GetRequiredService<Accounts>();
     }
 
-    public async Task DisposeAsync()
-    {
-        await _server.DisposeAsync();
-        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-        if (Directory.Exists(_folder))
-            Directory.Delete(_folder, true);
-    }
+    public async Task DisposeAsync() => await _server.DisposeAsync();
 
     /// <summary>
     /// The client side as the app registers it (DependencyInjection), pointed at the stand-in.
@@ -75,8 +67,7 @@ public class OnlineTests : IAsyncLifetime
         DependencyInjection.AddApiClient(services);
         DependencyInjection.AddNotificationServices(services);
 
-        var provider = services.BuildServiceProvider();
-        IoC.Init(provider);
+        var provider = Client(services.BuildServiceProvider());
         // As at start: the notification service listens to the session from now on.
         provider.GetRequiredService<INotificationService>();
         return provider;

@@ -14,14 +14,12 @@ namespace Renroza.Tests;
 // The start (issue 17): the container exactly as the app builds it (DependencyInjection.
 // AddDesktopServices, addresses from the app's appsettings.json), with the stand-in started on the
 // configured ServerAddress (or the one already running there).
-public class StartTests : IAsyncLifetime
+public class StartTests : TestBase, IAsyncLifetime
 {
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "renroza-start-" + Guid.NewGuid().ToString("N"));
     private WebApplication? _server;
 
     public async Task InitializeAsync()
     {
-        Paths.AppDataFolder = _folder;
         await new DatabaseUpdater().UpdateAsync();
 
         var address = new ConfigurationBuilder().AddJsonFile("appsettings.json").Build()["ServerAddress"]!;
@@ -42,9 +40,6 @@ public class StartTests : IAsyncLifetime
     {
         if (_server != null)
             await _server.DisposeAsync();
-        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-        if (Directory.Exists(_folder))
-            Directory.Delete(_folder, true);
     }
 
     /// <summary>
@@ -59,8 +54,7 @@ public class StartTests : IAsyncLifetime
     [AvaloniaFact]
     public async Task Container_ResolvesMainViewModelAndEveryRegisteredService()
     {
-        using var provider = DependencyInjection.AddDesktopServices(new ClassicDesktopStyleApplicationLifetime());
-        IoC.Init(provider);
+        var provider = Client(DependencyInjection.AddDesktopServices(new ClassicDesktopStyleApplicationLifetime()));
 
         var main = provider.GetRequiredService<MainViewModel>();
         Assert.Same(main, provider.GetRequiredService<IOpenFileService>());

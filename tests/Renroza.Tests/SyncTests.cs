@@ -10,6 +10,7 @@ using Renroza.Services;
 using Renroza.Services.DAL;
 using Renroza.Services.FileSync;
 using Renroza.Services.Handpan;
+using Renroza.Services.User;
 using Renroza.ViewModels;
 
 namespace Renroza.Tests;
@@ -17,17 +18,16 @@ namespace Renroza.Tests;
 // Two clients of one user (each with its own data folder and database) against the stand-in
 // server. Paths is process-wide, so each step of a client runs with its folder selected; its syncs
 // run on demand and are stopped after the step (no background loop runs meanwhile).
-public class SyncTests : IAsyncLifetime
+public class SyncTests : TestBase, IAsyncLifetime
 {
     private WebApplication _server = null!;
     private string _address = "";
     private readonly string _email = Guid.NewGuid().ToString("N") + "@example.test";
     private const string Password = "Password-1234";
-    private readonly List<string> _folders = [];
 
     public async Task InitializeAsync()
     {
-        (_server, _address) = await Program.StartAsync();
+        (_server, _address) = await ApiServer.Program.StartAsync();
         _server.Services.GetRequiredService<Accounts>().Create(new SignUpRequest
         {
             Email = _email,
@@ -36,13 +36,7 @@ public class SyncTests : IAsyncLifetime
         });
     }
 
-    public async Task DisposeAsync()
-    {
-        await _server.DisposeAsync();
-        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-        foreach (var folder in _folders)
-            if (Directory.Exists(folder)) Directory.Delete(folder, true);
-    }
+    public async Task DisposeAsync() => await _server.DisposeAsync();
 
     private class Client
     {
@@ -55,9 +49,7 @@ public class SyncTests : IAsyncLifetime
 
     private async Task<Client> SignInAsync()
     {
-        var client = new Client { Folder = Path.Combine(Path.GetTempPath(), "renroza-sync-" + Guid.NewGuid().ToString("N")) };
-        _folders.Add(client.Folder);
-        Paths.AppDataFolder = client.Folder;
+        var client = new Client { Folder = NewDataFolder() };
         await new DatabaseUpdater().UpdateAsync();
 
         UserManager user = null!;

@@ -12,6 +12,8 @@ using Renroza.Views;
 
 // Headless tests run in the program's own App: its theme dictionary, styles and templates.
 [assembly: AvaloniaTestApplication(typeof(Renroza.Tests.TestAppBuilder))]
+// The tests share process-wide state (the app data folder, IoC, cultures): one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Renroza.Tests;
 

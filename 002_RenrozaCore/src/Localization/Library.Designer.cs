@@ -11,7 +11,6 @@ public class Library
 
     public static System.Globalization.CultureInfo? Culture { get; set; }
 
-    public static string ActiveFilters => ResourceManager.GetString("ActiveFilters", Culture)!;
     public static string ArtistCount => ResourceManager.GetString("ArtistCount", Culture)!;
     public static string CreatorCount => ResourceManager.GetString("CreatorCount", Culture)!;
     public static string Difficulty_AllLevel => ResourceManager.GetString("Difficulty_AllLevel", Culture)!;
@@ -19,7 +18,6 @@ public class Library
     public static string Difficulty_Expert => ResourceManager.GetString("Difficulty_Expert", Culture)!;
     public static string Difficulty_Hard => ResourceManager.GetString("Difficulty_Hard", Culture)!;
     public static string Difficulty_Intermediate => ResourceManager.GetString("Difficulty_Intermediate", Culture)!;
-    public static string DiscoverSections => ResourceManager.GetString("DiscoverSections", Culture)!;
     public static string Discover_Artists => ResourceManager.GetString("Discover_Artists", Culture)!;
     public static string Discover_BestCommunityTabs => ResourceManager.GetString("Discover_BestCommunityTabs", Culture)!;
     public static string Discover_Categories => ResourceManager.GetString("Discover_Categories", Culture)!;
@@ -46,14 +44,10 @@ public class Library
     public static string Filter_HiddenGems => ResourceManager.GetString("Filter_HiddenGems", Culture)!;
     public static string Filter_OfficialTabs => ResourceManager.GetString("Filter_OfficialTabs", Culture)!;
     public static string Filter_ResetAll => ResourceManager.GetString("Filter_ResetAll", Culture)!;
-    public static string Filters => ResourceManager.GetString("Filters", Culture)!;
     public static string Free => ResourceManager.GetString("Free", Culture)!;
     public static string Link_External => ResourceManager.GetString("Link_External", Culture)!;
     public static string Link_Listen => ResourceManager.GetString("Link_Listen", Culture)!;
     public static string Link_Video => ResourceManager.GetString("Link_Video", Culture)!;
-    public static string Loading => ResourceManager.GetString("Loading", Culture)!;
-    public static string RefreshCommand => ResourceManager.GetString("RefreshCommand", Culture)!;
-    public static string SearchCts => ResourceManager.GetString("SearchCts", Culture)!;
     public static string SearchResults => ResourceManager.GetString("SearchResults", Culture)!;
     public static string Section_Artists => ResourceManager.GetString("Section_Artists", Culture)!;
     public static string Section_Community => ResourceManager.GetString("Section_Community", Culture)!;
