@@ -91,6 +91,7 @@ public partial class App : Application
         IncludeStyles("Styles/Expander.axaml");
         IncludeStyles("Views/Tag.axaml");
         IncludeStyles("Views/EditableName.axaml");
+        IncludeStyles("Views/NotificationToastView.axaml");
         IncludeStyles("Controls/SearchHandpan.axaml");
         IncludeStyles("__views/mystabs/items/localfileview.axaml");
 

@@ -12,7 +12,7 @@ namespace Renroza;
 public static class Paths
 {
     public static string AppDataFolder { get; set; } =
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Renroza");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Renroza");
 
     public static string LocalDB => Path.Combine(AppDataFolder, "local.db");
 

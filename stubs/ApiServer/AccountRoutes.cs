@@ -4,8 +4,8 @@
 // cancel-past-due, the customer portal and the payment method. Billing answers as for an unpaid
 // user: a checkout gives the address of a page of this server and never upgrades, and no trial or
 // plan starts by itself. Only a test's own call sets a plan or a trial (POST test/plan here, or
-// Accounts.SetPlan). The account routes themselves (email, username, password, code, deletion) are
-// in AuthRoutes.cs.
+// Accounts.SetPlan), a role (POST test/role) or a course token (POST test/course-token). The
+// account routes themselves (email, username, password, code, deletion) are in AuthRoutes.cs.
 
 using System.Collections.Concurrent;
 using Microsoft.AspNetCore.Mvc;
@@ -123,6 +123,18 @@ public class TestPlanRequest
     public DateTime? ExpirationUtc { get; set; }
 }
 
+public class TestRoleRequest
+{
+    public string Email { get; set; } = "";
+    public UserRole Role { get; set; }
+}
+
+public class TestCourseTokenRequest
+{
+    public string Email { get; set; } = "";
+    public string CourseId { get; set; } = "";
+}
+
 public static class AccountRoutes
 {
     private static readonly HttpClient Library = new();
@@ -233,6 +245,26 @@ public static class AccountRoutes
 
             var expiration = request.ExpirationUtc ?? DateTime.UtcNow.AddDays(request.Plan == PremiumPlan.AnnualSubscription ? 365 : 30);
             billing.SetPlan(request.Email, request.Plan, expiration);
+            return Results.NoContent();
+        });
+
+        // Test only: sets the role (User or Admin) of the user of the email.
+        app.MapPost("test/role", (TestRoleRequest request) =>
+        {
+            if (accounts.FindUserByEmail(request.Email) is null)
+                return Results.NotFound();
+
+            accounts.SetRole(request.Email, request.Role);
+            return Results.NoContent();
+        });
+
+        // Test only: gives the user of the email the token of a course, as a purchase would.
+        app.MapPost("test/course-token", (TestCourseTokenRequest request) =>
+        {
+            if (accounts.FindUserByEmail(request.Email) is null)
+                return Results.NotFound();
+
+            accounts.GrantCourseToken(request.Email, request.CourseId);
             return Results.NoContent();
         });
     }

@@ -28,6 +28,8 @@ public static class StorageProvider
                 SuggestedFileName = suggestedFileName.SanitizeFileName(),
                 SuggestedStartLocation = _suggestedStartLocation, // IStorageFolder
                 ShowOverwritePrompt = true,
+                // A name typed without extension gets the type's one (pickers without type-driven extensions, e.g. Linux).
+                DefaultExtension = Path.GetExtension(GetFileType(fileType).Patterns![0]),
                 FileTypeChoices = new List<FilePickerFileType> { GetFileType(fileType) }
             };
 

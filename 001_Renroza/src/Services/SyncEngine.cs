@@ -331,7 +331,11 @@ public partial class SyncEngine : BackgroundSync
             if (!string.IsNullOrWhiteSpace(searchText))
                 query = query.Where(f => f.Name.Contains(searchText));
 
-            return await query.ToListAsync();
+            var files = await query.Include(f => f.Folder).ToListAsync();
+            // folder name isn't an actual db column and is populated via join only
+            foreach (var file in files)
+                file.FolderName = file.Folder?.Name ?? "";
+            return files;
         }).ConfigureAwait(false);
 
         return result;
@@ -916,6 +920,13 @@ public partial class SyncEngine : BackgroundSync
                 }
 
                 await db.SaveChangesAsync();
+
+                // folder name isn't an actual db column and is populated via join only
+                foreach (var copy in copiedFiles.Where(f => !string.IsNullOrEmpty(f.FolderId)))
+                    copy.FolderName = await db.Folders.AsNoTracking()
+                        .Where(f => f.Id == copy.FolderId)
+                        .Select(f => f.Name)
+                        .FirstOrDefaultAsync() ?? "";
                 return copiedFiles;
             });
 

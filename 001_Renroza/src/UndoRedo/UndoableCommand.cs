@@ -157,16 +157,16 @@ public abstract class UndoableCommand
     }
 
     /// <summary>
-    /// After a paste: a changed bar structure (a snapshot) lays the bars out again with their
-    /// tempo; without one only the pasted bars are redrawn.
+    /// After a paste: the pasted subdivisions replace the ones the drawn rows hold, so the bars are
+    /// laid out again; a changed bar structure (a snapshot) redraws the tempo too.
     /// </summary>
     protected void RedrawTempo(TabStructureSnapshot snapshot)
     {
+        UpdateVisualLayout();
         if (snapshot == null)
         {
             return;
         }
-        UpdateVisualLayout();
         RedrawTempo();
     }
 

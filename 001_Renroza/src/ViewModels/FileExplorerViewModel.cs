@@ -366,6 +366,8 @@ public class FileExplorerViewModel : MyTabsPageViewModel, IFileActions, IClickab
             MyTabsSortOption.Name_ZA => files.OrderByDescending(f => f.Name),
             MyTabsSortOption.Scale_AZ => files.OrderBy(f => f.Scale),
             MyTabsSortOption.Scale_ZA => files.OrderByDescending(f => f.Scale),
+            MyTabsSortOption.Folder_AZ => files.OrderBy(f => f.FolderName),
+            MyTabsSortOption.Folder_ZA => files.OrderByDescending(f => f.FolderName),
             MyTabsSortOption.LastActivity => files.OrderByDescending(f => f.LastActivityUtc),
             _ => throw new Exception($"{SelectedSortOption.SortOption} not implemented")
         };
@@ -820,8 +822,7 @@ public class FileExplorerViewModel : MyTabsPageViewModel, IFileActions, IClickab
             return;
 
         // The copies are ordered by the current sort option so they appear in sort order within
-        // the inserted block. SortFiles throws for Folder_AZ and Folder_ZA, which SortOptions
-        // offers.
+        // the inserted block.
         copiedFiles = SortFiles(copiedFiles).ToList();
 
         int insertIndex = 0;

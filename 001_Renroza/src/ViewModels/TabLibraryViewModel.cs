@@ -1260,7 +1260,8 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
         SearchCts?.Dispose();
         SearchCts = null;
 
-        ActiveFilters?.Clear();
+        // A new list, since the view is not told of a list cleared in place.
+        ActiveFilters = new List<ActiveFilter>();
         UpdateFacets(null);
 
         if (Filters == null)

@@ -15,6 +15,8 @@ namespace Renroza.Views
     /// </summary>
     public class TagBox : TextBox
     {
+        protected override Type StyleKeyOverride => typeof(TextBox);
+
         public static readonly StyledProperty<ICollection<string>> ItemsProperty =
             AvaloniaProperty.Register<TagBox, ICollection<string>>(nameof(Items));
 

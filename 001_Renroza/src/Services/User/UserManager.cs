@@ -360,10 +360,13 @@ public class UserManager : IAuthSession
         bool wasConfirmed = User?.EmailConfirmed ?? false;
 
         await SetUserAsync(user);
-        await RaiseAsync(UserUpdated, new UserUpdatedArgs { User = user });
 
+        // Raised before UserUpdated: the account page listens only while the email is unconfirmed
+        // and stops listening on the user update.
         if (!wasConfirmed && user.EmailConfirmed)
             EmailConfirmed?.Invoke();
+
+        await RaiseAsync(UserUpdated, new UserUpdatedArgs { User = user });
     }
 
     public async Task<bool> RefreshUserDataAsync(CancellationToken token)

@@ -130,6 +130,13 @@ public class TablatureRenderer : Panel
 
     private void OnEditorPropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
+        // The playback engine ends a playback from its audio thread.
+        if (!Dispatcher.UIThread.CheckAccess())
+        {
+            Dispatcher.UIThread.Post(() => OnEditorPropertyChanged(sender, e));
+            return;
+        }
+
         switch (e.PropertyName)
         {
             case nameof(TablatureEditorViewModel.Tablature):
