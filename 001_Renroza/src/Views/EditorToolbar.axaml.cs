@@ -1,6 +1,7 @@
 using System.Linq;
 using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
+using Avalonia.VisualTree;
 
 namespace Renroza.Views;
 
@@ -36,7 +37,8 @@ public partial class EditorToolbar : UserControl
 
         var othersWidth = _root.Children.Where(c => c.IsVisible && Grid.GetColumn(c) != 10).Sum(c => c.DesiredSize.Width)
             + _root.ColumnDefinitions.Where(c => c.Width.IsAbsolute).Sum(c => c.Width.Value);
-        var showExpanded = othersWidth + _expandedWidth <= _root.Bounds.Width;
+        var available = this.FindAncestorOfType<ScrollViewer>()?.Viewport.Width ?? _root.Bounds.Width;
+        var showExpanded = othersWidth + _expandedWidth <= available;
         _expandedEditionTools.IsVisible = showExpanded;
         _collapsedEditionTools.IsVisible = !showExpanded;
     }
