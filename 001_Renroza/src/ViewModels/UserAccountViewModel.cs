@@ -38,7 +38,12 @@ namespace Renroza.ViewModels
             RefreshPricingTableCommand = new AsyncCommand(LoadPageAsync);
 
             DeleteAccountCommand = new AsyncCommand(DeleteAccountAsync);
-            SignOutCommand = new AsyncCommand(_userManager.LogoutAsync);
+            SignOutCommand = new AsyncCommand(async () =>
+            {
+                // Open files with unsaved changes are offered a save first; Cancel keeps the session.
+                if (await IoC.Get<IOpenFileService>().CanCloseOpenFilesAsync(logout: true))
+                    await _userManager.LogoutAsync();
+            });
             StartTrialCommand = new AsyncCommand(_premiumService.StartTrialAsync);
             PremiumMoreDetailsCommand = new AsyncCommand(_premiumService.SeePremiumPlansAsync);
             ManageSubscriptionCommand = new AsyncCommand(_premiumService.OpenSubscriptionPortalAsync);
