@@ -14,7 +14,6 @@ public static class CourseRoutes
 {
     private static readonly object _lock = new();
     private static readonly Dictionary<string, ServerCourse> _courses = new();
-    private static readonly JsonSerializerOptions _json = new(JsonSerializerDefaults.Web);
 
     private class ServerCourse
     {
@@ -70,7 +69,7 @@ public static class CourseRoutes
             if (RefuseUnlessAdmin(http) is { } refused)
                 return refused;
 
-            var (course, file) = await ReadFormAsync(http);
+            var (course, file) = await LibraryStore.ReadFormAsync<CourseModel>(http);
             if (course is null || file is null || string.IsNullOrWhiteSpace(course.Id)
                 || string.IsNullOrWhiteSpace(course.Author) || string.IsNullOrWhiteSpace(course.Name))
                 return Results.BadRequest();
@@ -95,7 +94,7 @@ public static class CourseRoutes
             if (RefuseUnlessAdmin(http) is { } refused)
                 return refused;
 
-            var (course, file) = await ReadFormAsync(http);
+            var (course, file) = await LibraryStore.ReadFormAsync<CourseModel>(http);
             if (course is null || string.IsNullOrWhiteSpace(course.Author) || string.IsNullOrWhiteSpace(course.Name))
                 return Results.BadRequest();
 
@@ -183,31 +182,5 @@ public static class CourseRoutes
             SyncRoutes.RegisterCourseFile(course.Id, course.Name, course.Author, written.Value);
             return true;
         }
-    }
-
-    private static async Task<(CourseModel? Course, byte[]? File)> ReadFormAsync(HttpContext http)
-    {
-        if (!http.Request.HasFormContentType)
-            return (null, null);
-        var form = await http.Request.ReadFormAsync();
-        CourseModel? course = null;
-        try
-        {
-            var json = form["metadata"].ToString();
-            if (!string.IsNullOrEmpty(json))
-                course = JsonSerializer.Deserialize<CourseModel>(json, _json);
-        }
-        catch (JsonException)
-        {
-        }
-
-        byte[]? file = null;
-        if (form.Files.GetFile("file") is { Length: > 0 } formFile)
-        {
-            using var stream = new MemoryStream();
-            await formFile.CopyToAsync(stream);
-            file = stream.ToArray();
-        }
-        return (course, file);
     }
 }

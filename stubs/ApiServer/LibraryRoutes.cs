@@ -143,7 +143,7 @@ internal class LibraryStore
             if (!isAdmin && !Accounts.HasActivePlan(user))
                 return Results.Json("publish", statusCode: StatusCodes.Status402PaymentRequired);
 
-            var (form, file) = await ReadFormAsync(http);
+            var (form, file) = await ReadFormAsync<TablatureUploadForm>(http);
             var errors = TablatureUploadValidator.GetErrors(form, isAdmin);
             if (file == null)
                 errors.Add(TablatureUploadError.FileRequired);
@@ -199,7 +199,7 @@ internal class LibraryStore
             if (!isAdmin && !Accounts.HasActivePlan(user))
                 return Results.Json("publish", statusCode: StatusCodes.Status402PaymentRequired);
 
-            var (form, file) = await ReadFormAsync(http);
+            var (form, file) = await ReadFormAsync<TablatureUploadForm>(http);
             if (form?.Id == null)
                 return Results.BadRequest(new List<TablatureUploadError> { TablatureUploadError.MetadataRequired });
             PanFile? panFile = null;
@@ -268,7 +268,7 @@ internal class LibraryStore
             if (user.Role != UserRole.Admin)
                 return Results.StatusCode(StatusCodes.Status403Forbidden);
 
-            var (form, file) = await ReadFormAsync(http);
+            var (form, file) = await ReadFormAsync<TablatureUploadForm>(http);
             if (form?.Id == null)
                 return Results.BadRequest(new List<TablatureUploadError> { TablatureUploadError.MetadataRequired });
             var errors = TablatureUploadValidator.GetErrors(form, true);
@@ -528,17 +528,20 @@ internal class LibraryStore
         return seconds;
     }
 
-    private static async Task<(TablatureUploadForm? Form, byte[]? File)> ReadFormAsync(HttpContext http)
+    /// <summary>
+    /// A multipart upload as the client sends it: a "metadata" JSON part and a "file" part.
+    /// </summary>
+    internal static async Task<(T? Metadata, byte[]? File)> ReadFormAsync<T>(HttpContext http) where T : class
     {
         if (!http.Request.HasFormContentType)
             return (null, null);
         var form = await http.Request.ReadFormAsync();
-        TablatureUploadForm? metadata = null;
+        T? metadata = null;
         try
         {
             var json = form["metadata"].ToString();
             if (!string.IsNullOrEmpty(json))
-                metadata = JsonSerializer.Deserialize<TablatureUploadForm>(json, _json);
+                metadata = JsonSerializer.Deserialize<T>(json, _json);
         }
         catch (JsonException)
         {

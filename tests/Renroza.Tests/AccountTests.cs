@@ -94,16 +94,6 @@ public class AccountTests : TestBase, IAsyncLifetime
         return provider;
     }
 
-    private static async Task SignUpAsync(ServiceProvider client, string email, string password = "password1")
-    {
-        var signUp = client.GetRequiredService<SignUpViewModel>();
-        signUp.Email = email;
-        signUp.Username = email.Split('@')[0];
-        signUp.Password = password;
-        signUp.ConfirmPassword = password;
-        await ((AsyncCommand)signUp.RegisterCommand).ExecuteAsync(null);
-    }
-
     private static async Task WaitUntilAsync(Func<bool> done)
     {
         for (int i = 0; i < 100 && !done(); i++)

@@ -73,16 +73,6 @@ public class OnlineTests : TestBase, IAsyncLifetime
         return provider;
     }
 
-    private static async Task SignUpAsync(ServiceProvider client, string email, string password = "password1")
-    {
-        var signUp = client.GetRequiredService<SignUpViewModel>();
-        signUp.Email = email;
-        signUp.Username = email.Split('@')[0];
-        signUp.Password = password;
-        signUp.ConfirmPassword = password;
-        await ((AsyncCommand)signUp.RegisterCommand).ExecuteAsync(null);
-    }
-
     private static async Task LoginAsync(ServiceProvider client, string email, string password)
     {
         var login = client.GetRequiredService<LoginViewModel>();

@@ -45,6 +45,19 @@ public abstract class TestBase : IDisposable
     /// A client's services, made IoC's. A sign-in starts its background syncs: they stop (and the
     /// services go) after the test, or they would go on in the next tests' folders.
     /// </summary>
+    /// <summary>
+    /// Signs up through the client's own sign-up screen (the username is the email's first part).
+    /// </summary>
+    protected static async Task SignUpAsync(ServiceProvider client, string email, string password = "password1")
+    {
+        var signUp = client.GetRequiredService<SignUpViewModel>();
+        signUp.Email = email;
+        signUp.Username = email.Split('@')[0];
+        signUp.Password = password;
+        signUp.ConfirmPassword = password;
+        await ((AsyncCommand)signUp.RegisterCommand).ExecuteAsync(null);
+    }
+
     protected ServiceProvider Client(ServiceProvider services)
     {
         _clients.Add(services);
