@@ -21,8 +21,8 @@ namespace Renroza.Core
             { ENotation.DingShoulder2, "T2" },
             { ENotation.DingShoulder3, "T3" },
 
-            { ENotation.LeftKnock, "K" },
-            { ENotation.RightKnock, "F" },
+            { ENotation.Knock, "K" },
+            { ENotation.Fist, "F" },
             { ENotation.GhostNote, "•" },
             { ENotation.TakSlap, "S" },
         };
@@ -41,8 +41,8 @@ namespace Renroza.Core
             { ENotation.DingShoulder2, "S2" },
             { ENotation.DingShoulder3, "S3" },
 
-            { ENotation.LeftKnock, "K" },
-            { ENotation.RightKnock, "F" },
+            { ENotation.Knock, "K" },
+            { ENotation.Fist, "F" },
             { ENotation.GhostNote, GhostNoteVisualNotation },
             { ENotation.TakSlap, "T" },
         };

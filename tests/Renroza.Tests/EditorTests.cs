@@ -286,6 +286,24 @@ public class EditorTests : TestBase
     }
 
     [AvaloniaFact]
+    public async Task PercussiveSoundsShowTheirLabelsInTheCell()
+    {
+        var open = await OpenAsync();
+
+        // Percussive sounds > Knock and > Fist, as the menu sends them, on two empty cells.
+        Click(open, 2, 1);
+        open.Editor.Edition.PercussiveSoundCommand.Execute(ENotation.Knock);
+        Click(open, 6, 2);
+        open.Editor.Edition.PercussiveSoundCommand.Execute(ENotation.Fist);
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.Contains(CellPixels(open, 2, 1), IsInk);
+        Assert.Contains(CellPixels(open, 6, 2), IsInk);
+
+        open.Window.Close();
+    }
+
+    [AvaloniaFact]
     public async Task ZoomChangesTheLayout()
     {
         var open = await OpenAsync();

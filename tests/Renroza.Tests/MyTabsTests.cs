@@ -112,6 +112,18 @@ public class MyTabsTests : TestBase
     }
 
     [Fact]
+    public async Task Search_IgnoresCase_InTheListAndTheTrash()
+    {
+        SyncEngine sync = await NewEngineAsync();
+        ClientUserFile alpha = (await sync.SaveNewFileAsync(Tab("Alpha Song"), "Alpha Song", null))!;
+        await sync.SaveNewFileAsync(Tab("Beta"), "Beta", null);
+
+        Assert.Equal("Alpha Song", Assert.Single(await sync.GetNonDeletedFilesAsync("alpha", false, null)).Name);
+        Assert.True(await sync.MoveFilesToTrashAsync([alpha.Id]));
+        Assert.Equal("Alpha Song", Assert.Single(await sync.GetDeletedFilesAsync("ALPHA")).Name);
+    }
+
+    [Fact]
     public async Task Rename_ARefusedName_IsRefusedWithItsMessage()
     {
         SyncEngine sync = await NewEngineAsync();

@@ -329,7 +329,7 @@ public partial class SyncEngine : BackgroundSync
                 query = query.Where(f => f.FolderId == folderId);
 
             if (!string.IsNullOrWhiteSpace(searchText))
-                query = query.Where(f => f.Name.Contains(searchText));
+                query = query.Where(f => f.Name.ToLower().Contains(searchText.ToLower()));
 
             var files = await query.Include(f => f.Folder).ToListAsync();
             // folder name isn't an actual db column and is populated via join only
@@ -353,7 +353,7 @@ public partial class SyncEngine : BackgroundSync
                 .InTrash();
 
             if (!string.IsNullOrWhiteSpace(searchText))
-                query = query.Where(f => f.Name.Contains(searchText));
+                query = query.Where(f => f.Name.ToLower().Contains(searchText.ToLower()));
 
             return await query.ToListAsync();
         }).ConfigureAwait(false);

@@ -26,6 +26,8 @@ namespace Renroza.ViewModels
         ];
 
         public FilterType FilterType;
+        /// <summary>Set while a navigation loads the page itself, so a host window does not load it a second time.</summary>
+        public bool Navigating;
         public List<Filter> Items
         {
             get => _items;
@@ -110,6 +112,11 @@ namespace Renroza.ViewModels
         protected override async Task InternalRefreshAsync()
         {
             await SearchAsync(false);
+        }
+
+        public async Task RefreshFiltersAsync()
+        {
+            await SearchAsync(true);
         }
 
         /// <summary>

@@ -47,15 +47,3 @@ public partial class TabGrid
 
     #endregion
 }
-
-public static class TabLibraryConverters
-{
-    /// <summary>
-    /// An empty or whitespace Like value means the tab is not liked yet, so the menu offers Like;
-    /// any other value offers Unlike.
-    /// </summary>
-    public static readonly FuncValueConverter<string?, string?> LikeToActionName =
-        new(like => string.IsNullOrWhiteSpace(like)
-            ? Renroza.Core.Localization.Library.TabOptions_Like
-            : Renroza.Core.Localization.Library.TabOptions_Unlike);
-}
