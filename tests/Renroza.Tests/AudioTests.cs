@@ -58,7 +58,7 @@ public class AudioTests : TestBase
     private static (BASSPlaybackEngine Engine, TablatureEditorViewModel Editor) Player(TablatureViewModel tablature)
     {
         var engine = new BASSPlaybackEngine(new BASSAudioEngine(), new ApplicationSettings());
-        var editor = new TablatureEditorViewModel { Tablature = tablature, FileInfo = new OpenFileInfo(), Playback = new EditorModule_Playback(engine) };
+        var editor = new TablatureEditorViewModel { Tablature = tablature, FileInfo = new OpenFileInfo(), Playback = new EditorModule_Playback(engine, new PlaybackAnimationManager(engine)) };
         editor.Playback.Init(editor);
         editor.SelectedSubdivision = tablature.Selection!.SelectedSubdivision; // as the editor's Select sets it
         return (engine, editor);

@@ -380,13 +380,17 @@ public class EditorTests : TestBase
 
         // The cursor moves forward through the columns, row after row, as the time passes.
         var positions = new List<Rect>();
+        var lit = new HashSet<EHandpanPart>();
         var until = DateTime.UtcNow.AddSeconds(1.6);
         while (DateTime.UtcNow < until)
         {
             Wait(20);
             if (open.Renderer.CursorRect is Rect cursor && (positions.Count == 0 || positions[^1] != cursor))
                 positions.Add(cursor);
+            // The handpan picture lights the notes as they are played.
+            lit.UnionWith(editor.SelectedTrack!.Instrument.Notes.Where(n => n.IsPlayed != null).Select(n => n.HandpanPart));
         }
+        Assert.True(lit.Count > 1);
 
         Assert.True(positions.Count > 3);
         for (int i = 1; i < positions.Count; i++)

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Input;
+using Avalonia.Threading;
 using Renroza.Services.Playback;
 
 namespace Renroza.ViewModels;
@@ -11,6 +14,13 @@ namespace Renroza.ViewModels;
 public class EditorModule_Playback : TablatureEditorModule
 {
 	private readonly IPlaybackEngine _playbackEngine;
+	private readonly IPlaybackAnimationManager? _playbackAnimation;
+
+	/// <summary>
+	/// A played note stays lit on the handpan picture this long after it was last played.
+	/// </summary>
+	private static readonly TimeSpan NoteLightDuration = TimeSpan.FromMilliseconds(250);
+	private readonly Dictionary<InteractiveHandpanNoteViewModel, int> _noteLightings = [];
 
 	public bool MetronomeEnabled
 	{
@@ -116,9 +126,10 @@ public class EditorModule_Playback : TablatureEditorModule
 	{
 	}
 
-	public EditorModule_Playback(IPlaybackEngine playbackEngine)
+	public EditorModule_Playback(IPlaybackEngine playbackEngine, IPlaybackAnimationManager playbackAnimation)
 	{
 		_playbackEngine = playbackEngine;
+		_playbackAnimation = playbackAnimation;
 	}
 
 	public override void Init(TablatureEditorViewModel editor)
@@ -145,6 +156,33 @@ public class EditorModule_Playback : TablatureEditorModule
 		// Speed changes reach the engine through a handler with an argument of 200, so rapid steps
 		// are not each pushed on their own.
 		AddValueChangedHandler(nameof(SpeedRatio), SpeedRatioChanged, 200);
+
+		_playbackAnimation!.NotePlayed += OnNotePlayed;
+	}
+
+	public override void Dispose()
+	{
+		if (_playbackAnimation != null)
+			_playbackAnimation.NotePlayed -= OnNotePlayed;
+	}
+
+	/// <summary>
+	/// While this editor plays, its handpan picture lights each played note in the colour of its
+	/// hand (IsPlayed), until the note has not been played again for NoteLightDuration.
+	/// </summary>
+	private void OnNotePlayed(NotePlayedArgs args)
+	{
+		var note = SelectedTrack?.Instrument.Notes.FirstOrDefault(n => n.AnimationId == args.NoteAnimationId);
+		if (!Editor.IsPlaying || note == null)
+			return;
+
+		note.IsPlayed = args.PlayedByRightHand;
+		int lighting = _noteLightings[note] = _noteLightings.GetValueOrDefault(note) + 1;
+		DispatcherTimer.RunOnce(() =>
+		{
+			if (Editor.IsPlaying && _noteLightings[note] == lighting)
+				note.IsPlayed = null;
+		}, NoteLightDuration);
 	}
 
 	private void TogglePlayback()
@@ -165,8 +203,8 @@ public class EditorModule_Playback : TablatureEditorModule
 		Editor.IsPlaying = true;
 		Editor.SetCanEdit();
 
-		// Clears the chord and note highlights left from editing so that only playback highlights
-		// are shown.
+		// Clears the chord and note highlights left from editing so that only the notes the
+		// playback plays are lit (OnNotePlayed).
 		Editor.ChordChart.ClearChord();
 		foreach (var track in Tablature.Tracks)
 			track.Instrument.TurnOffHighlightedNotes();

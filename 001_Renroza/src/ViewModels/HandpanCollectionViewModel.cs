@@ -892,6 +892,7 @@ public class HandpanCollectionViewModel : HomePageViewModel, IDialogContent, IHa
         var editor = IoC.Get<HandpanEditorViewModel>();
 #pragma warning restore MA0026
         editor.Initialize(null, false);
+        editor.SaveButtonText = Editor.Handpan_Save;
         var dialog = new DialogViewModel { Content = editor, HideButtons = true, HideCloseButton = true };
 
         if (!await _dialogManager.ShowAsync(dialog))

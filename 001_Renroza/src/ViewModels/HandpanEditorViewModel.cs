@@ -72,6 +72,12 @@ public class HandpanEditorViewModel : ErrorBaseViewModel, IDialogContent, IHandp
     }
 
     /// <summary>
+    /// What the confirm button says: a plain save (a track's handpan), unless the caller saves
+    /// to My handpans or to the catalogue.
+    /// </summary>
+    public string SaveButtonText { get; set; } = Renroza.Localization.Editor.Toolbar_Save;
+
+    /// <summary>
     /// Editing a catalogue entry: the scale is asked for and the debug tools are offered.
     /// </summary>
     private bool _isCatalogMode;

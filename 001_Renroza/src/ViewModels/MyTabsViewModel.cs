@@ -751,6 +751,10 @@ public class MyTabsViewModel : HomePageViewModel, IFolderActions, IDragDropHost,
             Folders.Insert(index, folderVm);
             index++;
         }
+
+        // The list of every tablature shows the copied files at once.
+        if (SelectedFolder == null && Content is FileExplorerViewModel fileExplorer)
+            await fileExplorer.ReactivateAsync();
     }
 
     private async Task PinFolderAsync(object? parameter)

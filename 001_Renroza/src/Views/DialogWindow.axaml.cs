@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Markup.Xaml;
@@ -49,6 +50,8 @@ public partial class DialogWindow : Window
         this.FindControl<Button>("HelpButton")!.Click += (_, _) => UriService.LaunchUri(viewModel.HelpLink);
 
         KeyDown += OnKeyDown;
+        Opened += (_, _) => KeepOnScreen();
+        SizeChanged += (_, _) => KeepOnScreen();
         viewModel.PropertyChanged += ViewModel_PropertyChanged;
         ObserveContent();
         Closed += (_, _) =>
@@ -57,6 +60,29 @@ public partial class DialogWindow : Window
             if (_observedContent != null)
                 _observedContent.PropertyChanged -= Content_PropertyChanged;
         };
+    }
+
+    /// <summary>
+    /// The dialog stays within the working area of its screen however its content grows: it is
+    /// no larger than that area (the buttons keep their place at the bottom), and it moves back
+    /// onto the area when it grows past an edge.
+    /// </summary>
+    private void KeepOnScreen()
+    {
+        if (WindowState != WindowState.Normal || Screens.ScreenFromWindow(this) is not { } screen)
+            return;
+
+        PixelRect area = screen.WorkingArea;
+        Size frame = FrameSize ?? ClientSize;
+        MaxWidth = Math.Min(MaxWidth, area.Width / screen.Scaling - (frame.Width - ClientSize.Width));
+        MaxHeight = Math.Min(MaxHeight, area.Height / screen.Scaling - (frame.Height - ClientSize.Height));
+
+        PixelSize size = PixelSize.FromSize(frame, screen.Scaling);
+        var position = new PixelPoint(
+            Math.Clamp(Position.X, area.X, Math.Max(area.X, area.Right - size.Width)),
+            Math.Clamp(Position.Y, area.Y, Math.Max(area.Y, area.Bottom - size.Height)));
+        if (position != Position)
+            Position = position;
     }
 
     private void Confirm()

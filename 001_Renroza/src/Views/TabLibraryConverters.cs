@@ -1,4 +1,5 @@
 using Avalonia.Data.Converters;
+using Renroza.Core;
 
 namespace Renroza.Views;
 
@@ -18,4 +19,7 @@ public static class TabLibraryConverters
     /// (TranspositionResult stays 0 until then).
     /// </summary>
     public static readonly FuncValueConverter<int, bool> ShowTranspositionResult = new(result => result > 0);
+
+    /// <summary>A difficulty as the core names it (Library.Difficulty_*).</summary>
+    public static readonly FuncValueConverter<Difficulty, string> DifficultyName = new(d => TabLibraryHelpers.GetDisplayName(d, false));
 }

@@ -95,6 +95,7 @@ public class HandpanCatalogService
         var editor = IoC.Get<HandpanEditorViewModel>();
         // A null view model presumably starts an empty editor for a new entry.
         editor.Initialize(null, true);
+        editor.SaveButtonText = Renroza.Localization.Handpan.Collection_Admin_UploadCurrent;
 
         // False means the dialog was dismissed, so nothing is uploaded.
         if (!(await ShowUploadFormAsync(editor, true))) return null;
@@ -147,6 +148,7 @@ public class HandpanCatalogService
         
         var editor = IoC.Get<HandpanEditorViewModel>();
         editor.Initialize(viewModel, true);
+        editor.SaveButtonText = Renroza.Localization.Handpan.Collection_Admin_Update;
         // Scale is set after Initialize so the current catalog scale is preselected.
         editor.Scale = item.Scale;
 
