@@ -1,6 +1,5 @@
 using System.Net.Http.Json;
 using Microsoft.AspNetCore.Builder;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Renroza.ApiServer;
 using Renroza.Core;
@@ -59,35 +58,16 @@ public class AccountTests : TestBase, IAsyncLifetime
 
     private ServiceProvider NewClient()
     {
-        var services = new ServiceCollection();
-        services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
-        {
-            ["ServerAddress"] = _address,
-            ["ConnectivityCheckAddress"] = _address + "/generate_204",
-        }).Build());
+        var services = OnlineClientServices(_address, _dialogs);
         services
-            .AddSingleton<ApplicationSettings>()
-            .AddSingleton<KeyValueStore>()
-            .AddSingleton<SasClient>()
-            .AddSingleton<SyncEngine>()
-            .AddSingleton<IUserCourseSyncService, UserCourseSyncService>()
-            .AddSingleton<HandpanStore>()
-            .AddSingleton<IDialogManager>(_dialogs)
             .AddTransient<IPremiumService, PremiumService>()
-            .AddSingleton<ISessionDataStore, KeyValueSessionTokenStore>()
-            .AddSingleton<IUserStore, KeyValueUserStore>()
-            .AddSingleton<UserManager>()
             .AddSingleton<IAuthorizationService, AuthorizationService>()
-            .AddTransient<SessionLifetimeCoordinator>()
-            .AddSingleton<Func<SessionLifetimeCoordinator>>(p => () => p.GetRequiredService<SessionLifetimeCoordinator>())
             .AddTransient<IAuthentificationPageFactory, AuthenticationPageFactory>()
             .AddTransient<LoginViewModel>()
             .AddTransient<SignUpViewModel>()
             .AddTransient<ForgotPasswordViewModel>()
             .AddTransient<ConfirmEmailViewModel>()
             .AddTransient<UserAccountViewModel>();
-        DependencyInjection.AddApiClient(services);
-        DependencyInjection.AddNotificationServices(services);
 
         var provider = Client(services.BuildServiceProvider());
         provider.GetRequiredService<INotificationService>();

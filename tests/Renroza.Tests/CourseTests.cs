@@ -1,6 +1,5 @@
 using Avalonia.Headless.XUnit;
 using Microsoft.AspNetCore.Builder;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Renroza.ApiServer;
 using Renroza.Core;
@@ -98,32 +97,13 @@ public class CourseTests : TestBase, IAsyncLifetime
         NewDataFolder();
         await new DatabaseUpdater().UpdateAsync();
 
-        var services = new ServiceCollection();
-        services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
-        {
-            ["ServerAddress"] = _address,
-            ["ConnectivityCheckAddress"] = _address + "/generate_204",
-        }).Build());
+        var services = OnlineClientServices(_address, _dialogs);
         services
-            .AddSingleton<ApplicationSettings>()
-            .AddSingleton<KeyValueStore>()
-            .AddSingleton<SasClient>()
-            .AddSingleton<SyncEngine>()
-            .AddSingleton<IUserCourseSyncService, UserCourseSyncService>()
-            .AddSingleton<HandpanStore>()
-            .AddSingleton<IDialogManager>(_dialogs)
             .AddSingleton<ILoadingService, LoadingService>()
             .AddSingleton<IAuthorizationService, AuthorizationService>()
             .AddSingleton<ISyncConflictResolver, SyncConflictResolver>()
             .AddSingleton<IOpenFileService, CourseOpener>()
-            .AddSingleton<ISessionDataStore, KeyValueSessionTokenStore>()
-            .AddSingleton<IUserStore, KeyValueUserStore>()
-            .AddSingleton<UserManager>()
-            .AddTransient<SessionLifetimeCoordinator>()
-            .AddSingleton<Func<SessionLifetimeCoordinator>>(p => () => p.GetRequiredService<SessionLifetimeCoordinator>())
             .AddTransient<CoursePresenterViewModel>();
-        DependencyInjection.AddApiClient(services);
-        DependencyInjection.AddNotificationServices(services);
 
         var provider = Client(services.BuildServiceProvider());
         Assert.True(await provider.GetRequiredService<UserManager>().LoginAsync(email, Password));

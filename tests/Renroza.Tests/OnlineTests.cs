@@ -1,7 +1,6 @@
 using System.Net.Http.Json;
 using Avalonia.Controls.ApplicationLifetimes;
 using Microsoft.AspNetCore.Builder;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Renroza.ApiServer;
 using Renroza.Core;
@@ -40,32 +39,13 @@ public class OnlineTests : TestBase, IAsyncLifetime
     /// </summary>
     private ServiceProvider NewClient()
     {
-        var services = new ServiceCollection();
-        services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
-        {
-            ["ServerAddress"] = _address,
-            ["ConnectivityCheckAddress"] = _address + "/generate_204",
-        }).Build());
+        var services = OnlineClientServices(_address, new DesktopDialogManager(new ClassicDesktopStyleApplicationLifetime()));
         services
-            .AddSingleton<ApplicationSettings>()
-            .AddSingleton<KeyValueStore>()
-            .AddSingleton<SasClient>()
-            .AddSingleton<SyncEngine>()
-            .AddSingleton<IUserCourseSyncService, UserCourseSyncService>()
-            .AddSingleton<HandpanStore>()
-            .AddSingleton<IDialogManager>(new DesktopDialogManager(new ClassicDesktopStyleApplicationLifetime()))
             .AddTransient<IPremiumService, PremiumService>()
-            .AddSingleton<ISessionDataStore, KeyValueSessionTokenStore>()
-            .AddSingleton<IUserStore, KeyValueUserStore>()
-            .AddSingleton<UserManager>()
-            .AddTransient<SessionLifetimeCoordinator>()
-            .AddSingleton<Func<SessionLifetimeCoordinator>>(p => () => p.GetRequiredService<SessionLifetimeCoordinator>())
             .AddTransient<LoginViewModel>()
             .AddTransient<SignUpViewModel>()
             .AddTransient<ForgotPasswordViewModel>()
             .AddTransient<ConfirmEmailViewModel>();
-        DependencyInjection.AddApiClient(services);
-        DependencyInjection.AddNotificationServices(services);
 
         var provider = Client(services.BuildServiceProvider());
         // As at start: the notification service listens to the session from now on.

@@ -1,10 +1,13 @@
 using Avalonia.Controls.ApplicationLifetimes;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Renroza.Core;
 using Renroza.Core.Handpans;
 using Renroza.Services;
 using Renroza.Services.Audio;
 using Renroza.Services.DAL;
+using Renroza.Services.FileSync;
+using Renroza.Services.User;
 using Renroza.Services.Handpan;
 using Renroza.ViewModels;
 
@@ -62,6 +65,37 @@ public abstract class TestBase : IDisposable
     {
         _clients.Add(services);
         IoC.Init(services);
+        return services;
+    }
+
+    /// <summary>
+    /// The client side as the app registers it (DependencyInjection), pointed at the stand-in
+    /// server at the address: settings, stores, sync, the session, the API client and the
+    /// notifications. Each test adds the screens and services it drives.
+    /// </summary>
+    protected static ServiceCollection OnlineClientServices(string address, IDialogManager dialogs)
+    {
+        var services = new ServiceCollection();
+        services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+        {
+            ["ServerAddress"] = address,
+            ["ConnectivityCheckAddress"] = address + "/generate_204",
+        }).Build());
+        services
+            .AddSingleton<ApplicationSettings>()
+            .AddSingleton<KeyValueStore>()
+            .AddSingleton<SasClient>()
+            .AddSingleton<SyncEngine>()
+            .AddSingleton<IUserCourseSyncService, UserCourseSyncService>()
+            .AddSingleton<HandpanStore>()
+            .AddSingleton(dialogs)
+            .AddSingleton<ISessionDataStore, KeyValueSessionTokenStore>()
+            .AddSingleton<IUserStore, KeyValueUserStore>()
+            .AddSingleton<UserManager>()
+            .AddTransient<SessionLifetimeCoordinator>()
+            .AddSingleton<Func<SessionLifetimeCoordinator>>(p => () => p.GetRequiredService<SessionLifetimeCoordinator>());
+        DependencyInjection.AddApiClient(services);
+        DependencyInjection.AddNotificationServices(services);
         return services;
     }
 
