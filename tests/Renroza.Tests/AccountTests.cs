@@ -74,13 +74,6 @@ public class AccountTests : TestBase, IAsyncLifetime
         return provider;
     }
 
-    private static async Task WaitUntilAsync(Func<bool> done)
-    {
-        for (int i = 0; i < 100 && !done(); i++)
-            await Task.Delay(50);
-        Assert.True(done());
-    }
-
     /// <summary>
     /// A fake xdg-open first on PATH that notes the URLs it is given; null puts no opener on PATH.
     /// </summary>

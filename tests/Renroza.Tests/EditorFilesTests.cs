@@ -180,9 +180,9 @@ public class EditorFilesTests : TestBase
         var copy = Path.Combine(AutoSaveService.Folder, open.Editor.FileInfo.Id + ".pan");
         Assert.True(File.Exists(copy));
 
+        // The save drops the copy at once, not at the next pass.
         Assert.True(await open.Editor.File.SaveCoreAsync(notify: false));
-        await open.AutoSave.SaveAsync();
-        Assert.False(File.Exists(copy));
+        await WaitUntilAsync(() => !File.Exists(copy));
 
         // Changed again, then the app shuts down in order.
         open.Editor.MarkDirty();

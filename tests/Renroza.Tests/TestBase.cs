@@ -61,6 +61,13 @@ public abstract class TestBase : IDisposable
         await ((AsyncCommand)signUp.RegisterCommand).ExecuteAsync(null);
     }
 
+    protected static async Task WaitUntilAsync(Func<bool> done)
+    {
+        for (int i = 0; i < 100 && !done(); i++)
+            await Task.Delay(50);
+        Assert.True(done());
+    }
+
     protected ServiceProvider Client(ServiceProvider services)
     {
         _clients.Add(services);

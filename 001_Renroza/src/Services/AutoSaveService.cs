@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using Avalonia.Threading;
+using ReactiveUI;
 using Renroza.Core;
 using Renroza.Localization;
 using Renroza.ViewModels;
@@ -85,11 +87,25 @@ public class AutoSaveService
     }
 
     /// <summary>
-    /// An open editor, autosaved from now on; the timer starts with the first one.
+    /// An open editor, autosaved from now on; the timer starts with the first one. A save clears
+    /// its file's HasChangesToSave, and the copy of that file is deleted at once.
     /// </summary>
     public void Add(TablatureEditorViewModel editor)
     {
         _editors.Add(editor);
+        editor.WhenAnyValue(e => e.FileInfo.HasChangesToSave)
+            .Where(hasChanges => !hasChanges)
+            .Subscribe(async _ =>
+            {
+                try
+                {
+                    await RemoveCopyAsync(editor.FileInfo);
+                }
+                catch (Exception exception)
+                {
+                    exception.Report();
+                }
+            });
         if (_timer == null)
         {
             _timer = new DispatcherTimer(DispatcherPriority.Background) { Interval = Interval };
@@ -104,14 +120,18 @@ public class AutoSaveService
     public async Task RemoveAsync(TablatureEditorViewModel editor)
     {
         _editors.Remove(editor);
-        if (editor.FileInfo == null)
-            return;
+        if (editor.FileInfo != null)
+            await RemoveCopyAsync(editor.FileInfo);
+    }
 
+    private async Task RemoveCopyAsync(OpenFileInfo info)
+    {
         await _lock.WaitAsync();
         try
         {
+            _savedVersions.Remove(info.Id);
             var report = await ReadReportAsync();
-            if (RemoveItems(report, item => item.OpenFileId == editor.FileInfo.Id))
+            if (RemoveItems(report, item => item.OpenFileId == info.Id))
                 await WriteReportAsync(report);
         }
         finally
