@@ -585,7 +585,6 @@ public class MainViewModel : BaseViewModel, IOpenFileService
 
         OpenEditors.Add(editor);
         SelectedEditor = editor;
-        _autoSaveService.Add(editor);
         return editor;
     }
 
@@ -665,7 +664,6 @@ public class MainViewModel : BaseViewModel, IOpenFileService
                 SelectedEditor = OpenEditors[Math.Clamp(index, 0, OpenEditors.Count - 1)];
         }
 
-        await _autoSaveService.RemoveAsync(editor);
         editor.Dispose();
     }
 
