@@ -220,7 +220,7 @@ namespace CompiledAvaloniaXaml {
 
                 var scalePanel = new StackPanel();
                 scaleBorder.Child = scalePanel;
-                scalePanel.SetValue(StackPanel.OrientationProperty, Orientation.Vertical, priority);
+                scalePanel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal, priority);
                 // The content ignores hit testing, so pointer input lands on the border itself,
                 // and its transparent non-null background keeps the whole pill clickable.
                 scalePanel.SetValue(InputElement.IsHitTestVisibleProperty, false, priority);
