@@ -51,9 +51,10 @@ public class EditableAttachedProperties : AvaloniaObject
     {
         if (sender is not InputElement control) return;
         
-        // Tab and Escape also run this command, so one binding covers confirming and leaving a
-        // field from the keyboard.
-        if (e.Key==Key.Enter || e.Key == Key.Return || e.Key == Key.Tab || e.Key == Key.Escape)
+        // Tab, and Escape when no Escape command is attached, also run this command, so one binding
+        // covers confirming and leaving a field from the keyboard.
+        if (e.Key==Key.Enter || e.Key == Key.Return || e.Key == Key.Tab ||
+            (e.Key == Key.Escape && GetCommandOnEscapeKey(control) == null))
         {
             var command = GetCommandOnEnterKey(control);
             if (command != null)
