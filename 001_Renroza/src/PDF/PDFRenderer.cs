@@ -848,6 +848,7 @@ namespace Renroza.PDF
                 {
                     Core.RenrozaColor.Black => SKColors.Black,
                     Core.RenrozaColor.Grey or Core.RenrozaColor.Orange or Core.RenrozaColor.Blue or Core.RenrozaColor.Green or Core.RenrozaColor.Red => NoteBackgroundGrey,
+                    Core.RenrozaColor.DarkGrey or Core.RenrozaColor.DarkBlue or Core.RenrozaColor.DarkGreen or Core.RenrozaColor.DarkRed => NoteBackgroundGrey,
                     Core.RenrozaColor.LightGrey or Core.RenrozaColor.LightOrange or Core.RenrozaColor.LightBlue or Core.RenrozaColor.LightGreen or Core.RenrozaColor.LightRed => NoteBackgroundLightGrey,
                     _ => SKColors.White
                 };
@@ -865,6 +866,10 @@ namespace Renroza.PDF
                     Core.RenrozaColor.LightRed => NoteBackgroundLightRed,
                     Core.RenrozaColor.LightGrey => NoteBackgroundLightGrey,
                     Core.RenrozaColor.LightGreen => NoteBackgroundLightGreen,
+                    Core.RenrozaColor.DarkBlue => NoteForegroundBlue,
+                    Core.RenrozaColor.DarkRed => NoteForegroundRed,
+                    Core.RenrozaColor.DarkGreen => NoteForegroundGreen,
+                    Core.RenrozaColor.DarkGrey => NoteForegroundGrey,
                     _ => SKColors.White
                 };
         }
