@@ -222,7 +222,14 @@ public class BASSEncodingService : IEncodingService
         long position = 0;
         // The encoder is fed by the GetData calls below; the loop only pulls data and discards the
         // buffer.
-        BassEnc_Mp3.BASS_Encode_MP3_StartFile(_mixer, null, BASSEncode.BASS_ENCODE_AUTOFREE, filePath);
+        int encoder = BassEnc_Mp3.BASS_Encode_MP3_StartFile(_mixer, null, BASSEncode.BASS_ENCODE_AUTOFREE, filePath);
+        if (encoder == 0)
+        {
+            BASSError error = Bass.BASS_ErrorGetCode();
+            Bass.BASS_StreamFree(_mixer);
+            _isEncoding = false;
+            throw new InvalidOperationException($"MP3 encoder could not be started: {error}");
+        }
         while (position < _lengthBytes)
         {
             int count = (int)Math.Min(buffer.Length, _lengthBytes - position);
