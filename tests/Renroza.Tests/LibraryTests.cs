@@ -259,12 +259,20 @@ public class LibraryTests : TestBase, IAsyncLifetime
         var mine = (await upload.GetUserPublishedTabsAsync(new TablatureSearchParams())).Content!;
         Assert.Equal(submitted.Id, Assert.Single(mine.Results).Id);
 
-        // A second submission is rejected; the decision reaches the author's history.
+        // The author's history shows the acceptance.
+        var bus = new NotificationBus(authorApi);
+        var history = new SubmissionHistoryViewModel(bus);
+        await history.InitializeAsync();
+        Assert.Contains(history.Details.Items, i => i.IsAccepted && i.Title == "Tide Song");
+
+        // A second submission is rejected; once the unread notifications are fetched again, the
+        // decision is in the history opened next.
         var (upload2, _, _) = await ClientAsync(author, authorApi, new FormFiller(Fill));
         PublishedTablatureDto? second = await upload2.UploadAsync(LocalFile(author.Id, "Short Song"));
         Assert.True((await adminUpload.RejectSubmissionAsync(second!.Id, "Too short")).IsSuccess);
 
-        var history = new SubmissionHistoryViewModel(new NotificationBus(authorApi));
+        bus.Publish((await authorApi.GetAsync(ApiRoutes.NotificationsGetAllUnread, JsonContext.Default.ListNotificationDto)).Content!);
+        history = new SubmissionHistoryViewModel(bus);
         await history.InitializeAsync();
         Assert.Contains(history.Details.Items, i => !i.IsAccepted && i.Title == "Short Song" && i.Message == "Too short");
         Assert.Contains(history.Details.Items, i => i.IsAccepted && i.Title == "Tide Song");

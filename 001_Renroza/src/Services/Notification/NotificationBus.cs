@@ -20,8 +20,8 @@ public class NotificationBus(ApiClient apiClient)
   private Dictionary<Guid, NotificationDto> _unseen = new();
   private Dictionary<ENotificationType, List<NotificationDto>> _unseenTypes = new();
   /// <summary>
-  /// Page results keyed by the serialized request, kept for the bus's lifetime and never
-  /// invalidated.
+  /// Page results keyed by the serialized request, cleared whenever notifications are published
+  /// or marked seen.
   /// </summary>
   private Dictionary<string, UserNotificationReponse> _cache = new ();
   /// <summary>
@@ -66,6 +66,7 @@ public class NotificationBus(ApiClient apiClient)
   {
     // Stamped even when the list is empty or holds only read items.
     _lastFetchGlobalNotifications = DateTime.UtcNow;
+    _cache.Clear();
 
     Dictionary<ENotificationType, List<NotificationDto>> newTypes = [];
 
@@ -189,6 +190,7 @@ public class NotificationBus(ApiClient apiClient)
 
     // Posts the last publish time rather than a list of ids.
     await apiClient.PostAsync("api/notifications/global/mark-seen", _lastFetchGlobalNotifications);
+    _cache.Clear();
   }
 
   public async Task MarkUserNotificationSeenAsync(Guid id)
@@ -240,6 +242,7 @@ public class NotificationBus(ApiClient apiClient)
     }
 
     await task;
+    _cache.Clear();
   }
   
   public async Task MarkUserNotificationSeenAsync(List<NotificationDto> notifications)
@@ -290,6 +293,7 @@ public class NotificationBus(ApiClient apiClient)
     }
 
     await task;
+    _cache.Clear();
   }
 }
 
