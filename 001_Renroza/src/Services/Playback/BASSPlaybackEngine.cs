@@ -32,6 +32,7 @@ public class BASSPlaybackEngine : IPlaybackEngine {
     private int _mixer = 0;
     private List<NotePlayedArgs> _payloads = [];
     private CancellationTokenSource? _cts = null;
+    private readonly object _bufferLock = new();
     private List<PlaybackTrack> _tracks = [];
     private PlaybackMetronomeTrack? _metronomeTrack = null;
     private string _metronomeSampleName = "";
@@ -461,6 +462,11 @@ public class BASSPlaybackEngine : IPlaybackEngine {
         marginedPositionBytes = Math.Max(marginedPositionBytes, 1); // Bass doesn't accept syncs at position 0;
         Bass.BASS_ChannelSetSync(_mixer, BASSSync.BASS_SYNC_ONETIME, marginedPositionBytes, _playbackStartedSync, 0);
 
+        // A one-time end sync is registered once per mix; the position is computed from the
+        // current offset and ratio.
+        long endPositionBytes = GetPositionBytes(_loopEndSeconds);
+        Bass.BASS_ChannelSetSync(_mixer, BASSSync.BASS_SYNC_ONETIME, endPositionBytes, _playbackEndedSync, 0);
+
 
         StartPlaybackLoop(_cts.Token);
 
@@ -472,15 +478,19 @@ public class BASSPlaybackEngine : IPlaybackEngine {
     /// Cancels mixer playback and frees resources
     /// </summary>
     private void StopMix() {
-        _cts?.Cancel();
-        _cts = null;
+        lock (_bufferLock) {
+            _cts?.Cancel();
+            _cts = null;
 
-        _payloads.Clear();
-        Bass.BASS_ChannelStop(_mixer);
-        Bass.BASS_StreamFree(_mixer);
-        _mixerPositionOffset = 0;
-        _graceNoteOffset = 0;
-        _countdownOffset = 0;
+            lock (_payloads) {
+                _payloads.Clear();
+            }
+            Bass.BASS_ChannelStop(_mixer);
+            Bass.BASS_StreamFree(_mixer);
+            _mixerPositionOffset = 0;
+            _graceNoteOffset = 0;
+            _countdownOffset = 0;
+        }
     }
     #endregion
 
@@ -515,7 +525,10 @@ public class BASSPlaybackEngine : IPlaybackEngine {
         // StartMix cancels the previous token, so only one loop runs per mix.
         Task.Run(async () => {
             while (_isPlaying && !token.IsCancellationRequested) {
-                FillMixerBuffer();
+                lock (_bufferLock) {
+                    if (!token.IsCancellationRequested)
+                        FillMixerBuffer();
+                }
                 await Task.Delay(30);
             }
         }); // mixer buffer loop
@@ -559,11 +572,6 @@ public class BASSPlaybackEngine : IPlaybackEngine {
 
                 playbackTrack.CurrentIndex++;
             }
-
-            // A one-time end sync is registered on every pass for each track; the position is
-            // recomputed from the current offset and ratio.
-            long endPositionBytes = GetPositionBytes(_loopEndSeconds);
-            Bass.BASS_ChannelSetSync(_mixer, BASSSync.BASS_SYNC_ONETIME, endPositionBytes, _playbackEndedSync, 0);
         }
     }
 
@@ -619,11 +627,14 @@ public class BASSPlaybackEngine : IPlaybackEngine {
 
         // The payload index travels through BASS as the sync's user value. StopMix clears the
         // list, so the callback checks bounds in case a stale index fires after a restart.
-        int payloadReference = _payloads.Count;
-        _payloads.Add(new NotePlayedArgs {
-            PlayedByRightHand = note.PlayedByRightHand,
-            NoteAnimationId = note.AnimationId,
-        });
+        int payloadReference;
+        lock (_payloads) {
+            payloadReference = _payloads.Count;
+            _payloads.Add(new NotePlayedArgs {
+                PlayedByRightHand = note.PlayedByRightHand,
+                NoteAnimationId = note.AnimationId,
+            });
+        }
         Bass.BASS_ChannelSetSync(_mixer, BASSSync.BASS_SYNC_ONETIME, positionBytes, _notePlayedSync, payloadReference);
     }
     #endregion
@@ -634,10 +645,13 @@ public class BASSPlaybackEngine : IPlaybackEngine {
     /// </summary>
     private void NotePlayedSyncCallback(int handle, int channel, int data, nint user) {
         int noteReference = user.ToInt32();
-        if (noteReference < 0 || noteReference >= _payloads.Count)
-            return;
+        NotePlayedArgs noteArgs;
+        lock (_payloads) {
+            if (noteReference < 0 || noteReference >= _payloads.Count)
+                return;
 
-        NotePlayedArgs noteArgs = _payloads[noteReference];
+            noteArgs = _payloads[noteReference];
+        }
         NotePlayed?.Invoke(noteArgs);
     }
     #endregion
