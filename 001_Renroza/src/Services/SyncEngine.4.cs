@@ -74,11 +74,13 @@ public partial class SyncEngine : BackgroundSync
                 duplicatedFolders.Add(newFolder);
                 // duplicate all child folders
                 var childrenFolders = this.GetAllChildForders(usderId: userId, folder.Id, allFolders);
+                var childCopyIds = new Dictionary<string, string>();
                 foreach (var childFolder in childrenFolders)
                 {
                     var newChildFolder = childFolder.Clone();
                     newChildFolder.CreatedAtUtc = DateTime.UtcNow;
                     newChildFolder.Id = Guid.NewGuid().ToString();
+                    childCopyIds[childFolder.Id] = newChildFolder.Id;
                     newChildFolder.ParentId = newFolder.Id; // update parent id to the newly created folder
                     await db.AddAsync(newChildFolder);
                     duplicatedFolders.Add(newChildFolder);
@@ -108,7 +110,9 @@ public partial class SyncEngine : BackgroundSync
                         newFile.CreatedAtUtc = DateTime.UtcNow;
                         newFile.ModifiedAccountId = null;
                         newFile.IsDirty = true;
-                        newFile.FolderId = newFolder.Id;
+                        newFile.FolderId = childCopyIds[childFolder.Id];
+                        await db.AddAsync(newFile);
+                        copiedFiles.Add(newFile);
                     }
                 }
             }
