@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 
 namespace Renroza.Services;
 
-public class SyncEngine : BackgroundSync
+public partial class SyncEngine : BackgroundSync
 {
 	private async Task<List<ClientUserFolder>> DuplicateFolders(List<string> ids)
 	{
