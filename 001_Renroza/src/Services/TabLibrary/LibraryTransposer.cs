@@ -144,7 +144,7 @@ public class LibraryTransposer
     {
         var totalOnes = BitOperations.PopCount(fromNotes);
 
-        var best = 0;
+        var best = BitOperations.PopCount(fromNotes & toNotes);
         ulong value = fromNotes;
 
         // Left shifts run until the lowest bit of fromNotes passes the highest bit of toNotes. For
