@@ -84,7 +84,7 @@ namespace Renroza.UndoRedo
             {
                 return;
             }
-            _structureSnapshot ??= new TabStructureSnapshot(TabStructureChangeType.AddBar);
+            _structureSnapshot = new TabStructureSnapshot(TabStructureChangeType.AddBar);
             // Adds bars while the paste count exceeds the total available; each bar adds the
             // default subdivision count per bar.
             while (SubdivisionsToPaste.Count > totalSubdivisions)
