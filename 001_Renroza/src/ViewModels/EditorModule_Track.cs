@@ -204,6 +204,7 @@ public class EditorModule_Track : TablatureEditorModule, ITrackHost
         // Compare against the track's stored values before they are overwritten at the end of this
         // method. Changing the order would hide every change.
         var notationChanged = newNotepanNotation != track.UseNotepanNotation;
+        var noteNameChanged = track.NoteNameConvention != noteNameConvention;
 
         // Custom numbering is kept as is, so a numbering-convention change alone does not renumber
         // or rebuild such a track.
@@ -216,7 +217,7 @@ public class EditorModule_Track : TablatureEditorModule, ITrackHost
         if (notationChanged)
             BuildNotationMap(track);
 
-        if (track.NoteNameConvention != noteNameConvention)
+        if (noteNameChanged)
         {
             track.Instrument.UpdateNoteDisplayNames();
             track.Instrument.SetDescription();
