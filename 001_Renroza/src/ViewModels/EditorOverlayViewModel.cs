@@ -150,13 +150,13 @@ public class EditorOverlayViewModel : BaseViewModel
                 return;
         }
 
-        // SetResult throws if the task is already completed, so a second OK or Cancel for the same
-        // showing is an error.
-        _tcs.SetResult(true);
+        // TrySetResult does nothing if the task is already completed, so a second OK or Cancel for
+        // the same showing is ignored.
+        _tcs.TrySetResult(true);
     }
 
     private void Cancel()
     {
-        _tcs.SetResult(false);
+        _tcs.TrySetResult(false);
     }
 }
