@@ -1,8 +1,11 @@
+using Microsoft.Extensions.DependencyInjection;
 using Renroza.Core;
 using Renroza.Core.Handpans;
 using Renroza.Services;
+using Renroza.Services.Audio;
 using Renroza.Services.DAL;
 using Renroza.Services.Handpan;
+using Renroza.Services.User;
 using Renroza.ViewModels;
 
 namespace Renroza.Tests;
@@ -235,5 +238,41 @@ public class HandpanTests : TestBase
         Assert.True(await store.DeleteAsync(id));
         Assert.Equal(copy.Name, Assert.Single(list).Name);
         Assert.Null(await store.GetAsync(id));
+    }
+
+    // The handpans page lists the saved handpans; one saved while a search hides it is updated in
+    // place, not listed twice.
+    [Fact]
+    public async Task Collection_AnEditOfAHandpanHiddenBySearch_KeepsOneEntry()
+    {
+        await new DatabaseUpdater().UpdateAsync();
+        var (server, address) = await Renroza.ApiServer.Program.StartAsync();
+        await using var running = server;
+        var client = Client(OnlineClientServices(address, new MyTabsTests.YesDialogs())
+            .AddSingleton<IAuthorizationService, AuthorizationService>()
+            .AddSingleton<IAudioEngine, BASSAudioEngine>()
+            .AddSingleton<EditorSettingsViewModel>()
+            .AddSingleton<HandpanCatalogCache>()
+            .AddTransient<HandpanCatalogService>()
+            .AddTransient<ChordChartViewModel>()
+            .AddTransient<SignUpViewModel>()
+            .AddTransient<HandpanCollectionViewModel>()
+            .BuildServiceProvider());
+        await SignUpAsync(client, "hana@example.com");
+        var store = client.GetRequiredService<HandpanStore>();
+        HandpanViewModel kurd = MakeKurd();
+        Assert.Equal(HandpanSaveResult.Saved, await store.SaveNewAsync(kurd));
+        var collection = client.GetRequiredService<HandpanCollectionViewModel>();
+        await collection.LoadWithHandpanAsync();
+        UserHandpanItemViewModel saved = Assert.Single(collection.PersonalHandpans);
+
+        collection.SearchText = "pygmy";
+        await WaitUntilAsync(() => collection.PersonalHandpans.Count == 0);
+        (HandpanViewModel tuned, _) = HandpanStatics.TuneUpOrDownAsync(kurd, true);
+        Assert.NotNull(await store.UpdateAsync(saved.Id, tuned));
+
+        collection.SearchText = "";
+        await WaitUntilAsync(() => collection.SideMenuState != SideMenuState.Search);
+        Assert.Equal(tuned.Name, Assert.Single(collection.PersonalHandpans).Name);
     }
 }

@@ -798,7 +798,13 @@ public class HandpanCollectionViewModel : HomePageViewModel, IDialogContent, IHa
         // time.
         _selectedPersonalId = null;
         SelectedPersonalHandpan = null;
-        CatalogHandpan? catalogHandpan = await _catalogService.GetAsync(SelectedCatalogHandpan.Id);
+        Guid requestedId = SelectedCatalogHandpan.Id;
+        CatalogHandpan? catalogHandpan = await _catalogService.GetAsync(requestedId);
+        if (_selectedCatalogId != requestedId)
+        {
+            return;
+        }
+
         // If the lookup returns null, the previous SelectedHandpan stays shown while the flags are
         // recomputed.
         if (catalogHandpan != null)
@@ -820,9 +826,15 @@ public class HandpanCollectionViewModel : HomePageViewModel, IDialogContent, IHa
         _selectedPersonalId = SelectedPersonalHandpan.Id;
         _selectedCatalogId = null;
         SelectedCatalogHandpan = null;
-        // A rapid second selection can finish before this await returns, so the handpan of an
-        // earlier click can be applied after a later one.
-        ClientUserHandpan? item = await _handpanStore.GetAsync(SelectedPersonalHandpan.Id);
+        // A rapid second selection can finish before this await returns, so the result is only
+        // applied while its id is still the selected one.
+        Guid requestedId = SelectedPersonalHandpan.Id;
+        ClientUserHandpan? item = await _handpanStore.GetAsync(requestedId);
+        if (_selectedPersonalId != requestedId)
+        {
+            return;
+        }
+
         if (item != null)
         {
             HandpanViewModel handpan = MVVMConverter.ToViewModel(item);
@@ -1378,9 +1390,9 @@ public class HandpanCollectionViewModel : HomePageViewModel, IDialogContent, IHa
 
     private void OnPersonalHandpanUpdated(HandpanUpdatedArgs args)
     {
-        // Looks in the shown list, so an item that is filtered out by an active search is treated
-        // as new and added again to _personalHandpans.
-        UserHandpanItemViewModel? existingItem = PersonalHandpans.FirstOrDefault(h => h.Id == args.Item.Id);
+        // Looks in the full list, so an item that is filtered out by an active search is still
+        // found and updated.
+        UserHandpanItemViewModel? existingItem = _personalHandpans.FirstOrDefault(h => h.Id == args.Item.Id);
 
         // Handpan was saved for the first time
         if (existingItem == null)
