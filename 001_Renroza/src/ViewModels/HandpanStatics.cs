@@ -155,7 +155,7 @@ public static class HandpanStatics
         var dingNote = newHandpan.Notes.FirstOrDefault(n => n.HandpanPart == EHandpanPart.DingDome);
         // Sharp or flat spelling is chosen once for the whole set of tuned notes, the ding and the
         // old name, so every note and the new name are spelled the same way.
-        var useSharp = MusicStatics.UseSharp(notes, dingNote?.NoteSample.Note, handpan.Name, tuneUp);
+        var useSharp = MusicStatics.UseSharp(notes, dingNote?.NoteSample?.Note, handpan.Name, tuneUp);
 
         foreach (var note in noteSamples)
         {
