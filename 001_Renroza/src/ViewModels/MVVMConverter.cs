@@ -283,8 +283,11 @@ public static class MVVMConverter
 
         foreach (var annotation in model.Annotations)
         {
-            // Unlike notes, annotation column indexes are not range-checked here.
-            track.Subdivisions[(int)annotation.ColumnIndex].Annotation = annotation.Text;
+            // Like notes, annotations whose column index falls past the rebuilt list are dropped.
+            if (annotation.ColumnIndex < track.Subdivisions.Count)
+            {
+                track.Subdivisions[(int)annotation.ColumnIndex].Annotation = annotation.Text;
+            }
         }
 
         return track;
