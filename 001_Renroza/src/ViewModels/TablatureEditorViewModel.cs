@@ -559,7 +559,7 @@ public class TablatureEditorViewModel : MainContentViewModel
             OnlineTab.SetTablature(FileInfo.PublishedTablature);
         
         InitSideMenu();
-        return await SetTablatureAsync(tablature, true);
+        return await SetTablatureAsync(tablature, waitForTrackCreation);
     }
 
     public async Task<bool> SetTablatureAsync(TablatureViewModel tablature, bool waitForTrackCreation = true)
