@@ -99,7 +99,7 @@ public class TablatureInfoViewModel : BaseViewModel, IDialogContent
         if (e.PropertyName == "Title")
             _tablature.Name.ChangeName(this.Title);
         else if (e.PropertyName == "Artist")
-            _tablature.Artist.ChangeName(this.Title);
+            _tablature.Artist.ChangeName(this.Artist);
     }
 }
 
