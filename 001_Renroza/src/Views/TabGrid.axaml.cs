@@ -4,6 +4,7 @@ using Avalonia.Controls;
 using Avalonia.Data.Converters;
 using Avalonia.Input;
 using Avalonia.Interactivity;
+using Avalonia.VisualTree;
 using Renroza.Core.Tab;
 
 namespace Renroza.Views;
@@ -39,10 +40,17 @@ public partial class TabGrid
     void OnUnloaded(object? sender, RoutedEventArgs e) => titlePanel.PointerReleased -= OnPointerReleased;
     void OnPointerReleased(object? sender, PointerReleasedEventArgs e)
     {
-        // Only releases whose source is a Grid tagged with a TabsHost.TabPointer open a tab;
+        // Only releases whose source is, or lies within, a Grid tagged with a TabsHost.TabPointer open a tab;
         // releases elsewhere in the title panel are ignored.
-        if (e.Source is not Grid { Tag: TabsHost.TabPointer tabPointer }) return;
-        tabPointer.Host.OpenTab(tabPointer.Id, Program.Services.GetRequiredService<TabsContainer>().CurrentShare);
+        for (var v = e.Source as Visual; v != null; v = v.GetVisualParent())
+        {
+            if (v is Grid { Tag: TabsHost.TabPointer tabPointer })
+            {
+                tabPointer.Host.OpenTab(tabPointer.Id, Program.Services.GetRequiredService<TabsContainer>().CurrentShare);
+                return;
+            }
+            if (v == titlePanel) return;
+        }
     }
 
     #endregion
