@@ -26,7 +26,7 @@ public abstract class TextDrawing
     /// BottomOverhang is the distance from the ink-box bottom (top plus ink height) to the actual
     /// ink bottom.
     /// </summary>
-    public double BlackBoxBottom => Topleft.Y + BlackBoxHeight + BottomOverhang;
+    public double BlackBoxBottom => Topleft.Y + TopOverhang + BlackBoxHeight;
     public abstract double BlackBoxHeight { get; }
     public abstract double Height { get; }
     public abstract double Baseline { get; }
@@ -111,9 +111,9 @@ public abstract class TextDrawing
                     break;
             }
         }
-        // These bounds are stored from the anchor point as given, not the computed top-left. They
-        // only match the ink box for TopLeft anchoring.
-        BlackBoxBounds = new Rect(blackBoxOrigin.X, blackBoxOrigin.Y, BlackBoxWidth, BlackBoxHeight);
+        // These bounds are stored from the computed top-left, so they match the ink box for every
+        // anchor.
+        BlackBoxBounds = new Rect(Topleft.X, Topleft.Y + TopOverhang, BlackBoxWidth, BlackBoxHeight);
     }
 
     public abstract void Draw(DrawingContext context);
