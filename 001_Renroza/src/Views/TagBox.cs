@@ -56,7 +56,7 @@ namespace Renroza.Views
                 // ends up inside a tag.
                 if (e.Text == ",")
                 {
-                    e.Handled = AddTag();
+                    e.Handled = AddTag() || DataContext is ITagsHost;
                     if (e.Handled) return;
                 }
             }
