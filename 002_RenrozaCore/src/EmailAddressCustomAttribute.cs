@@ -9,7 +9,7 @@ namespace Renroza.Core
     public class EmailAddressCustomAttribute : RegularExpressionAttribute
     {
         public EmailAddressCustomAttribute(string pattern = null)
-            : base(@"^[^@\s]+@[^@\s]+\.[a-zA-Z]{3}$|^[^@\s]+@[^@\s]+\.[a-zA-Z]{2}$")
+            : base(@"^[^@\s]+@[^@\s]+\.[a-zA-Z]{2,}$")
         {
             ErrorMessage = ApiErrors.InvalidEmail;
         }

@@ -61,5 +61,9 @@ public class MusicTests
         Assert.Null(SignUpValidator.GetError_Password("short", checkLength: false));
         Assert.Equal(Renroza.Core.Localization.UserAccount.Message_Error_PasswordMismatch, SignUpValidator.GetError_ConfirmPassword("a", "b"));
         Assert.Contains("8", SignUpValidator.PasswordError_TooShort());
+
+        // An address whose top-level domain has more than three letters is valid.
+        Assert.True(new EmailAddressCustomAttribute().IsValid("ana@example.info"));
+        Assert.False(new EmailAddressCustomAttribute().IsValid("ana@example"));
     }
 }
