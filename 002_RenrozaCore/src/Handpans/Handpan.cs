@@ -44,8 +44,8 @@ public abstract class Handpan
         var offset = noteValues.First();
         var noteValuesFromZero = noteValues.Select(value => value - offset);
 
-        // The joined string uses the absolute values, not the zero-based ones, so two handpans
-        // with the same intervals but different keys give different blueprints.
-        return string.Join(',', noteValues);
+        // The joined string uses the zero-based values, so two handpans
+        // with the same intervals but different keys give the same blueprint.
+        return string.Join(',', noteValuesFromZero);
     }
 }
