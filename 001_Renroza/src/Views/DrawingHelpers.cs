@@ -130,6 +130,14 @@ namespace Renroza.Views
                     return Application.Current.FindResource("NoteBackgroundLightGrey") as IBrush;
                 case Renroza.Core.RenrozaColor.LightGreen:
                     return Application.Current.FindResource("NoteBackgroundLightGreen") as IBrush;
+                case Renroza.Core.RenrozaColor.DarkBlue:
+                    return Application.Current.FindResource("NoteForegroundBlue") as IBrush;
+                case Renroza.Core.RenrozaColor.DarkRed:
+                    return Application.Current.FindResource("NoteForegroundRed") as IBrush;
+                case Renroza.Core.RenrozaColor.DarkGreen:
+                    return Application.Current.FindResource("NoteForegroundGreen") as IBrush;
+                case Renroza.Core.RenrozaColor.DarkGrey:
+                    return Application.Current.FindResource("NoteForegroundGrey") as IBrush;
             }
             return null;
         }
