@@ -16,7 +16,7 @@ using AppStrings = Renroza.Localization;
 
 namespace Renroza.Tests;
 
-// Needs the app and stubs/ApiServer referenced. The account page and premium (issue 16) through the
+// Needs the app and stubs/ApiServer referenced. The account page and premium through the
 // program's classes, against the stand-in started in this process. Dialogs are answered by the test
 // (AnsweringDialogs); URLs go to a fake system opener on PATH, or to none (PATH, IoC and the
 // resource cultures are process-wide: these tests must not run beside others).

@@ -13,7 +13,7 @@ using Renroza.ViewModels;
 
 namespace Renroza.Tests;
 
-// Needs the app and stubs/ApiServer referenced. Courses (issue 15) through the program's classes
+// Needs the app and stubs/ApiServer referenced. Courses through the program's classes
 // against the stand-in: an admin uploads a course from a bundle of My Tabs, a user lists it and
 // opens it with its token, not without, and offline from the copy. Bundles in the editor: built,
 // reordered by drag and drop, saved and read back; a tab saved as its own file.

@@ -16,7 +16,7 @@ using Renroza.ViewModels;
 
 namespace Renroza.Tests;
 
-// Needs the app and stubs/ApiServer referenced. Account access (issue 4) and notifications (issue 5)
+// Needs the app and stubs/ApiServer referenced. Account access and notifications
 // through the program's classes, against the stand-in started in this process on a loopback port.
 // Each test has its own data folder (Paths.AppDataFolder and IoC are process-wide).
 public class OnlineTests : TestBase, IAsyncLifetime

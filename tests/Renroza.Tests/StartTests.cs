@@ -11,7 +11,7 @@ using Renroza.ViewModels;
 namespace Renroza.Tests;
 
 // Needs the app (InternalsVisibleTo for DependencyInjection) and stubs/ApiServer referenced.
-// The start (issue 17): the container exactly as the app builds it (DependencyInjection.
+// The start: the container exactly as the app builds it (DependencyInjection.
 // AddDesktopServices, addresses from the app's appsettings.json), with the stand-in started on the
 // configured ServerAddress (or the one already running there).
 public class StartTests : TestBase, IAsyncLifetime
