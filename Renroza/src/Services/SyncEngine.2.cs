@@ -708,14 +708,14 @@ public partial class SyncEngine : BackgroundSync
         // Ids from activity updates join the query even for files that did not otherwise change.
         // Duplicate ids are harmless in Contains.
         foreach (var item in lastActivities) { fileIds.Add(item.Id); }
-        var localFolders = await db.Files
+        var localFiles = await db.Files
             .Where(f => f.UserId == userId && fileIds.Contains(f.Id))
             .ToListAsync();
 
         // handle file activity history from other devices. (bundle files specifically)
         foreach (var activity in lastActivities)
         {
-            var localFile = localFolders.FirstOrDefault(f => f.Id == activity.Id);
+            var localFile = localFiles.FirstOrDefault(f => f.Id == activity.Id);
             // Activity only moves forward. An older timestamp from another device never overwrites
             // a newer local one.
             if (localFile is not null && activity.LastActivityUtc > localFile.LastActivityUtc)
@@ -730,7 +730,7 @@ public partial class SyncEngine : BackgroundSync
         foreach (var remoteFile in remoteFiles)
         {
             var fileId = remoteFile.Id;
-            var localFile = localFolders.FirstOrDefault(f => f.Id == fileId);
+            var localFile = localFiles.FirstOrDefault(f => f.Id == fileId);
 
             // Explicit New File arrival
             if (localFile is null)

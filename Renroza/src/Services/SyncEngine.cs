@@ -458,25 +458,25 @@ public partial class SyncEngine : BackgroundSync
             {
                 // FindAsync returns null for an unknown id, so the next line throws and the method
                 // reports it and returns false.
-                var file = await db.Folders.FindAsync(id);
-                file.Name = newName;
-                if (file.Name == file.Name_Base) // back to synced state
+                var folder = await db.Folders.FindAsync(id);
+                folder.Name = newName;
+                if (folder.Name == folder.Name_Base) // back to synced state
                 {
-                    file.Name_Remote = null;
-                    file.Name_State = MetadataState.Clean;
+                    folder.Name_Remote = null;
+                    folder.Name_State = MetadataState.Clean;
                 }
-                else if (file.Name_State is MetadataState.Clean or MetadataState.Dirty)
+                else if (folder.Name_State is MetadataState.Clean or MetadataState.Dirty)
                 {
                     // start or keep track
-                    file.Name_State = MetadataState.Dirty;
+                    folder.Name_State = MetadataState.Dirty;
                 }
-                else if (file.Name_State is MetadataState.Conflict_KeepRemote or MetadataState.Conflict_PendingDecision) // could be solved
+                else if (folder.Name_State is MetadataState.Conflict_KeepRemote or MetadataState.Conflict_PendingDecision) // could be solved
                 {
                     // check against remote meanwhile the sync engine has not processed it
-                    if (file.Name == file.Name_Remote)
+                    if (folder.Name == folder.Name_Remote)
                     {
-                        file.Name_Remote = null;
-                        file.Name_State = MetadataState.Dirty;
+                        folder.Name_Remote = null;
+                        folder.Name_State = MetadataState.Dirty;
                     }
                 }
 

@@ -523,9 +523,8 @@ public class EditorModule_File : TablatureEditorModule
                 return;
             }
 
-            // The flag is true when the user lacks premium, despite its name.
-            bool premium = !IoC.Authorization.HasPremium();
-            TablatureInfoViewModel content = new TablatureInfoViewModel(Tablature, premium);
+            bool isReadOnly = !IoC.Authorization.HasPremium();
+            TablatureInfoViewModel content = new TablatureInfoViewModel(Tablature, isReadOnly);
 
             DialogViewModel info = new DialogViewModel
             {

@@ -53,11 +53,11 @@ namespace Renroza.ViewModels
             // anything else throws InvalidCastException when the command runs.
             UpgradeToPremiumPlanCommand = new AsyncCommand(async (parameter) => { await _premiumService.UpgradeToPremiumAsync((PremiumPlan)parameter);});
 
-            Email = new AccountInformationViewModel(UserAccount.Email, userManager.User.Email, IsEmailValidAsync);
+            Email = new AccountInformationViewModel(UserAccount.Email, userManager.User.Email, UpdateEmailAsync);
 
-            Username = new AccountInformationViewModel(UserAccount.Username, userManager.User.Username, IsUsernameValidAsync);
+            Username = new AccountInformationViewModel(UserAccount.Username, userManager.User.Username, UpdateUsernameAsync);
 
-            Password = new AccountPasswordViewModel(IsPasswordValidAsync);
+            Password = new AccountPasswordViewModel(UpdatePasswordAsync);
 
             // Must run before LoadPageAsync can do anything, because it sets CanChangePlan, which
             // LoadPageAsync checks before fetching prices.
@@ -496,13 +496,12 @@ namespace Renroza.ViewModels
                 PricingTable = new PricingTableViewModel(apiPricing.Content, this);
         }
 
-        private async Task<UserResult> IsEmailValidAsync(string email)
+        private async Task<UserResult> UpdateEmailAsync(string email)
         {
-            UserResult result = await _userManager.UpdateEmailAsync(email);
-            return result;
+            return await _userManager.UpdateEmailAsync(email);
         }
 
-        private async Task<UserResult> IsUsernameValidAsync(string username)
+        private async Task<UserResult> UpdateUsernameAsync(string username)
         {
             UserResult result = await _userManager.UpdateUsernameAsync(username);
             if (result.Success)
@@ -513,7 +512,7 @@ namespace Renroza.ViewModels
             return result;
         }
 
-        private async Task<UserResult> IsPasswordValidAsync(string currentPassword)
+        private async Task<UserResult> UpdatePasswordAsync(string currentPassword)
         {
             // Reads Password.NewPassword when the callback runs, so the new password must already
             // be entered when the current one is submitted.
