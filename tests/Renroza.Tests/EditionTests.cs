@@ -24,7 +24,7 @@ public class EditionTests : TestBase
         var content = new TablatureModel
         {
             Name = "New", Artist = "", Infos = "",
-            Bars = [.. Enumerable.Range(0, TempoTrack.DefaultBarsCount).Select(_ => new BarModel { NumberOfBeats = 4 })],
+            Bars = [.. Enumerable.Range(0, TempoTrack.DefaultBarsCount).Select(_ => new BarModel { NumberOfBeats = TempoTrack.DefaultNumberOfBeats })],
             TempoVariations = [new TempoVariationModel(0, 0, TempoTrack.DefaultTempo, TempoTrack.DefaultTempo, 0)],
             Tracks =
             [
@@ -32,7 +32,7 @@ public class EditionTests : TestBase
                 {
                     Name = "D Kurd 9", Volume = 50, HandpanModel = Kurd9(), SplitSubdivisions = [], Notes = [], Annotations = [],
                     // Four subdivisions a beat, as a new tablature has them.
-                    Beats = [.. Enumerable.Range(0, TempoTrack.DefaultBarsCount * 4).Select(i => new BeatModel { BarIndex = (short)(i / 4), BeatIndex = (byte)(i % 4), NumberOfSubdivision = 4 })],
+                    Beats = [.. Enumerable.Range(0, TempoTrack.DefaultBarsCount * TempoTrack.DefaultNumberOfBeats).Select(i => new BeatModel { BarIndex = (short)(i / TempoTrack.DefaultNumberOfBeats), BeatIndex = (byte)(i % TempoTrack.DefaultNumberOfBeats), NumberOfSubdivision = 4 })],
                 },
             ],
         };

@@ -469,7 +469,7 @@ public partial class SyncEngine : BackgroundSync
         // A remote file unknown locally is fetched only if it is not deleted, or was deleted
         // within the last 30 days. Deleted 10 days ago it is downloaded; deleted 45 days ago it is
         // skipped.
-        var reqServerPeriod = DateTime.UtcNow.AddDays(-30);
+        var reqServerPeriod = DateTime.UtcNow.AddDays(-SyncExtensions.BinPeriodDays);
         foreach (var remote in remoteFiles)
         {
             var id = remote.Id;
@@ -725,7 +725,7 @@ public partial class SyncEngine : BackgroundSync
         }
 
         var now = DateTime.UtcNow;
-        var binPeriod = now.AddDays(-30);
+        var binPeriod = now.AddDays(-SyncExtensions.BinPeriodDays);
 
         foreach (var remoteFile in remoteFiles)
         {

@@ -38,7 +38,7 @@ public static class HandpanStatics
     {
         // Mirrors across the vertical axis at x = 175 on a 350-wide canvas; a note centred at 100
         // with width 40 gets a left edge of 350 - 100 - 20 = 230, so its centre lands at 250.
-        var x = 350d - note.CenterX - note.Width / 2;
+        var x = HandpanGeo.PanelWidth - note.CenterX - note.Width / 2;
         return new EditableHandpanNoteViewModel(note.NoteType, note.Width, note.Height, x, note.Y, 0d);
     }
 
@@ -46,7 +46,7 @@ public static class HandpanStatics
     /// <summary>
     /// Notes centred exactly on 175 count as right-side notes.
     /// </summary>
-    public static bool IsLeftSideNote(this EditableHandpanNoteViewModel note) => note.CenterX < 175d;
+    public static bool IsLeftSideNote(this EditableHandpanNoteViewModel note) => note.CenterX < HandpanGeo.PanelCenterX;
 
     public static void UpdateBottomNotePolarCoordinates(this EditableHandpanNoteViewModel note, double polarAngle)
     {

@@ -84,7 +84,7 @@ public class HandpanViewModel : BaseViewModel
         }
     }
 
-    private double _Width = 350;
+    private double _Width = HandpanGeometry.PanelWidth;
     public double Width
     {
         get => _Width;
@@ -96,7 +96,7 @@ public class HandpanViewModel : BaseViewModel
         }
     }
 
-    private double _Height = 350;
+    private double _Height = HandpanGeometry.PanelHeight;
     public double Height
     {
         get => _Height;
@@ -108,7 +108,7 @@ public class HandpanViewModel : BaseViewModel
         }
     }
 
-    private double _LayoutY = 62;
+    private double _LayoutY = HandpanGeometry.HandpanTopY;
     public double LayoutY
     {
         get => _LayoutY;
@@ -207,8 +207,8 @@ public class HandpanViewModel : BaseViewModel
 
         // Seeding with 62 and 288 means a layout never clamps tighter than this band, even if all
         // notes sit inside it.
-        var topY = 62d; // ding padding
-        var bottomY = 288d; // nothing in distance
+        var topY = HandpanGeometry.HandpanTopY; // ding padding
+        var bottomY = HandpanGeometry.HandpanBottomY; // nothing in distance
         
         foreach (var note in Notes)
         {
@@ -217,7 +217,7 @@ public class HandpanViewModel : BaseViewModel
         }
 
         // last min distance is 288, 62 to go
-        var settingHeight = 250;
+        var settingHeight = HandpanGeometry.MinHandpanHeight;
         var potentialHeight = bottomY - topY;
         Height =  Math.Max(potentialHeight, settingHeight);
         
@@ -231,8 +231,7 @@ public class HandpanViewModel : BaseViewModel
             slack -= (settingHeight - potentialHeight) / 2;
         }
 
-        var y = 62 - slack;
-        LayoutY = y;
+        LayoutY = HandpanGeometry.HandpanTopY - slack;
         
         foreach (var handpanNote in Notes)
         {

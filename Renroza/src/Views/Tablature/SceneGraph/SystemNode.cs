@@ -55,13 +55,13 @@ namespace Renroza.Views.Tablature.SceneGraph
         /// Inside content's local top'n'height
         /// </summary>
         private double GetCellTop(int cellIndex)
-            => ContentTop() + Math.Clamp(cellIndex, 0, 3) * 48d / 2d;
+            => ContentTop() + Math.Clamp(cellIndex, 0, 3) * RR.Metrics.CellHeight;
 
         private double GetCellBottom(int cellIndex)
-            => GetCellTop(cellIndex) + 48d / 2d;
+            => GetCellTop(cellIndex) + RR.Metrics.CellHeight;
 
         public double ContentBottom()
-            => ContentTop() + 48d * 2d;
+            => ContentTop() + RR.Metrics.ContentHeight;
 
 
         public Size Size = new Size(0, 0);
@@ -210,16 +210,13 @@ namespace Renroza.Views.Tablature.SceneGraph
 
                 // Four cells of 24 make the 96 high note area; total height is header + 96 + 30
                 // footer, e.g. 50 + 96 + 30 = 176 with no section.
-                var contentHeight = 48d * 2;
-                var footerHeight = 30d;
-
-                Size = new Size(width, _headerHeight + contentHeight + footerHeight);
+                Size = new Size(width, _headerHeight + RR.Metrics.ContentHeight + RR.Metrics.FooterHeight);
             }
             SizeDirty = false;
 
             // A row starting after a line break is pushed down 30 without counting that gap in its
             // own height.
-            var startMargin = StartsWithLineBreak ? 30d : 0;
+            var startMargin = StartsWithLineBreak ? RR.Metrics.LineBreakHeight : 0;
 
             var newBounds = new Rect(0, top + startMargin, Size.Width, Size.Height);
 
@@ -271,17 +268,17 @@ namespace Renroza.Views.Tablature.SceneGraph
             // X is taken as row-local while Y is compared against ContentTop, which includes
             // Bounds.Top.
             var colIndex = (int)(point.X / ColumnWidth);
-            var isOutOfBounds = point.X < 0 || localHeight < 0 || localHeight > 48d * 2 || colIndex < 0 || colIndex >= Count;
+            var isOutOfBounds = point.X < 0 || localHeight < 0 || localHeight > RR.Metrics.ContentHeight || colIndex < 0 || colIndex >= Count;
 
             // Returns null only when clipping; otherwise the point is snapped to the nearest
             // column and cell.
             if (clipToContent && isOutOfBounds)
                 return null;
 
-            localHeight = Math.Clamp(localHeight, 0, 48d * 2);
+            localHeight = Math.Clamp(localHeight, 0, RR.Metrics.ContentHeight);
 
             // 96 / 24 gives four cells; e.g. localHeight 50 yields cell 2.
-            var noteIndex = Math.Clamp((int)(localHeight / (24d)), 0, 3);
+            var noteIndex = Math.Clamp((int)(localHeight / RR.Metrics.CellHeight), 0, 3);
 
             colIndex = Math.Clamp(colIndex, 0, Count - 1);
             var col = Columns[colIndex];
@@ -342,7 +339,7 @@ namespace Renroza.Views.Tablature.SceneGraph
             return GetCellRectFromLocalIndex(columnIndexWithinRow, cellIndex);
         }
         public Rect GetCellRectFromLocalIndex(int columnIndexWithinRow, int cellIndex)
-            => new Rect(new Point(columnIndexWithinRow * ColumnWidth, GetCellTop(cellIndex)), new Size(ColumnWidth, 48d / 2));
+            => new Rect(new Point(columnIndexWithinRow * ColumnWidth, GetCellTop(cellIndex)), new Size(ColumnWidth, RR.Metrics.CellHeight));
 
 
 

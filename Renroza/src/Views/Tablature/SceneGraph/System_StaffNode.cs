@@ -28,7 +28,7 @@ namespace Renroza.Views.Tablature.SceneGraph
             var contentTop = _row.ContentTop();
 
             // One horizontal line through the middle of the 96 high note area, 48 below its top.
-            var lineY = contentTop + 48d;
+            var lineY = contentTop + RR.Metrics.ContentHeight / 2;
             var line = new LineGeometry(new Point(0, lineY), new Point(_row.Count * _row.ColumnWidth, lineY));
             DrawingHelpers.AddGeometry(_geometry, null, RR.Pens.StaffLines, line);
 
@@ -93,8 +93,8 @@ namespace Renroza.Views.Tablature.SceneGraph
 
             LineGeometry LineGeometry_InnerColumnBars(double fromCellIndex, double toCellIndex)
             {
-                var pt1 = new Point(x, contentTop + fromCellIndex * 48d / 2d);
-                var pt2 = new Point(x, contentTop + toCellIndex * 48d / 2d);
+                var pt1 = new Point(x, contentTop + fromCellIndex * RR.Metrics.CellHeight);
+                var pt2 = new Point(x, contentTop + toCellIndex * RR.Metrics.CellHeight);
 
                 return new LineGeometry(pt1, pt2);
             }

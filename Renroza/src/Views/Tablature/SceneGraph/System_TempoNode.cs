@@ -69,7 +69,7 @@ namespace Renroza.Views.Tablature.SceneGraph
 
                                 var rallendo = col.IsRallentendo();
 
-                                DrawTempoTransitionLine(endX - 6, y, rallendo);
+                                DrawTempoTransitionLine(endX - RR.Metrics.Tempo_TransitionLineMargin, y, rallendo);
                             }
                             // Every pivot or end closes the open line, whether or not a line was
                             // drawn.
@@ -91,16 +91,16 @@ namespace Renroza.Views.Tablature.SceneGraph
 
         private void DrawTempoTransitionLine(double x_End, double y, bool rallentendo)
         {
-            var textPosition = new Point(_tempoTransitionLineStart, y + 10);
+            var textPosition = new Point(_tempoTransitionLineStart, y + RR.Metrics.Tempo_TransitionLine_Y);
             // The "rall." or "accel." text sits at the line start, 10 below the tempo top, and the
             // line starts 6 after it.
-            var rG = DrawingHelpers.GlyphRun(rallentendo ? "rall." : "accel.", 12, textPosition, Anchor.Left, false);
+            var rG = DrawingHelpers.GlyphRun(rallentendo ? "rall." : "accel.", RR.FontSizes.Tempo_Rall, textPosition, Anchor.Left, false);
             DrawingHelpers.AddGlyphRun(_geometry, Brushes.Black, rG.Glyph);
 
             var lineGeometry = new LineGeometry()
             {
-                StartPoint = textPosition.WithX(rG.Bounds.Right + 6),
-                EndPoint = new Point(x_End, y + 10)
+                StartPoint = textPosition.WithX(rG.Bounds.Right + RR.Metrics.Tempo_TransitionLineMargin),
+                EndPoint = new Point(x_End, y + RR.Metrics.Tempo_TransitionLine_Y)
             };
             DrawingHelpers.AddGeometry(_geometry, null, RR.Pens.StaffLines, lineGeometry);
         }
