@@ -43,11 +43,8 @@ public static class HandpanRoutes
     /// </summary>
     private static CatalogHandpan Store(CatalogHandpan handpan)
     {
-        handpan.Notes = handpan.Notes.Where(n => n.IsTunedNote()).Select(n =>
-        {
-            var note = new HandpanNote(n) { Id = Guid.NewGuid(), HandpanId = handpan.Id, CustomNotation = null };
-            return note;
-        }).ToList();
+        handpan.Notes = handpan.Notes.Where(n => n.IsTunedNote())
+            .Select(n => new HandpanNote(n) { Id = Guid.NewGuid(), HandpanId = handpan.Id, CustomNotation = null }).ToList();
         handpan.NotesCount = handpan.Notes.Count;
         _catalog[handpan.Id] = handpan;
         return handpan;

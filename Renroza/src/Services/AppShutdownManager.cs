@@ -46,8 +46,7 @@ public class AppShutdownManager : IAppShutdownManager
     {
         // Playback stops before the open files are checked, even when closing is then refused.
         _playbackEngine.StopPlayback();
-        var canClose = await _mainViewModel.CanCloseOpenFilesAsync(false);
-        return canClose;
+        return await _mainViewModel.CanCloseOpenFilesAsync(false);
     }
 
     public async Task ShutdownAsync()

@@ -702,8 +702,7 @@ public partial class SyncEngine : BackgroundSync
     public PanFileResult OpenFile(string localFileId)
     {
         string file_path = GetFilePath(_userManager.UserId, localFileId, createFolder: false);
-        var result = PanFileReader.ReadFromPath(file_path);
-        return result;
+        return PanFileReader.ReadFromPath(file_path);
     }
 
     /// <summary>

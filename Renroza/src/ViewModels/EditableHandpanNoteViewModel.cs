@@ -238,8 +238,7 @@ public class EditableHandpanNoteViewModel : HandpanNoteViewModel
 
     public EditableHandpanNoteViewModel CloneGeometry()
     {
-        EditableHandpanNoteViewModel clone = new EditableHandpanNoteViewModel(NoteType, Width, Height, X, Y, Rotation);
-        return clone;
+        return new EditableHandpanNoteViewModel(NoteType, Width, Height, X, Y, Rotation);
     }
 
     /// <summary>

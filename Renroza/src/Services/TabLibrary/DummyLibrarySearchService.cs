@@ -117,8 +117,8 @@ namespace Renroza.Services.TabLibrary
             // up free, and often fewer.
             for (int i = 0; i < tabsCount * 16 / 100; i++)
             {
-                int index = (int)rnd.Next(tabsCount);
-                _tabs[(int)index].IsFree = true;
+                int index = rnd.Next(tabsCount);
+                _tabs[index].IsFree = true;
             }
         }
 

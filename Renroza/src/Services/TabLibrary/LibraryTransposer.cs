@@ -113,7 +113,7 @@ public class LibraryTransposer
 
                     foreach (var kvp in noteDistribution)
                     {
-                        int shiftedNote = (int)(kvp.Key + offset );
+                        int shiftedNote = kvp.Key + offset;
                         if (fromNotes.Contains(shiftedNote))
                         {
                             currentScore += kvp.Value;
