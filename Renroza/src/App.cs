@@ -93,7 +93,7 @@ public partial class App : Application
         IncludeStyles("Views/EditableName.axaml");
         IncludeStyles("Views/NotificationToastView.axaml");
         IncludeStyles("Controls/SearchHandpan.axaml");
-        IncludeStyles("__views/mystabs/items/localfileview.axaml");
+        IncludeStyles("Views/LocalFileView.axaml");
 
         AddStyles(serviceProvider, awr.PopulateTemplates);
         AddStyles(serviceProvider, AvaloniaResources.PopulateTemplates);

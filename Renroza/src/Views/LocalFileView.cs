@@ -7,7 +7,7 @@ namespace Renroza.Views;
 
 /// <summary>
 /// A row of a file list (a LocalFileViewModel, or a DeletedItemViewModel in the trash with the
-/// "trash" class). Its styles (localfileview.axaml) bind IsSelected and Highlight to the item and
+/// "trash" class). Its styles (LocalFileView.axaml) bind IsSelected and Highlight to the item and
 /// colour the row from them; SecondaryForeground colours the secondary texts.
 /// </summary>
 public partial class LocalFileView : TemplatedControl
@@ -40,7 +40,7 @@ public partial class LocalFileView : TemplatedControl
     }
 }
 
-/// <summary>The compact file row of localfileview.axaml.</summary>
+/// <summary>The compact file row of LocalFileView.axaml.</summary>
 public class LocalFileViewMin : LocalFileView
 {
 }
