@@ -75,14 +75,14 @@ public partial class App : Application
         var serviceProvider = XamlIlRuntimeHelpers.CreateRootServiceProviderV3(null);
 
         var theme = new ResourceDictionary();
-        awr.wno(serviceProvider, theme);
+        AppStyles.PopulateTheme(serviceProvider, theme);
         Resources.MergedDictionaries.Insert(0, theme);
 
-        AddStyles(serviceProvider, awr.wpe);                                  // Styles/Styles.axaml
-        AddStyles(serviceProvider, awr.wow);                                  // Styles/Menus.axaml
-        AddStyles(serviceProvider, awr.wra);                                  // Styles/SideMenuStyles.axaml
-        AddStyles(serviceProvider, awr.woq);                                  // Styles/ComboBox.axaml
-        AddStyles(serviceProvider, awr.wqk);                                  // DifficultyTag, DifficultyFilter
+        AddStyles(serviceProvider, AppStyles.PopulateStyles);                                  // Styles/Styles.axaml
+        AddStyles(serviceProvider, AppStyles.PopulateMenus);                                  // Styles/Menus.axaml
+        AddStyles(serviceProvider, AppStyles.PopulateSideMenuStyles);                                  // Styles/SideMenuStyles.axaml
+        AddStyles(serviceProvider, AppStyles.PopulateComboBox);                                  // Styles/ComboBox.axaml
+        AddStyles(serviceProvider, AppStyles.PopulateDifficultyTag);                                  // DifficultyTag, DifficultyFilter
         AddStyles(serviceProvider, AvaloniaResources.PopulateBundleStyles);   // bundle tree and menus
         AddStyles(serviceProvider, CompiledXaml.PopulateNotificationBanner);  // NotificationBanner
 
@@ -95,9 +95,9 @@ public partial class App : Application
         IncludeStyles("Controls/SearchHandpan.axaml");
         IncludeStyles("Views/LocalFileView.axaml");
 
-        AddStyles(serviceProvider, awr.PopulateTemplates);
+        AddStyles(serviceProvider, AppStyles.PopulateTemplates);
         AddStyles(serviceProvider, AvaloniaResources.PopulateTemplates);
-        AddStyles(serviceProvider, ComboBoxTemplate.PopulateTemplates);
+        AddStyles(serviceProvider, PricingPlanTemplates.PopulateTemplates);
     }
 
     private void AddStyles(IServiceProvider serviceProvider, Action<IServiceProvider, Styles> populate)

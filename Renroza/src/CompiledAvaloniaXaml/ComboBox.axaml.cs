@@ -18,13 +18,13 @@ using Renroza.ViewModels;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
-        public static unsafe void woq(IServiceProvider provider, Styles root)
+        public static unsafe void PopulateComboBox(IServiceProvider provider, Styles root)
         {
             // The context carries the root and parent stack that resource lookups and deferred
             // templates walk, so it is set up before any style is built.
-            var context = new XamlIlContext.Context<Styles>(provider, new object[] { awx.Singleton }, "avares://Notepan/Styles/ComboBox.axaml");
+            var context = new XamlIlContext.Context<Styles>(provider, new object[] { ComboBoxNamespaceInfo.Singleton }, "avares://Notepan/Styles/ComboBox.axaml");
             context.RootObject = root;
             context.IntermediateRoot = root;
             context.PushParent(root);
@@ -34,7 +34,7 @@ namespace CompiledAvaloniaXaml
                 var extension = new StaticResourceExtension(key);
                 // The target property is set only while this one lookup runs and cleared straight
                 // after, so it never carries over to a later lookup.
-                context.ProvideTargetProperty = XamlIlHelpers.squ();
+                context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                 var value = extension.ProvideValue(context);
                 context.ProvideTargetProperty = null;
                 return value;

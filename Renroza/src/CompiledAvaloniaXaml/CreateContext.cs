@@ -5,16 +5,16 @@ namespace CompiledAvaloniaXaml
 {
     // Deferred content (templates, deferred resources) builds with the service provider it is
     // given when it is applied; each closure class wraps that provider in a context of its own.
-    public partial class awr
+    public partial class AppStyles
     {
         internal static XamlIlContext.Context<Styles> CreateContext(IServiceProvider serviceProvider)
-            => new(serviceProvider, new object[] { axh.Singleton }, "avares://Notepan/");
+            => new(serviceProvider, new object[] { StylesNamespaceInfo.Singleton }, "avares://Notepan/");
     }
 
-    public partial class ComboBoxTemplate
+    public partial class PricingPlanTemplates
     {
         internal static XamlIlContext.Context<Styles> CreateContext(IServiceProvider serviceProvider)
-            => new(serviceProvider, new object[] { awx.Singleton }, "avares://Notepan/");
+            => new(serviceProvider, new object[] { ComboBoxNamespaceInfo.Singleton }, "avares://Notepan/");
     }
 
     public partial class AvaloniaResources

@@ -12,16 +12,16 @@ using Renroza.Views;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
         /// <summary>
         /// Builds the styles for DifficultyTag and DifficultyFilter and adds them to the given
         /// Styles; it must run on a Styles object that is not yet in use, because resources are
         /// resolved while the setters are built.
         /// </summary>
-        public static unsafe void wqk(IServiceProvider serviceProvider, Styles styles)
+        public static unsafe void PopulateDifficultyTag(IServiceProvider serviceProvider, Styles styles)
         {
-            var context = new XamlIlContext.Context<Styles>(serviceProvider, new object[] { awr.bbn.Singleton }, "avares://Notepan/Views/TabLibrary/Filters/DifficultyTag.axaml");
+            var context = new XamlIlContext.Context<Styles>(serviceProvider, new object[] { AppStyles.DifficultyTagNamespaceInfo.Singleton }, "avares://Notepan/Views/TabLibrary/Filters/DifficultyTag.axaml");
             context.RootObject = styles;
             context.IntermediateRoot = styles;
 
@@ -36,7 +36,7 @@ namespace CompiledAvaloniaXaml
                 // both are cleared again afterwards.
                 context.PushParent(setter);
                 setter.Property = property;
-                context.ProvideTargetProperty = XamlIlHelpers.squ();
+                context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                 var value = new StaticResourceExtension(key).ProvideValue(context);
                 context.ProvideTargetProperty = null;
                 setter.Value = value;
@@ -80,7 +80,7 @@ namespace CompiledAvaloniaXaml
             tagStyle.Add(ResourceSetter(TemplatedControl.BackgroundProperty, "Green50"));
             tagStyle.Add(new Setter(TemplatedControl.TemplateProperty, new ControlTemplate
             {
-                Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&awr.XamlClosure_99.Build_1, context)
+                Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&AppStyles.XamlClosure_99.Build_1, context)
             }));
             // Nested styles come after the base setters, so a matching difficulty overrides the
             // green defaults; Hard uses the 700 shade for text, while the other levels use 600.
@@ -107,7 +107,7 @@ namespace CompiledAvaloniaXaml
             filterStyle.Add(new Setter(Layoutable.HorizontalAlignmentProperty, HorizontalAlignment.Stretch));
             filterStyle.Add(new Setter(TemplatedControl.TemplateProperty, new ControlTemplate
             {
-                Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&awr.XamlClosure_99.Build_2, context)
+                Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&AppStyles.XamlClosure_99.Build_2, context)
             }));
             filterStyle.Add(DifficultyStyle(DifficultyFilter.DifficultyProperty, Difficulty.Intermediate, "Orange50", "Orange200", "Orange600"));
             filterStyle.Add(DifficultyStyle(DifficultyFilter.DifficultyProperty, Difficulty.Hard, "Red50", "Red200", "Red700"));

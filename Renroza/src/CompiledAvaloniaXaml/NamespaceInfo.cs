@@ -66,47 +66,47 @@ namespace CompiledAvaloniaXaml
     }
 
     /// <summary>Styles/Menus.axaml.</summary>
-    public sealed class axb : XmlNamespaceInfoProvider
+    public sealed class MenusNamespaceInfo : XmlNamespaceInfoProvider
     {
-        public static axb Singleton { get; } = new();
-        private axb() : base(("", AvaloniaXmlns), ("views", "using:Renroza.Views"), ("vm", "using:Renroza.ViewModels")) { }
+        public static MenusNamespaceInfo Singleton { get; } = new();
+        private MenusNamespaceInfo() : base(("", AvaloniaXmlns), ("views", "using:Renroza.Views"), ("vm", "using:Renroza.ViewModels")) { }
     }
 
     /// <summary>Styles/Styles.axaml.</summary>
-    public sealed class axh : XmlNamespaceInfoProvider
+    public sealed class StylesNamespaceInfo : XmlNamespaceInfoProvider
     {
-        public static axh Singleton { get; } = new();
-        private axh() : base(("", AvaloniaXmlns), ("views", "using:Renroza.Views")) { }
+        public static StylesNamespaceInfo Singleton { get; } = new();
+        private StylesNamespaceInfo() : base(("", AvaloniaXmlns), ("views", "using:Renroza.Views")) { }
     }
 
     /// <summary>Styles/ComboBox.axaml.</summary>
-    public sealed class awx : XmlNamespaceInfoProvider
+    public sealed class ComboBoxNamespaceInfo : XmlNamespaceInfoProvider
     {
-        public static awx Singleton { get; } = new();
-        private awx() : base(("", AvaloniaXmlns), ("views", "using:Renroza.Views"), ("vm", "using:Renroza.ViewModels")) { }
+        public static ComboBoxNamespaceInfo Singleton { get; } = new();
+        private ComboBoxNamespaceInfo() : base(("", AvaloniaXmlns), ("views", "using:Renroza.Views"), ("vm", "using:Renroza.ViewModels")) { }
     }
 
-    public partial class awr
+    public partial class AppStyles
     {
         /// <summary>Styles/SideMenuStyles.axaml.</summary>
-        public sealed class axf : XmlNamespaceInfoProvider
+        public sealed class SideMenuStylesNamespaceInfo : XmlNamespaceInfoProvider
         {
-            public static axf Singleton { get; } = new();
-            private axf() : base(("", AvaloniaXmlns), ("views", "using:Renroza.Views")) { }
+            public static SideMenuStylesNamespaceInfo Singleton { get; } = new();
+            private SideMenuStylesNamespaceInfo() : base(("", AvaloniaXmlns), ("views", "using:Renroza.Views")) { }
         }
 
         /// <summary>Styles/Theme.axaml.</summary>
-        public sealed class axk : XmlNamespaceInfoProvider
+        public sealed class ThemeNamespaceInfo : XmlNamespaceInfoProvider
         {
-            public static axk Singleton { get; } = new();
-            private axk() : base(("", AvaloniaXmlns)) { }
+            public static ThemeNamespaceInfo Singleton { get; } = new();
+            private ThemeNamespaceInfo() : base(("", AvaloniaXmlns)) { }
         }
 
         /// <summary>Views/TabLibrary/Filters/DifficultyTag.axaml.</summary>
-        public sealed class bbn : XmlNamespaceInfoProvider
+        public sealed class DifficultyTagNamespaceInfo : XmlNamespaceInfoProvider
         {
-            public static bbn Singleton { get; } = new();
-            private bbn() : base(("", AvaloniaXmlns), ("views", "using:Renroza.Views")) { }
+            public static DifficultyTagNamespaceInfo Singleton { get; } = new();
+            private DifficultyTagNamespaceInfo() : base(("", AvaloniaXmlns), ("views", "using:Renroza.Views")) { }
         }
     }
 

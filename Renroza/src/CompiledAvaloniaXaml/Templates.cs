@@ -13,7 +13,7 @@ namespace CompiledAvaloniaXaml
 {
     // The compiled templates no style of their own refers to, given to the controls and lists
     // that show them. App adds these after the other styles.
-    public partial class awr
+    public partial class AppStyles
     {
         public static unsafe void PopulateTemplates(IServiceProvider serviceProvider, Styles styles)
         {
@@ -54,7 +54,7 @@ namespace CompiledAvaloniaXaml
             context.PushParent(sideMenuCheckBox);
             var themeSetter = new Setter { Property = StyledElement.ThemeProperty };
             context.PushParent(themeSetter);
-            context.ProvideTargetProperty = XamlIlHelpers.squ();
+            context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
             themeSetter.Value = new StaticResourceExtension("SideMenuCheckBox").ProvideValue(context);
             context.ProvideTargetProperty = null;
             context.PopParent();
@@ -93,7 +93,7 @@ namespace CompiledAvaloniaXaml
         }
     }
 
-    public partial class ComboBoxTemplate
+    public partial class PricingPlanTemplates
     {
         public static unsafe void PopulateTemplates(IServiceProvider serviceProvider, Styles styles)
         {

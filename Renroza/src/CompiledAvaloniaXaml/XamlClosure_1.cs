@@ -11,7 +11,7 @@ using Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
         private partial class XamlClosure_1
         {

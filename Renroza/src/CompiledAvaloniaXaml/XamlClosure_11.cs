@@ -5,26 +5,26 @@ using Avalonia.Media;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
         /// <summary>
-        /// The deferred entries of Styles/Theme.axaml (awr.wno), built the first time their key is
+        /// The deferred entries of Styles/Theme.axaml (AppStyles.PopulateTheme), built the first time their key is
         /// looked up. A palette brush takes its colour from the "&lt;name&gt;Color" entry beside
-        /// it (the 33 builders in ComboBoxTemplate.axaml.cs are part of this class); the role
+        /// it (the 33 builders in XamlClosure_11.PaletteBrushes.cs are part of this class); the role
         /// brushes take a palette colour; the font entries name the app's font families.
         /// </summary>
         private partial class XamlClosure_11
         {
             // Regular
-            public static object Build_1(IServiceProvider serviceProvider) => F("Nunito");
+            public static object Build_1(IServiceProvider serviceProvider) => CreateFontFamily("Nunito");
             // Fa
-            public static object Build_2(IServiceProvider serviceProvider) => F("Font Awesome 6 Pro");
+            public static object Build_2(IServiceProvider serviceProvider) => CreateFontFamily("Font Awesome 6 Pro");
             // FaLight
-            public static object Build_3(IServiceProvider serviceProvider) => F("Font Awesome 6 Pro Light");
+            public static object Build_3(IServiceProvider serviceProvider) => CreateFontFamily("Font Awesome 6 Pro Light");
             // FaSolid
-            public static object Build_4(IServiceProvider serviceProvider) => F("Font Awesome 6 Pro Solid");
+            public static object Build_4(IServiceProvider serviceProvider) => CreateFontFamily("Font Awesome 6 Pro Solid");
             // FaBrands
-            public static object Build_5(IServiceProvider serviceProvider) => F("Font Awesome 6 Brands");
+            public static object Build_5(IServiceProvider serviceProvider) => CreateFontFamily("Font Awesome 6 Brands");
             // Neutral50
             public static object Build_6(IServiceProvider serviceProvider) => CreateBrush(serviceProvider, "Neutral50Color");
             // Neutral100
@@ -210,202 +210,202 @@ namespace CompiledAvaloniaXaml
             // Red950
             public static object Build_97(IServiceProvider serviceProvider) => CreateBrush(serviceProvider, "Red950Color");
             // VerticalLightBlueGradient
-            public static object Build_98(IServiceProvider serviceProvider) => G(serviceProvider, 0, 0, 0, 1, "VeryLightBlue", "Blue100Color");
+            public static object Build_98(IServiceProvider serviceProvider) => CreateGradientBrush(serviceProvider, 0, 0, 0, 1, "VeryLightBlue", "Blue100Color");
             // GreyBlueGradient
-            public static object Build_99(IServiceProvider serviceProvider) => G(serviceProvider, 0, 0, 1, 1, "GreyBlue600Color", "GreyBlue800Color");
+            public static object Build_99(IServiceProvider serviceProvider) => CreateGradientBrush(serviceProvider, 0, 0, 1, 1, "GreyBlue600Color", "GreyBlue800Color");
             // Accent50
-            public static object Build_100(IServiceProvider serviceProvider) => B(serviceProvider, "Blue50Color");
+            public static object Build_100(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue50Color");
             // Accent100
-            public static object Build_101(IServiceProvider serviceProvider) => B(serviceProvider, "Blue100Color");
+            public static object Build_101(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue100Color");
             // Accent200
-            public static object Build_102(IServiceProvider serviceProvider) => B(serviceProvider, "Blue200Color");
+            public static object Build_102(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue200Color");
             // Accent300
-            public static object Build_103(IServiceProvider serviceProvider) => B(serviceProvider, "Blue300Color");
+            public static object Build_103(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue300Color");
             // ControlBackgroundPointerover
-            public static object Build_104(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral100Color");
+            public static object Build_104(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral100Color");
             // ControlBorderBrushPointerover
-            public static object Build_105(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral300Color");
+            public static object Build_105(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral300Color");
             // ControlForegroundPointerover
-            public static object Build_106(IServiceProvider serviceProvider) => B(serviceProvider, "Raven900Color");
+            public static object Build_106(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven900Color");
             // Accent
-            public static object Build_107(IServiceProvider serviceProvider) => B(serviceProvider, "Blue600Color");
+            public static object Build_107(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue600Color");
             // AccentPointerover
-            public static object Build_108(IServiceProvider serviceProvider) => B(serviceProvider, "Blue700Color");
+            public static object Build_108(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue700Color");
             // AccentSemiTransparent
-            public static object Build_109(IServiceProvider serviceProvider) => B(serviceProvider, "Blue600Color", 0.25);
+            public static object Build_109(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue600Color", 0.25);
             // ControlForeground
-            public static object Build_110(IServiceProvider serviceProvider) => B(serviceProvider, "Raven900Color");
+            public static object Build_110(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven900Color");
             // ControlForegroundLight
-            public static object Build_111(IServiceProvider serviceProvider) => B(serviceProvider, "Raven600Color");
+            public static object Build_111(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven600Color");
             // ControlForegroundLighter
-            public static object Build_112(IServiceProvider serviceProvider) => B(serviceProvider, "Raven400Color");
+            public static object Build_112(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven400Color");
             // WatermarkForeground
-            public static object Build_113(IServiceProvider serviceProvider) => B(serviceProvider, "Raven400Color");
+            public static object Build_113(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven400Color");
             // ControlBorderBrush
-            public static object Build_114(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral200Color");
+            public static object Build_114(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral200Color");
             // ControlItemPointerover
-            public static object Build_115(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral100Color");
+            public static object Build_115(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral100Color");
             // ControlItemSelected
-            public static object Build_116(IServiceProvider serviceProvider) => B(serviceProvider, "Blue100Color");
+            public static object Build_116(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue100Color");
             // BlueSelectionBrush
-            public static object Build_117(IServiceProvider serviceProvider) => B(serviceProvider, "Blue200Color");
+            public static object Build_117(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue200Color");
             // SystemControlErrorTextForegroundBrush
-            public static object Build_118(IServiceProvider serviceProvider) => B(serviceProvider, "Red600Color");
+            public static object Build_118(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Red600Color");
             // ErrorBrush
-            public static object Build_119(IServiceProvider serviceProvider) => B(serviceProvider, "Red600Color");
+            public static object Build_119(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Red600Color");
             // ItemBackgroundPointerover
-            public static object Build_120(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral100Color");
+            public static object Build_120(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral100Color");
             // ItemBackgroundSelected
-            public static object Build_121(IServiceProvider serviceProvider) => B(serviceProvider, "Blue100Color");
+            public static object Build_121(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue100Color");
             // ItemBorderBrush
-            public static object Build_122(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral150Color");
+            public static object Build_122(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral150Color");
             // ItemCheckBoxPointerover
-            public static object Build_123(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral200Color");
+            public static object Build_123(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral200Color");
             // FreeBadgeBrush
-            public static object Build_124(IServiceProvider serviceProvider) => B(serviceProvider, "Green500Color");
+            public static object Build_124(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Green500Color");
             // TitleBarBackground
-            public static object Build_125(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral100Color");
+            public static object Build_125(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral100Color");
             // TitleBarBackgroundPointerover
-            public static object Build_126(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral200Color");
+            public static object Build_126(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral200Color");
             // TitleBarBackgroundSelected
-            public static object Build_127(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral50Color");
+            public static object Build_127(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral50Color");
             // HomeMenuBackground
-            public static object Build_128(IServiceProvider serviceProvider) => B(serviceProvider, "Raven900Color");
+            public static object Build_128(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven900Color");
             // HomeMenuPointeroverBackground
-            public static object Build_129(IServiceProvider serviceProvider) => B(serviceProvider, "Raven800Color");
+            public static object Build_129(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven800Color");
             // HomeMenuSelectedBackground
-            public static object Build_130(IServiceProvider serviceProvider) => B(serviceProvider, "Raven700Color");
+            public static object Build_130(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven700Color");
             // HomeMenuForeground
-            public static object Build_131(IServiceProvider serviceProvider) => B(serviceProvider, "Raven300Color");
+            public static object Build_131(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven300Color");
             // HomeMenuPointeroverForeground
-            public static object Build_132(IServiceProvider serviceProvider) => B(serviceProvider, "Raven100Color");
+            public static object Build_132(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven100Color");
             // HomeMenuSelectedForeground
-            public static object Build_133(IServiceProvider serviceProvider) => B(serviceProvider, "Raven50Color");
+            public static object Build_133(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven50Color");
             // PlusButtonForeground
-            public static object Build_134(IServiceProvider serviceProvider) => B(serviceProvider, "Raven600Color");
+            public static object Build_134(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven600Color");
             // PlusButtonPointeroverForeground
-            public static object Build_135(IServiceProvider serviceProvider) => B(serviceProvider, "Raven900Color");
+            public static object Build_135(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven900Color");
             // SideMenuBorderBrush
-            public static object Build_136(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral200Color");
+            public static object Build_136(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral200Color");
             // SideMenuBackground
-            public static object Build_137(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral50Color");
+            public static object Build_137(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral50Color");
             // SideMenuBackgroundPointerover
-            public static object Build_138(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral150Color");
+            public static object Build_138(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral150Color");
             // SideMenuBackgroundSelected
-            public static object Build_139(IServiceProvider serviceProvider) => B(serviceProvider, "GreyBlue600Color");
+            public static object Build_139(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "GreyBlue600Color");
             // SideMenuForeground
-            public static object Build_140(IServiceProvider serviceProvider) => B(serviceProvider, "Raven800Color");
+            public static object Build_140(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven800Color");
             // SideMenuForegroundLight
-            public static object Build_141(IServiceProvider serviceProvider) => B(serviceProvider, "Raven500Color");
+            public static object Build_141(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven500Color");
             // SideMenuHeaderForeground
-            public static object Build_142(IServiceProvider serviceProvider) => B(serviceProvider, "Raven500Color");
+            public static object Build_142(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven500Color");
             // SideMenuAccent
-            public static object Build_143(IServiceProvider serviceProvider) => B(serviceProvider, "Blue600Color");
+            public static object Build_143(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue600Color");
             // pseudoWhite
-            public static object Build_144(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral50Color");
+            public static object Build_144(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral50Color");
             // ToolbarForeground
-            public static object Build_145(IServiceProvider serviceProvider) => B(serviceProvider, "Raven900Color");
+            public static object Build_145(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven900Color");
             // ToolbarSecondaryForeground
-            public static object Build_146(IServiceProvider serviceProvider) => B(serviceProvider, "Raven500Color");
+            public static object Build_146(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven500Color");
             // ToolbarBackgroundPointerover
-            public static object Build_147(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral150Color");
+            public static object Build_147(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral150Color");
             // EditorSideMenuContentBackground
-            public static object Build_148(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral50Color");
+            public static object Build_148(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral50Color");
             // EditorSideMenuItemsBackground
-            public static object Build_149(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral100Color");
+            public static object Build_149(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral100Color");
             // EditorSideMenuBorderBrush
-            public static object Build_150(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral200Color");
+            public static object Build_150(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral200Color");
             // ChordChartAltBackground
-            public static object Build_151(IServiceProvider serviceProvider) => B(serviceProvider, "Beige50Color");
+            public static object Build_151(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Beige50Color");
             // ChordChartBorderBrush
-            public static object Build_152(IServiceProvider serviceProvider) => B(serviceProvider, "Beige200Color");
+            public static object Build_152(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Beige200Color");
             // HandpanColorBrush
-            public static object Build_153(IServiceProvider serviceProvider) => B(serviceProvider, "Beige500Color");
+            public static object Build_153(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Beige500Color");
             // LeftHandBrush
-            public static object Build_154(IServiceProvider serviceProvider) => B(serviceProvider, "LeftHandHalo", 1, opaque: true);
+            public static object Build_154(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "LeftHandHalo", 1, opaque: true);
             // LeftHandLightBrush
-            public static object Build_155(IServiceProvider serviceProvider) => B(serviceProvider, "LeftHandHalo", 0.35, opaque: true);
+            public static object Build_155(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "LeftHandHalo", 0.35, opaque: true);
             // RightHandBrush
-            public static object Build_156(IServiceProvider serviceProvider) => B(serviceProvider, "RightHandHalo", 1, opaque: true);
+            public static object Build_156(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "RightHandHalo", 1, opaque: true);
             // RightHandLightBrush
-            public static object Build_157(IServiceProvider serviceProvider) => B(serviceProvider, "RightHandHalo", 0.35, opaque: true);
+            public static object Build_157(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "RightHandHalo", 0.35, opaque: true);
             // CursorBrush
-            public static object Build_158(IServiceProvider serviceProvider) => B(serviceProvider, "Blue600Color");
+            public static object Build_158(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue600Color");
             // TablatureSelectionBrush
-            public static object Build_159(IServiceProvider serviceProvider) => B(serviceProvider, "Blue600Color", 0.2);
+            public static object Build_159(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue600Color", 0.2);
             // SelectedCellBorderPen
-            public static object Build_160(IServiceProvider serviceProvider) => P(serviceProvider, "Blue500Color", 2);
+            public static object Build_160(IServiceProvider serviceProvider) => CreatePen(serviceProvider, "Blue500Color", 2);
             // NoteBackgroundOrange
-            public static object Build_161(IServiceProvider serviceProvider) => B(serviceProvider, "Orange300Color");
+            public static object Build_161(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Orange300Color");
             // NoteBackgroundBlue
-            public static object Build_162(IServiceProvider serviceProvider) => B(serviceProvider, "Blue300Color");
+            public static object Build_162(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue300Color");
             // NoteBackgroundGreen
-            public static object Build_163(IServiceProvider serviceProvider) => B(serviceProvider, "Green300Color");
+            public static object Build_163(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Green300Color");
             // NoteBackgroundRed
-            public static object Build_164(IServiceProvider serviceProvider) => B(serviceProvider, "Red300Color");
+            public static object Build_164(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Red300Color");
             // NoteBackgroundGrey
-            public static object Build_165(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral300Color");
+            public static object Build_165(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral300Color");
             // NoteBackgroundLightOrange
-            public static object Build_166(IServiceProvider serviceProvider) => B(serviceProvider, "Orange100Color");
+            public static object Build_166(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Orange100Color");
             // NoteBackgroundLightBlue
-            public static object Build_167(IServiceProvider serviceProvider) => B(serviceProvider, "Blue100Color");
+            public static object Build_167(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue100Color");
             // NoteBackgroundLightGreen
-            public static object Build_168(IServiceProvider serviceProvider) => B(serviceProvider, "Green100Color");
+            public static object Build_168(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Green100Color");
             // NoteBackgroundLightRed
-            public static object Build_169(IServiceProvider serviceProvider) => B(serviceProvider, "Red100Color");
+            public static object Build_169(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Red100Color");
             // NoteBackgroundLightGrey
-            public static object Build_170(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral150Color");
+            public static object Build_170(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral150Color");
             // NoteForegroundOrange
-            public static object Build_171(IServiceProvider serviceProvider) => B(serviceProvider, "Orange700Color");
+            public static object Build_171(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Orange700Color");
             // NoteForegroundBlue
-            public static object Build_172(IServiceProvider serviceProvider) => B(serviceProvider, "Blue700Color");
+            public static object Build_172(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Blue700Color");
             // NoteForegroundGreen
-            public static object Build_173(IServiceProvider serviceProvider) => B(serviceProvider, "Green700Color");
+            public static object Build_173(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Green700Color");
             // NoteForegroundRed
-            public static object Build_174(IServiceProvider serviceProvider) => B(serviceProvider, "Red700Color");
+            public static object Build_174(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Red700Color");
             // NoteForegroundGrey
-            public static object Build_175(IServiceProvider serviceProvider) => B(serviceProvider, "Raven700Color");
+            public static object Build_175(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven700Color");
             // MenuFlyoutItemBackgroundPointerOver
-            public static object Build_176(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral100Color");
+            public static object Build_176(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral100Color");
             // MenuFlyoutItemBackgroundPressed
-            public static object Build_177(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral150Color");
+            public static object Build_177(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral150Color");
             // MenuFlyoutItemForegroundPointerOver
-            public static object Build_178(IServiceProvider serviceProvider) => B(serviceProvider, "Raven900Color");
+            public static object Build_178(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven900Color");
             // MenuFlyoutItemForegroundPressed
-            public static object Build_179(IServiceProvider serviceProvider) => B(serviceProvider, "Raven900Color");
+            public static object Build_179(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven900Color");
             // MenuFlyoutItemKeyboardAcceleratorTextForegroundPointerOver
-            public static object Build_180(IServiceProvider serviceProvider) => B(serviceProvider, "Raven400Color");
+            public static object Build_180(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven400Color");
             // MenuFlyoutItemKeyboardAcceleratorTextForegroundPressed
-            public static object Build_181(IServiceProvider serviceProvider) => B(serviceProvider, "Raven400Color");
+            public static object Build_181(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven400Color");
             // MenuFlyoutSubItemChevron
-            public static object Build_182(IServiceProvider serviceProvider) => B(serviceProvider, "Raven900Color");
+            public static object Build_182(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven900Color");
             // MenuFlyoutSubItemChevronPointerOver
-            public static object Build_183(IServiceProvider serviceProvider) => B(serviceProvider, "Raven900Color");
+            public static object Build_183(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven900Color");
             // MenuFlyoutSubItemChevronPressed
-            public static object Build_184(IServiceProvider serviceProvider) => B(serviceProvider, "Raven900Color");
+            public static object Build_184(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven900Color");
             // MenuFlyoutSubItemChevronSubMenuOpened
-            public static object Build_185(IServiceProvider serviceProvider) => B(serviceProvider, "Raven900Color");
+            public static object Build_185(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven900Color");
             // MenuFlyoutPresenterBackground
-            public static object Build_186(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral50Color");
+            public static object Build_186(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral50Color");
             // MenuFlyoutPresenterBorderBrush
-            public static object Build_187(IServiceProvider serviceProvider) => B(serviceProvider, "Neutral200Color");
+            public static object Build_187(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Neutral200Color");
             // MenuFlyoutItemForegroundDisabled
-            public static object Build_188(IServiceProvider serviceProvider) => B(serviceProvider, "Raven300Color");
+            public static object Build_188(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven300Color");
             // MenuFlyoutItemKeyboardAcceleratorTextForegroundDisabled
-            public static object Build_189(IServiceProvider serviceProvider) => B(serviceProvider, "Raven300Color");
+            public static object Build_189(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven300Color");
             // MenuFlyoutSubItemChevronDisabled
-            public static object Build_190(IServiceProvider serviceProvider) => B(serviceProvider, "Raven300Color");
+            public static object Build_190(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "Raven300Color");
             // VeryLightBlueBrush
-            public static object Build_191(IServiceProvider serviceProvider) => B(serviceProvider, "VeryLightBlue");
+            public static object Build_191(IServiceProvider serviceProvider) => CreateBrushWithOpacity(serviceProvider, "VeryLightBlue");
 
             // The font files are not shipped with the sources: each family names its file in the
             // app's assets and falls back to the default font when that file is absent.
-            private static FontFamily F(string familyName)
+            private static FontFamily CreateFontFamily(string familyName)
                 => new FontFamily($"avares://Notepan/Assets/Fonts#{familyName}, $Default");
 
             // A brush of the colour stored under colorKey, at the given opacity; opaque drops the
             // colour's own alpha (the hand halos are translucent forms of the hand colours).
-            private static SolidColorBrush B(IServiceProvider serviceProvider, string colorKey, double opacity = 1, bool opaque = false)
+            private static SolidColorBrush CreateBrushWithOpacity(IServiceProvider serviceProvider, string colorKey, double opacity = 1, bool opaque = false)
             {
                 var brush = CreateBrush(serviceProvider, colorKey);
                 if (opaque)
@@ -414,10 +414,10 @@ namespace CompiledAvaloniaXaml
                 return brush;
             }
 
-            private static Pen P(IServiceProvider serviceProvider, string colorKey, double thickness)
+            private static Pen CreatePen(IServiceProvider serviceProvider, string colorKey, double thickness)
                 => new Pen(CreateBrush(serviceProvider, colorKey), thickness);
 
-            private static LinearGradientBrush G(IServiceProvider serviceProvider, double startX, double startY, double endX, double endY, string fromColorKey, string toColorKey)
+            private static LinearGradientBrush CreateGradientBrush(IServiceProvider serviceProvider, double startX, double startY, double endX, double endY, string fromColorKey, string toColorKey)
             {
                 var brush = new LinearGradientBrush
                 {

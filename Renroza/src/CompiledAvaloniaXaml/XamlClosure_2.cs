@@ -7,11 +7,11 @@ using Avalonia.Media;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
         /// <summary>
-        /// The deferred parts of Styles/ComboBox.axaml (awr.woq): items panels, the two control
-        /// templates (Build_2 here from PathIcon.axaml.cs, Build_9 in ComboBoxTemplate.cs) and the
+        /// The deferred parts of Styles/ComboBox.axaml (AppStyles.PopulateComboBox): items panels, the two control
+        /// templates (Build_2 here from XamlClosure_2.ComboBoxTemplate.cs, Build_9 in XamlClosure_2.BottomContentTemplate.cs) and the
         /// item and selection-box templates of the sortOptions and numberingConvention variants.
         /// </summary>
         private partial class XamlClosure_2

@@ -9,7 +9,7 @@ using Avalonia.Styling;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
         private partial class XamlClosure_5
         {
@@ -54,7 +54,7 @@ namespace CompiledAvaloniaXaml
             }
         }
 
-        /// <summary>The deferred resource of Styles/SideMenuStyles.axaml (awr.wra).</summary>
+        /// <summary>The deferred resource of Styles/SideMenuStyles.axaml (AppStyles.PopulateSideMenuStyles).</summary>
         private partial class XamlClosure_8
         {
             // ScrollBarBackground inside a side menu: the thumb colour of its thin scroll bars.

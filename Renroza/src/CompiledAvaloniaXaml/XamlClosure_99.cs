@@ -11,9 +11,9 @@ using Renroza.Views;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
-        /// <summary>The templates of Views/TabLibrary/Filters/DifficultyTag.axaml (awr.wqk).</summary>
+        /// <summary>The templates of Views/TabLibrary/Filters/DifficultyTag.axaml (AppStyles.PopulateDifficultyTag).</summary>
         private partial class XamlClosure_99
         {
             private static readonly IValueConverter DifficultyName = new FuncValueConverter<Difficulty, string>(d => TabLibraryHelpers.GetDisplayName(d, false));

@@ -23,9 +23,7 @@ namespace CompiledAvaloniaXaml
 
         // Setter.Value: the target of every StaticResource and binding given to a style setter.
         private static IPropertyInfo? _setterValue;
-        public static IPropertyInfo squ() => _setterValue ??= Get<Setter, object?>(nameof(Setter.Value), s => s.Value, (s, v) => s.Value = v);
-        public static IPropertyInfo SetterValuePropertyInfo() => squ();
-        public static IPropertyInfo SetterValueProperty() => squ();
+        public static IPropertyInfo SetterValuePropertyInfo() => _setterValue ??= Get<Setter, object?>(nameof(Setter.Value), s => s.Value, (s, v) => s.Value = v);
 
         // Bundle styles: menu items of a "bundle" flyout and the items of a "bundle" tree.
         private static IPropertyInfo? _header, _isEnabled, _command, _isExpanded;
@@ -35,54 +33,54 @@ namespace CompiledAvaloniaXaml
         public static IPropertyInfo IsExpandedPropertyInfo() => _isExpanded ??= Get<BundleItemViewModel, bool>(nameof(BundleItemViewModel.IsExpanded), x => x.IsExpanded, (x, v) => x.IsExpanded = v);
 
         // Side-menu check box theme (XamlClosure_1): the checked state of a side-menu entry.
-        private static IPropertyInfo? _sqx;
-        public static IPropertyInfo sqx() => _sqx ??= Get<SideMenuItem, bool>(nameof(SideMenuItem.IsSelected), x => x.IsSelected, (x, v) => x.IsSelected = v);
+        private static IPropertyInfo? _sideMenuItemIsSelected;
+        public static IPropertyInfo SideMenuItemIsSelectedPropertyInfo() => _sideMenuItemIsSelected ??= Get<SideMenuItem, bool>(nameof(SideMenuItem.IsSelected), x => x.IsSelected, (x, v) => x.IsSelected = v);
 
         // Trash row (XamlClosure_49): a deleted file and the host that restores or deletes it.
-        private static IPropertyInfo? _tvp, _tvv, _tvy, _twb, _twe, _twh, _twk, _twn, _twq, _twt;
-        public static IPropertyInfo tvp() => _tvp ??= Get<DeletedItemViewModel, bool>(nameof(DeletedItemViewModel.IsSelected), x => x.IsSelected, (x, v) => x.IsSelected = v);
-        public static IPropertyInfo tvv() => _tvv ??= Get<DeletedItemViewModel, string>(nameof(DeletedItemViewModel.Name), x => x.Name);
-        public static IPropertyInfo tvy() => _tvy ??= Get<DeletedItemViewModel, string>(nameof(DeletedItemViewModel.FolderName), x => x.FolderName);
-        public static IPropertyInfo twb() => _twb ??= Get<DeletedItemViewModel, string>(nameof(DeletedItemViewModel.ScaleShort), x => x.ScaleShort);
-        public static IPropertyInfo twe() => _twe ??= Get<DeletedItemViewModel, bool>(nameof(DeletedItemViewModel.ShowScaleTooltip), x => x.ShowScaleTooltip);
-        public static IPropertyInfo twh() => _twh ??= Get<DeletedItemViewModel, string>(nameof(DeletedItemViewModel.Scale), x => x.Scale);
-        public static IPropertyInfo twk() => _twk ??= Get<DeletedItemViewModel, DateTime>(nameof(DeletedItemViewModel.DeletedAt), x => x.DeletedAt);
-        public static IPropertyInfo twn() => _twn ??= Get<DeletedItemViewModel, IDeletedItemHost>(nameof(DeletedItemViewModel.Host), x => x.Host);
-        public static IPropertyInfo twq() => _twq ??= Get<IDeletedItemHost, ICommand>(nameof(IDeletedItemHost.RestoreItemCommand), x => x.RestoreItemCommand);
-        public static IPropertyInfo twt() => _twt ??= Get<IDeletedItemHost, ICommand>(nameof(IDeletedItemHost.DeleteItemCommand), x => x.DeleteItemCommand);
+        private static IPropertyInfo? _deletedItemIsSelected, _deletedItemName, _deletedItemFolderName, _deletedItemScaleShort, _deletedItemShowScaleTooltip, _deletedItemScale, _deletedItemDeletedAt, _deletedItemHost, _deletedItemHostRestoreItemCommand, _deletedItemHostDeleteItemCommand;
+        public static IPropertyInfo DeletedItemIsSelectedPropertyInfo() => _deletedItemIsSelected ??= Get<DeletedItemViewModel, bool>(nameof(DeletedItemViewModel.IsSelected), x => x.IsSelected, (x, v) => x.IsSelected = v);
+        public static IPropertyInfo DeletedItemNamePropertyInfo() => _deletedItemName ??= Get<DeletedItemViewModel, string>(nameof(DeletedItemViewModel.Name), x => x.Name);
+        public static IPropertyInfo DeletedItemFolderNamePropertyInfo() => _deletedItemFolderName ??= Get<DeletedItemViewModel, string>(nameof(DeletedItemViewModel.FolderName), x => x.FolderName);
+        public static IPropertyInfo DeletedItemScaleShortPropertyInfo() => _deletedItemScaleShort ??= Get<DeletedItemViewModel, string>(nameof(DeletedItemViewModel.ScaleShort), x => x.ScaleShort);
+        public static IPropertyInfo DeletedItemShowScaleTooltipPropertyInfo() => _deletedItemShowScaleTooltip ??= Get<DeletedItemViewModel, bool>(nameof(DeletedItemViewModel.ShowScaleTooltip), x => x.ShowScaleTooltip);
+        public static IPropertyInfo DeletedItemScalePropertyInfo() => _deletedItemScale ??= Get<DeletedItemViewModel, string>(nameof(DeletedItemViewModel.Scale), x => x.Scale);
+        public static IPropertyInfo DeletedItemDeletedAtPropertyInfo() => _deletedItemDeletedAt ??= Get<DeletedItemViewModel, DateTime>(nameof(DeletedItemViewModel.DeletedAt), x => x.DeletedAt);
+        public static IPropertyInfo DeletedItemHostPropertyInfo() => _deletedItemHost ??= Get<DeletedItemViewModel, IDeletedItemHost>(nameof(DeletedItemViewModel.Host), x => x.Host);
+        public static IPropertyInfo DeletedItemHostRestoreItemCommandPropertyInfo() => _deletedItemHostRestoreItemCommand ??= Get<IDeletedItemHost, ICommand>(nameof(IDeletedItemHost.RestoreItemCommand), x => x.RestoreItemCommand);
+        public static IPropertyInfo DeletedItemHostDeleteItemCommandPropertyInfo() => _deletedItemHostDeleteItemCommand ??= Get<IDeletedItemHost, ICommand>(nameof(IDeletedItemHost.DeleteItemCommand), x => x.DeleteItemCommand);
 
         // Folder header (XamlClosure_50): a folder and the actions of the page that lists it.
-        private static IPropertyInfo? _txc, _txf, _txi, _txl, _txo, _txr, _txu, _txx, _tya;
-        public static IPropertyInfo txc() => _txc ??= Get<FolderViewModel, string>(nameof(FolderViewModel.Icon), x => x.Icon);
-        public static IPropertyInfo txf() => _txf ??= Get<FolderViewModel, bool>(nameof(FolderViewModel.IsPinned), x => x.IsPinned);
-        public static IPropertyInfo txi() => _txi ??= Get<FolderViewModel, int>(nameof(FolderViewModel.TablaturesCount), x => x.TablaturesCount);
-        public static IPropertyInfo txl() => _txl ??= Get<FolderViewModel, IFolderActions>(nameof(FolderViewModel.Host), x => x.Host);
-        public static IPropertyInfo txo() => _txo ??= Get<IFolderActions, bool>(nameof(IFolderActions.ShowFolderActions), x => x.ShowFolderActions);
-        public static IPropertyInfo txr() => _txr ??= Get<FolderViewModel, ICommand>(nameof(FolderViewModel.RenameCommand), x => x.RenameCommand);
-        public static IPropertyInfo txu() => _txu ??= Get<IFolderActions, ICommand>(nameof(IFolderActions.DuplicateFolderCommand), x => x.DuplicateFolderCommand);
-        public static IPropertyInfo txx() => _txx ??= Get<IFolderActions, ICommand>(nameof(IFolderActions.PinFolderCommand), x => x.PinFolderCommand);
-        public static IPropertyInfo tya() => _tya ??= Get<IFolderActions, ICommand>(nameof(IFolderActions.DeleteFolderCommand), x => x.DeleteFolderCommand);
+        private static IPropertyInfo? _folderIcon, _folderIsPinned, _folderTablaturesCount, _folderHost, _folderActionsShowFolderActions, _folderRenameCommand, _folderActionsDuplicateFolderCommand, _folderActionsPinFolderCommand, _folderActionsDeleteFolderCommand;
+        public static IPropertyInfo FolderIconPropertyInfo() => _folderIcon ??= Get<FolderViewModel, string>(nameof(FolderViewModel.Icon), x => x.Icon);
+        public static IPropertyInfo FolderIsPinnedPropertyInfo() => _folderIsPinned ??= Get<FolderViewModel, bool>(nameof(FolderViewModel.IsPinned), x => x.IsPinned);
+        public static IPropertyInfo FolderTablaturesCountPropertyInfo() => _folderTablaturesCount ??= Get<FolderViewModel, int>(nameof(FolderViewModel.TablaturesCount), x => x.TablaturesCount);
+        public static IPropertyInfo FolderHostPropertyInfo() => _folderHost ??= Get<FolderViewModel, IFolderActions>(nameof(FolderViewModel.Host), x => x.Host);
+        public static IPropertyInfo FolderActionsShowFolderActionsPropertyInfo() => _folderActionsShowFolderActions ??= Get<IFolderActions, bool>(nameof(IFolderActions.ShowFolderActions), x => x.ShowFolderActions);
+        public static IPropertyInfo FolderRenameCommandPropertyInfo() => _folderRenameCommand ??= Get<FolderViewModel, ICommand>(nameof(FolderViewModel.RenameCommand), x => x.RenameCommand);
+        public static IPropertyInfo FolderActionsDuplicateFolderCommandPropertyInfo() => _folderActionsDuplicateFolderCommand ??= Get<IFolderActions, ICommand>(nameof(IFolderActions.DuplicateFolderCommand), x => x.DuplicateFolderCommand);
+        public static IPropertyInfo FolderActionsPinFolderCommandPropertyInfo() => _folderActionsPinFolderCommand ??= Get<IFolderActions, ICommand>(nameof(IFolderActions.PinFolderCommand), x => x.PinFolderCommand);
+        public static IPropertyInfo FolderActionsDeleteFolderCommandPropertyInfo() => _folderActionsDeleteFolderCommand ??= Get<IFolderActions, ICommand>(nameof(IFolderActions.DeleteFolderCommand), x => x.DeleteFolderCommand);
 
-        // Pricing-plan radio item (ComboBoxTemplate.TemplateBuilder): one premium plan.
-        private static IPropertyInfo? _uhc, _uig, _uhr, _uhi, _uhl, _uhf;
-        public static IPropertyInfo uhc() => _uhc ??= Get<PricingPlanViewModel, string>(nameof(PricingPlanViewModel.Name), x => x.Name);
-        public static IPropertyInfo uig() => _uig ??= Get<PricingPlanViewModel, string>(nameof(PricingPlanViewModel.Description), x => x.Description);
-        public static IPropertyInfo uhr() => _uhr ??= Get<PricingPlanViewModel, bool>(nameof(PricingPlanViewModel.IsCurrentPlan), x => x.IsCurrentPlan);
-        public static IPropertyInfo uhi() => _uhi ??= Get<PricingPlanViewModel, string>(nameof(PricingPlanViewModel.Price), x => x.Price);
-        public static IPropertyInfo uhl() => _uhl ??= Get<PricingPlanViewModel, string>(nameof(PricingPlanViewModel.Interval), x => x.Interval);
-        public static IPropertyInfo uhf() => _uhf ??= Get<PricingPlanViewModel, string>(nameof(PricingPlanViewModel.PriceBeforeDiscount), x => x.PriceBeforeDiscount);
+        // Pricing-plan radio item (PricingPlanTemplates.TemplateBuilder): one premium plan.
+        private static IPropertyInfo? _pricingPlanName, _pricingPlanDescription, _pricingPlanIsCurrentPlan, _pricingPlanPrice, _pricingPlanInterval, _pricingPlanPriceBeforeDiscount;
+        public static IPropertyInfo PricingPlanNamePropertyInfo() => _pricingPlanName ??= Get<PricingPlanViewModel, string>(nameof(PricingPlanViewModel.Name), x => x.Name);
+        public static IPropertyInfo PricingPlanDescriptionPropertyInfo() => _pricingPlanDescription ??= Get<PricingPlanViewModel, string>(nameof(PricingPlanViewModel.Description), x => x.Description);
+        public static IPropertyInfo PricingPlanIsCurrentPlanPropertyInfo() => _pricingPlanIsCurrentPlan ??= Get<PricingPlanViewModel, bool>(nameof(PricingPlanViewModel.IsCurrentPlan), x => x.IsCurrentPlan);
+        public static IPropertyInfo PricingPlanPricePropertyInfo() => _pricingPlanPrice ??= Get<PricingPlanViewModel, string>(nameof(PricingPlanViewModel.Price), x => x.Price);
+        public static IPropertyInfo PricingPlanIntervalPropertyInfo() => _pricingPlanInterval ??= Get<PricingPlanViewModel, string>(nameof(PricingPlanViewModel.Interval), x => x.Interval);
+        public static IPropertyInfo PricingPlanPriceBeforeDiscountPropertyInfo() => _pricingPlanPriceBeforeDiscount ??= Get<PricingPlanViewModel, string>(nameof(PricingPlanViewModel.PriceBeforeDiscount), x => x.PriceBeforeDiscount);
 
         // Tab-library card (XamlClosure_104): a published tablature and the page that hosts it.
-        private static IPropertyInfo? _vpw, _vqc, _vqf, _vqi, _vpz, _vqr, _vql, _vqo, _vqx, _vqu;
-        public static IPropertyInfo vpw() => _vpw ??= Get<PublishedTablatureViewModel, string>(nameof(PublishedTablatureViewModel.Title), x => x.Title);
-        public static IPropertyInfo vqc() => _vqc ??= Get<PublishedTablatureViewModel, IPublishedTablatureHost>(nameof(PublishedTablatureViewModel.Host), x => x.Host);
-        public static IPropertyInfo vqf() => _vqf ??= Get<IPublishedTablatureHost, ICommand>(nameof(IPublishedTablatureHost.ArtistClickedCommand), x => x.ArtistClickedCommand);
-        public static IPropertyInfo vqi() => _vqi ??= Get<PublishedTablatureViewModel, string>(nameof(PublishedTablatureViewModel.Artist), x => x.Artist);
-        public static IPropertyInfo vpz() => _vpz ??= Get<PublishedTablatureViewModel, bool>(nameof(PublishedTablatureViewModel.IsFree), x => x.IsFree);
-        public static IPropertyInfo vqr() => _vqr ??= Get<PublishedTablatureViewModel, Difficulty>(nameof(PublishedTablatureViewModel.Difficulty), x => x.Difficulty);
-        public static IPropertyInfo vql() => _vql ??= Get<PublishedTablatureViewModel, string>(nameof(PublishedTablatureViewModel.ScaleShort), x => x.ScaleShort);
-        public static IPropertyInfo vqo() => _vqo ??= Get<PublishedTablatureViewModel, int>(nameof(PublishedTablatureViewModel.TranspositionResult), x => x.TranspositionResult);
-        public static IPropertyInfo vqx() => _vqx ??= Get<IPublishedTablatureHost, ICommand>(nameof(IPublishedTablatureHost.AuthorClickedCommand), x => x.AuthorClickedCommand);
-        public static IPropertyInfo vqu() => _vqu ??= Get<PublishedTablatureViewModel, string>(nameof(PublishedTablatureViewModel.Author), x => x.Author);
+        private static IPropertyInfo? _publishedTablatureTitle, _publishedTablatureHost, _publishedTablatureHostArtistClickedCommand, _publishedTablatureArtist, _publishedTablatureIsFree, _publishedTablatureDifficulty, _publishedTablatureScaleShort, _publishedTablatureTranspositionResult, _publishedTablatureHostAuthorClickedCommand, _publishedTablatureAuthor;
+        public static IPropertyInfo PublishedTablatureTitlePropertyInfo() => _publishedTablatureTitle ??= Get<PublishedTablatureViewModel, string>(nameof(PublishedTablatureViewModel.Title), x => x.Title);
+        public static IPropertyInfo PublishedTablatureHostPropertyInfo() => _publishedTablatureHost ??= Get<PublishedTablatureViewModel, IPublishedTablatureHost>(nameof(PublishedTablatureViewModel.Host), x => x.Host);
+        public static IPropertyInfo PublishedTablatureHostArtistClickedCommandPropertyInfo() => _publishedTablatureHostArtistClickedCommand ??= Get<IPublishedTablatureHost, ICommand>(nameof(IPublishedTablatureHost.ArtistClickedCommand), x => x.ArtistClickedCommand);
+        public static IPropertyInfo PublishedTablatureArtistPropertyInfo() => _publishedTablatureArtist ??= Get<PublishedTablatureViewModel, string>(nameof(PublishedTablatureViewModel.Artist), x => x.Artist);
+        public static IPropertyInfo PublishedTablatureIsFreePropertyInfo() => _publishedTablatureIsFree ??= Get<PublishedTablatureViewModel, bool>(nameof(PublishedTablatureViewModel.IsFree), x => x.IsFree);
+        public static IPropertyInfo PublishedTablatureDifficultyPropertyInfo() => _publishedTablatureDifficulty ??= Get<PublishedTablatureViewModel, Difficulty>(nameof(PublishedTablatureViewModel.Difficulty), x => x.Difficulty);
+        public static IPropertyInfo PublishedTablatureScaleShortPropertyInfo() => _publishedTablatureScaleShort ??= Get<PublishedTablatureViewModel, string>(nameof(PublishedTablatureViewModel.ScaleShort), x => x.ScaleShort);
+        public static IPropertyInfo PublishedTablatureTranspositionResultPropertyInfo() => _publishedTablatureTranspositionResult ??= Get<PublishedTablatureViewModel, int>(nameof(PublishedTablatureViewModel.TranspositionResult), x => x.TranspositionResult);
+        public static IPropertyInfo PublishedTablatureHostAuthorClickedCommandPropertyInfo() => _publishedTablatureHostAuthorClickedCommand ??= Get<IPublishedTablatureHost, ICommand>(nameof(IPublishedTablatureHost.AuthorClickedCommand), x => x.AuthorClickedCommand);
+        public static IPropertyInfo PublishedTablatureAuthorPropertyInfo() => _publishedTablatureAuthor ??= Get<PublishedTablatureViewModel, string>(nameof(PublishedTablatureViewModel.Author), x => x.Author);
     }
 }

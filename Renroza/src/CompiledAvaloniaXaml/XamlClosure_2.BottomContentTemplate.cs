@@ -1,5 +1,5 @@
 namespace CompiledAvaloniaXaml {
-  public partial class awr {
+  public partial class AppStyles {
     private partial class XamlClosure_2 {
       /// <summary>
       /// Builds the combo box visual tree and returns its root Border; the caller gets the tree,

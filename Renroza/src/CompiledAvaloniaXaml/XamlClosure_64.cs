@@ -6,7 +6,7 @@ namespace CompiledAvaloniaXaml
     using System;
     using System.ComponentModel;
 
-    public partial class awr
+    public partial class AppStyles
     {
         private partial class XamlClosure_64
         {

@@ -17,7 +17,7 @@ using Avalonia.Styling;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
         private partial class XamlClosure_1
         {
@@ -37,8 +37,8 @@ namespace CompiledAvaloniaXaml
                     var setter = new Setter { Property = property };
                     context.PushParent(setter);
                     // Every resource and binding lookup here uses the same target property from
-                    // XamlIlHelpers.squ().
-                    context.ProvideTargetProperty = XamlIlHelpers.squ();
+                    // XamlIlHelpers.SetterValuePropertyInfo().
+                    context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                     setter.Value = new StaticResourceExtension(resourceKey).ProvideValue(context);
                     context.ProvideTargetProperty = null;
                     context.PopParent();
@@ -62,12 +62,12 @@ namespace CompiledAvaloniaXaml
                 // property.
                 var isCheckedBinding = new CompiledBindingExtension(
                     new CompiledBindingPathBuilder(1)
-                        .Property(XamlIlHelpers.sqx(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
+                        .Property(XamlIlHelpers.SideMenuItemIsSelectedPropertyInfo(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
                         .Build())
                 {
                     Mode = BindingMode.TwoWay
                 };
-                context.ProvideTargetProperty = XamlIlHelpers.squ();
+                context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                 isCheckedSetter.Value = isCheckedBinding.ProvideValue(context);
                 context.ProvideTargetProperty = null;
                 context.PopParent();

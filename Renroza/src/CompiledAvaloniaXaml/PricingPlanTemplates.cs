@@ -12,7 +12,7 @@ using Renroza.Core.Localization;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class ComboBoxTemplate
+    public partial class PricingPlanTemplates
     {
         private class TemplateBuilder
         {
@@ -109,7 +109,7 @@ namespace CompiledAvaloniaXaml
                 // Each compiled binding reads one property path through an INotifyPropertyChanged
                 // accessor, so the text updates when the item raises a change notification for
                 // that property and otherwise keeps its first value.
-                var headerBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder(1).Property(XamlIlHelpers.uhc(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var headerBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder(1).Property(XamlIlHelpers.PricingPlanNamePropertyInfo(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 context.ProvideTargetProperty = TextBlock.TextProperty;
                 var providedHeaderBinding = headerBinding.ProvideValue(context);
                 context.ProvideTargetProperty = null;
@@ -124,7 +124,7 @@ namespace CompiledAvaloniaXaml
                 context.PushParent(descriptionText);
                 descriptionText.Classes.Add("lighter");
                 descriptionText.Classes.Add("discrete");
-                var descriptionBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder(1).Property(XamlIlHelpers.uig(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var descriptionBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder(1).Property(XamlIlHelpers.PricingPlanDescriptionPropertyInfo(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 context.ProvideTargetProperty = TextBlock.TextProperty;
                 var providedDescriptionBinding = descriptionBinding.ProvideValue(context);
                 context.ProvideTargetProperty = null;
@@ -144,7 +144,7 @@ namespace CompiledAvaloniaXaml
                 currentPlanBadge.SetValue(Grid.RowProperty, 2, BindingPriority.Template);
                 currentPlanBadge.SetValue(Grid.ColumnProperty, 1, BindingPriority.Template);
                 currentPlanBadge.SetValue(Layoutable.MarginProperty, new Thickness(0, 12, 0, 0), BindingPriority.Template);
-                var badgeVisibilityBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder(1).Property(XamlIlHelpers.uhr(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var badgeVisibilityBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder(1).Property(XamlIlHelpers.PricingPlanIsCurrentPlanPropertyInfo(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 context.ProvideTargetProperty = Visual.IsVisibleProperty;
                 var providedBadgeVisibilityBinding = badgeVisibilityBinding.ProvideValue(context);
                 context.ProvideTargetProperty = null;
@@ -200,7 +200,7 @@ namespace CompiledAvaloniaXaml
                 ((ISupportInitialize)priceText).BeginInit();
                 pricePanel.Children.Add(priceText);
                 context.PushParent(priceText);
-                var priceBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder(1).Property(XamlIlHelpers.uhi(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var priceBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder(1).Property(XamlIlHelpers.PricingPlanPricePropertyInfo(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 context.ProvideTargetProperty = TextBlock.TextProperty;
                 var providedPriceBinding = priceBinding.ProvideValue(context);
                 context.ProvideTargetProperty = null;
@@ -215,7 +215,7 @@ namespace CompiledAvaloniaXaml
                 ((ISupportInitialize)periodText).BeginInit();
                 pricePanel.Children.Add(periodText);
                 context.PushParent(periodText);
-                var periodBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder(1).Property(XamlIlHelpers.uhl(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var periodBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder(1).Property(XamlIlHelpers.PricingPlanIntervalPropertyInfo(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 context.ProvideTargetProperty = TextBlock.TextProperty;
                 var providedPeriodBinding = periodBinding.ProvideValue(context);
                 context.ProvideTargetProperty = null;
@@ -234,7 +234,7 @@ namespace CompiledAvaloniaXaml
                 ((ISupportInitialize)strikethroughText).BeginInit();
                 layoutGrid.Children.Add(strikethroughText);
                 context.PushParent(strikethroughText);
-                var strikethroughBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder(1).Property(XamlIlHelpers.uhf(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
+                var strikethroughBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder(1).Property(XamlIlHelpers.PricingPlanPriceBeforeDiscountPropertyInfo(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
                 context.ProvideTargetProperty = TextBlock.TextProperty;
                 var providedStrikethroughBinding = strikethroughBinding.ProvideValue(context);
                 context.ProvideTargetProperty = null;

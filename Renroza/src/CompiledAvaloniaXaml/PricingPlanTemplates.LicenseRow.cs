@@ -11,7 +11,7 @@ using Avalonia.Styling;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class ComboBoxTemplate
+    public partial class PricingPlanTemplates
     {
         private partial class TemplateBuildClosure
         {

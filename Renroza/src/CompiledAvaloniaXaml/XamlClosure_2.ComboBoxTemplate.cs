@@ -10,7 +10,7 @@ using Avalonia.Media.Immutable;
 #nullable disable
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
         private partial class XamlClosure_2
         {

@@ -98,7 +98,7 @@ namespace CompiledAvaloniaXaml
             var setter = new Setter();
             context.PushParent(setter);
             setter.Property = property;
-            context.ProvideTargetProperty = XamlIlHelpers.SetterValueProperty();
+            context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
             setter.Value = new StaticResourceExtension(key).ProvideValue((IServiceProvider)context);
             context.ProvideTargetProperty = null;
             context.PopParent();

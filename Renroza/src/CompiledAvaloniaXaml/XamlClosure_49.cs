@@ -13,7 +13,7 @@ using Avalonia.Styling;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
         private partial class XamlClosure_49
         {
@@ -53,7 +53,7 @@ namespace CompiledAvaloniaXaml
                 checkBox.Name = "checkbox";
                 context.AvaloniaNameScope.Register("checkbox", checkBox);
                 checkBox.Classes.Add("item");
-                BindCompiled(context, checkBox, ToggleButton.IsCheckedProperty, InpcBinding(XamlIlHelpers.tvp()));
+                BindCompiled(context, checkBox, ToggleButton.IsCheckedProperty, InpcBinding(XamlIlHelpers.DeletedItemIsSelectedPropertyInfo()));
                 context.PopParent();
                 ((ISupportInitialize)checkBox).EndInit();
 
@@ -74,7 +74,7 @@ namespace CompiledAvaloniaXaml
                 ((ISupportInitialize)titleText).BeginInit();
                 titleGrid.Children.Add(titleText);
                 context.PushParent(titleText);
-                BindCompiled(context, titleText, TextBlock.TextProperty, InpcBinding(XamlIlHelpers.tvv()));
+                BindCompiled(context, titleText, TextBlock.TextProperty, InpcBinding(XamlIlHelpers.DeletedItemNamePropertyInfo()));
                 BindToTemplate(titleText, TextBlock.ForegroundProperty, TemplatedControl.ForegroundProperty);
                 titleText.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.CharacterEllipsis, BindingPriority.Template);
                 titleText.SetValue(TextBlock.FontWeightProperty, FontWeight.Bold, BindingPriority.Template);
@@ -85,7 +85,7 @@ namespace CompiledAvaloniaXaml
                 ((ISupportInitialize)subtitleText).BeginInit();
                 titleGrid.Children.Add(subtitleText);
                 context.PushParent(subtitleText);
-                BindCompiled(context, subtitleText, TextBlock.TextProperty, InpcBinding(XamlIlHelpers.tvy()));
+                BindCompiled(context, subtitleText, TextBlock.TextProperty, InpcBinding(XamlIlHelpers.DeletedItemFolderNamePropertyInfo()));
                 subtitleText.Classes.Add("discrete");
                 subtitleText.SetValue(Grid.RowProperty, 1, BindingPriority.Template);
                 subtitleText.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.CharacterEllipsis, BindingPriority.Template);
@@ -99,9 +99,9 @@ namespace CompiledAvaloniaXaml
                 ((ISupportInitialize)locationText).BeginInit();
                 grid.Children.Add(locationText);
                 context.PushParent(locationText);
-                BindCompiled(context, locationText, TextBlock.TextProperty, InpcBinding(XamlIlHelpers.twb()));
+                BindCompiled(context, locationText, TextBlock.TextProperty, InpcBinding(XamlIlHelpers.DeletedItemScaleShortPropertyInfo()));
                 BindToTemplate(locationText, TextBlock.ForegroundProperty, global::Renroza.Views.LocalFileView.SecondaryForegroundProperty);
-                BindCompiled(context, locationText, ToolTip.ServiceEnabledProperty, InpcBinding(XamlIlHelpers.twe()));
+                BindCompiled(context, locationText, ToolTip.ServiceEnabledProperty, InpcBinding(XamlIlHelpers.DeletedItemShowScaleTooltipPropertyInfo()));
                 locationText.SetValue(ToolTip.PlacementProperty, PlacementMode.AnchorAndGravity, BindingPriority.Template);
                 locationText.SetValue(ToolTip.ShowDelayProperty, 200, BindingPriority.Template);
                 locationText.SetValue(ToolTip.VerticalOffsetProperty, 32d, BindingPriority.Template);
@@ -117,7 +117,7 @@ namespace CompiledAvaloniaXaml
                 ((ISupportInitialize)tipText).BeginInit();
                 locationText.SetValue(ToolTip.TipProperty, (object)tipText, BindingPriority.Template);
                 context.PushParent(tipText);
-                BindCompiled(context, tipText, TextBlock.TextProperty, InpcBinding(XamlIlHelpers.twh()));
+                BindCompiled(context, tipText, TextBlock.TextProperty, InpcBinding(XamlIlHelpers.DeletedItemScalePropertyInfo()));
                 tipText.SetValue(TextBlock.TextWrappingProperty, TextWrapping.Wrap, BindingPriority.Template);
                 tipText.SetValue(Layoutable.MaxWidthProperty, 600d, BindingPriority.Template);
                 context.PopParent();
@@ -132,7 +132,7 @@ namespace CompiledAvaloniaXaml
                 BindToTemplate(dateText, TextBlock.ForegroundProperty, global::Renroza.Views.LocalFileView.SecondaryForegroundProperty);
                 dateText.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.CharacterEllipsis, BindingPriority.Template);
                 dateText.SetValue(Layoutable.MarginProperty, new Thickness(0, 0, 10, 0), BindingPriority.Template);
-                var dateBinding = InpcBinding(XamlIlHelpers.twk());
+                var dateBinding = InpcBinding(XamlIlHelpers.DeletedItemDeletedAtPropertyInfo());
                 dateBinding.Converter = global::Renroza.Views.Converters.DateToAgo;
                 BindCompiled(context, dateText, TextBlock.TextProperty, dateBinding);
                 dateText.SetValue(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center, BindingPriority.Template);
@@ -165,7 +165,7 @@ namespace CompiledAvaloniaXaml
                 flyout.Items.Add(restoreItem);
                 context.PushParent(restoreItem);
                 restoreItem.SetValue(HeaderedSelectingItemsControl.HeaderProperty, (object)global::Renroza.Localization.MyTabs.MoreOptions_Restore, BindingPriority.Template);
-                BindCompiled(context, restoreItem, MenuItem.CommandProperty, InpcBinding(XamlIlHelpers.twn(), XamlIlHelpers.twq()));
+                BindCompiled(context, restoreItem, MenuItem.CommandProperty, InpcBinding(XamlIlHelpers.DeletedItemHostPropertyInfo(), XamlIlHelpers.DeletedItemHostRestoreItemCommandPropertyInfo()));
                 BindCompiled(context, restoreItem, MenuItem.CommandParameterProperty, new CompiledBindingExtension());
                 context.PopParent();
                 ((ISupportInitialize)restoreItem).EndInit();
@@ -175,7 +175,7 @@ namespace CompiledAvaloniaXaml
                 flyout.Items.Add(deleteItem);
                 context.PushParent(deleteItem);
                 deleteItem.SetValue(HeaderedSelectingItemsControl.HeaderProperty, (object)global::Renroza.Localization.MyTabs.MoreOptions_DeletedDefinitively, BindingPriority.Template);
-                BindCompiled(context, deleteItem, MenuItem.CommandProperty, InpcBinding(XamlIlHelpers.twn(), XamlIlHelpers.twt()));
+                BindCompiled(context, deleteItem, MenuItem.CommandProperty, InpcBinding(XamlIlHelpers.DeletedItemHostPropertyInfo(), XamlIlHelpers.DeletedItemHostDeleteItemCommandPropertyInfo()));
                 BindCompiled(context, deleteItem, MenuItem.CommandParameterProperty, new CompiledBindingExtension());
                 deleteItem.Classes.Add("red");
                 context.PopParent();

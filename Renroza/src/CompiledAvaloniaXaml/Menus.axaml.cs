@@ -2,14 +2,14 @@ using Avalonia.Styling;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
-        public static unsafe void wow(global::System.IServiceProvider serviceProvider, global::Avalonia.Styling.Styles styles)
+        public static unsafe void PopulateMenus(global::System.IServiceProvider serviceProvider, global::Avalonia.Styling.Styles styles)
         {
             // Every StaticResource lookup below searches the parents pushed onto this context, so
             // each PushParent must be matched by a PopParent before the next sibling style starts.
             // Otherwise later lookups would search the wrong scope.
-            var context = new XamlIlContext.Context<global::Avalonia.Styling.Styles>(serviceProvider, new object[] { axb.Singleton }, "avares://Notepan/Styles/Menus.axaml");
+            var context = new XamlIlContext.Context<global::Avalonia.Styling.Styles>(serviceProvider, new object[] { MenusNamespaceInfo.Singleton }, "avares://Notepan/Styles/Menus.axaml");
             context.RootObject = styles;
             context.IntermediateRoot = styles;
             {

@@ -5,7 +5,7 @@ using Avalonia.Markup.Xaml.XamlIl.Runtime;
 namespace CompiledAvaloniaXaml
 {
     [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-    public partial class awr
+    public partial class AppStyles
     {
         /// <summary>
         /// Fills the given resource dictionary with the theme entries from the Theme.axaml resource
@@ -14,7 +14,7 @@ namespace CompiledAvaloniaXaml
         /// and font entries are registered as factories and built later.
         /// </summary>
         public static unsafe void
-          wno(
+          PopulateTheme(
 #nullable enable
  global::System.IServiceProvider
 #nullable restore
@@ -29,7 +29,7 @@ global::Avalonia.Controls.ResourceDictionary
             // The context carries the service provider and the root object into every deferred
             // factory below. Those factories keep a reference to it, so the context lives as long
             // as the dictionary does.
-            XamlIlContext.Context<global::Avalonia.Controls.ResourceDictionary> context = new XamlIlContext.Context<global::Avalonia.Controls.ResourceDictionary>(p, new object[] { awr.axk.Singleton }, "avares://Notepan/Styles/Theme.axaml");
+            XamlIlContext.Context<global::Avalonia.Controls.ResourceDictionary> context = new XamlIlContext.Context<global::Avalonia.Controls.ResourceDictionary>(p, new object[] { AppStyles.ThemeNamespaceInfo.Singleton }, "avares://Notepan/Styles/Theme.axaml");
             // Root and intermediate root are both the target dictionary, because this document has
             // no element tree above it.
             context.RootObject = obj;

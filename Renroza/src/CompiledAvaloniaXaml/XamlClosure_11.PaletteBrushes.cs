@@ -4,7 +4,7 @@ using Avalonia.Media;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
         private partial class XamlClosure_11
         {

@@ -2,17 +2,17 @@ namespace CompiledAvaloniaXaml
 {
     using System;
 
-    public partial class awr
+    public partial class AppStyles
     {
         /// <summary>
         /// Builds every shared style into the given Styles collection in a fixed order; a later
         /// style wins over an earlier one of equal specificity, so reordering the blocks can change
         /// which setter applies.
         /// </summary>
-        public static void wpe(global::System.IServiceProvider serviceProvider, global::Avalonia.Styling.Styles obj) {
+        public static void PopulateStyles(global::System.IServiceProvider serviceProvider, global::Avalonia.Styling.Styles obj) {
             // The context carries the service provider and the parent stack that StaticResource
             // lookups walk; the resource path names the file these styles belong to.
-            var xamlIlContext = new XamlIlContext.Context<global::Avalonia.Styling.Styles>(serviceProvider, new object[] { axh.Singleton }, "avares://Notepan/Styles/Styles.axaml");
+            var xamlIlContext = new XamlIlContext.Context<global::Avalonia.Styling.Styles>(serviceProvider, new object[] { StylesNamespaceInfo.Singleton }, "avares://Notepan/Styles/Styles.axaml");
             xamlIlContext.RootObject = obj;
             xamlIlContext.IntermediateRoot = obj;
             var styles = obj;

@@ -11,7 +11,7 @@ using Avalonia.Media;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
         private partial class XamlClosure_50
         {
@@ -56,7 +56,7 @@ namespace CompiledAvaloniaXaml
                 var icon = new TextBlock();
                 grid.Children.Add(icon);
                 icon.Classes.Add("icon");
-                AvaloniaObjectExtensions.Bind(icon, TextBlock.TextProperty, PathBinding(XamlIlHelpers.txc()), null);
+                AvaloniaObjectExtensions.Bind(icon, TextBlock.TextProperty, PathBinding(XamlIlHelpers.FolderIconPropertyInfo()), null);
                 AvaloniaObjectExtensions.Bind(icon, TextBlock.ForegroundProperty, new TemplateBinding(TemplatedControl.ForegroundProperty), null);
                 icon.SetValue(TextBlock.FontSizeProperty, 24d, BindingPriority.Template);
                 // The icon spans both rows so it stays vertically centred against the name and the
@@ -81,7 +81,7 @@ namespace CompiledAvaloniaXaml
                 pinIcon.Classes.Add("solidicon");
                 // The pin shows only while the bound pin state is true, and the same path drives
                 // the pin item's header text, so the marker and the menu wording stay in step.
-                AvaloniaObjectExtensions.Bind(pinIcon, Visual.IsVisibleProperty, PathBinding(XamlIlHelpers.txf()), null);
+                AvaloniaObjectExtensions.Bind(pinIcon, Visual.IsVisibleProperty, PathBinding(XamlIlHelpers.FolderIsPinnedPropertyInfo()), null);
                 pinIcon.SetValue(TextBlock.TextProperty, "thumbtack-angle", BindingPriority.Template);
                 pinIcon.SetValue(TextBlock.FontSizeProperty, 13d, BindingPriority.Template);
                 pinIcon.SetValue(Layoutable.MarginProperty, new Thickness(0, 0, 6, 0), BindingPriority.Template);
@@ -95,7 +95,7 @@ namespace CompiledAvaloniaXaml
 
                 var countText = new TextBlock();
                 grid.Children.Add(countText);
-                var countBinding = PathBinding(XamlIlHelpers.txi());
+                var countBinding = PathBinding(XamlIlHelpers.FolderTablaturesCountPropertyInfo());
                 // The raw value is turned into display text by the count converter rather than
                 // shown directly.
                 countBinding.Converter = global::Renroza.Views.Converters.TablaturesCount;
@@ -114,7 +114,7 @@ namespace CompiledAvaloniaXaml
                 optionsBorder.SetValue(Grid.ColumnProperty, 3, BindingPriority.Template);
                 // The options button is visible only when a value reached through a nested path is
                 // true; the duplicate, pin and delete commands use that same first step.
-                AvaloniaObjectExtensions.Bind(optionsBorder, Visual.IsVisibleProperty, PathBinding(XamlIlHelpers.txl(), XamlIlHelpers.txo()), null);
+                AvaloniaObjectExtensions.Bind(optionsBorder, Visual.IsVisibleProperty, PathBinding(XamlIlHelpers.FolderHostPropertyInfo(), XamlIlHelpers.FolderActionsShowFolderActionsPropertyInfo()), null);
                 optionsBorder.SetValue(Grid.RowSpanProperty, 2, BindingPriority.Template);
                 optionsBorder.SetValue(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center, BindingPriority.Template);
                 // Negative top and bottom margins of 20 let the button extend past the row height
@@ -147,7 +147,7 @@ namespace CompiledAvaloniaXaml
                 var renameItem = new MenuItem();
                 flyout.Items.Add(renameItem);
                 renameItem.SetValue(HeaderedSelectingItemsControl.HeaderProperty, (object)global::Renroza.Core.Localization.Common.Rename, BindingPriority.Template);
-                AvaloniaObjectExtensions.Bind(renameItem, MenuItem.CommandProperty, PathBinding(XamlIlHelpers.txr()), null);
+                AvaloniaObjectExtensions.Bind(renameItem, MenuItem.CommandProperty, PathBinding(XamlIlHelpers.FolderRenameCommandPropertyInfo()), null);
                 // An empty compiled binding passes the current data context itself as the command
                 // parameter; the other items do the same.
                 AvaloniaObjectExtensions.Bind(renameItem, MenuItem.CommandParameterProperty, new CompiledBindingExtension(), null);
@@ -155,15 +155,15 @@ namespace CompiledAvaloniaXaml
                 var duplicateItem = new MenuItem();
                 flyout.Items.Add(duplicateItem);
                 duplicateItem.SetValue(HeaderedSelectingItemsControl.HeaderProperty, (object)global::Renroza.Core.Localization.Common.Duplicate, BindingPriority.Template);
-                AvaloniaObjectExtensions.Bind(duplicateItem, MenuItem.CommandProperty, PathBinding(XamlIlHelpers.txl(), XamlIlHelpers.txu()), null);
+                AvaloniaObjectExtensions.Bind(duplicateItem, MenuItem.CommandProperty, PathBinding(XamlIlHelpers.FolderHostPropertyInfo(), XamlIlHelpers.FolderActionsDuplicateFolderCommandPropertyInfo()), null);
                 AvaloniaObjectExtensions.Bind(duplicateItem, MenuItem.CommandParameterProperty, new CompiledBindingExtension(), null);
 
                 var pinItem = new MenuItem();
                 flyout.Items.Add(pinItem);
-                var pinHeaderBinding = PathBinding(XamlIlHelpers.txf());
+                var pinHeaderBinding = PathBinding(XamlIlHelpers.FolderIsPinnedPropertyInfo());
                 pinHeaderBinding.Converter = global::Renroza.Views.Converters.PinToText;
                 AvaloniaObjectExtensions.Bind(pinItem, HeaderedSelectingItemsControl.HeaderProperty, pinHeaderBinding, null);
-                AvaloniaObjectExtensions.Bind(pinItem, MenuItem.CommandProperty, PathBinding(XamlIlHelpers.txl(), XamlIlHelpers.txx()), null);
+                AvaloniaObjectExtensions.Bind(pinItem, MenuItem.CommandProperty, PathBinding(XamlIlHelpers.FolderHostPropertyInfo(), XamlIlHelpers.FolderActionsPinFolderCommandPropertyInfo()), null);
                 AvaloniaObjectExtensions.Bind(pinItem, MenuItem.CommandParameterProperty, new CompiledBindingExtension(), null);
 
                 var separatorItem = new MenuItem();
@@ -175,7 +175,7 @@ namespace CompiledAvaloniaXaml
                 var deleteItem = new MenuItem();
                 flyout.Items.Add(deleteItem);
                 deleteItem.SetValue(HeaderedSelectingItemsControl.HeaderProperty, (object)global::Renroza.Core.Localization.Common.Delete, BindingPriority.Template);
-                AvaloniaObjectExtensions.Bind(deleteItem, MenuItem.CommandProperty, PathBinding(XamlIlHelpers.txl(), XamlIlHelpers.tya()), null);
+                AvaloniaObjectExtensions.Bind(deleteItem, MenuItem.CommandProperty, PathBinding(XamlIlHelpers.FolderHostPropertyInfo(), XamlIlHelpers.FolderActionsDeleteFolderCommandPropertyInfo()), null);
                 deleteItem.Classes.Add("red");
                 AvaloniaObjectExtensions.Bind(deleteItem, MenuItem.CommandParameterProperty, new CompiledBindingExtension(), null);
 

@@ -14,7 +14,7 @@ using Path = Avalonia.Controls.Shapes.Path;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
         private partial class XamlClosure_5
         {

@@ -1,13 +1,13 @@
 namespace CompiledAvaloniaXaml
 {
-    public partial class awr
+    public partial class AppStyles
     {
-        public static unsafe void wra(global::System.IServiceProvider avaloniaNameScopeProvider, global::Avalonia.Styling.Styles target)
+        public static unsafe void PopulateSideMenuStyles(global::System.IServiceProvider avaloniaNameScopeProvider, global::Avalonia.Styling.Styles target)
         {
             // Populates the given Styles with the side menu rules; the path string is the resource
             // URI the context reports, and the object array feeds the XAML runtime its extra
             // service providers.
-            var __context = new XamlIlContext.Context<global::Avalonia.Styling.Styles>(avaloniaNameScopeProvider, new global::System.Object[] { awr.axf.Singleton }, "avares://Notepan/Styles/SideMenuStyles.axaml");
+            var __context = new XamlIlContext.Context<global::Avalonia.Styling.Styles>(avaloniaNameScopeProvider, new global::System.Object[] { AppStyles.SideMenuStylesNamespaceInfo.Singleton }, "avares://Notepan/Styles/SideMenuStyles.axaml");
             __context.RootObject = target;
             __context.IntermediateRoot = target;
             var __root = target;
@@ -24,7 +24,7 @@ namespace CompiledAvaloniaXaml
                     __resources.EnsureCapacity(__resources.Count + 3);
                 }
                 __parent1.Selector = global::Avalonia.Styling.Selectors.Class(global::Avalonia.Styling.Selectors.OfType(null, typeof(global::Avalonia.Controls.Border)), "sidemenu");
-                ((global::Avalonia.Controls.ResourceDictionary) __parent1.Resources).AddDeferred("ScrollBarBackground", global::Avalonia.Markup.Xaml.XamlIl.Runtime.XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<global::System.Object>((nint)(delegate*<global::System.IServiceProvider, global::System.Object>)&awr.XamlClosure_8.Build_1, (global::System.IServiceProvider)__context));
+                ((global::Avalonia.Controls.ResourceDictionary) __parent1.Resources).AddDeferred("ScrollBarBackground", global::Avalonia.Markup.Xaml.XamlIl.Runtime.XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<global::System.Object>((nint)(delegate*<global::System.IServiceProvider, global::System.Object>)&AppStyles.XamlClosure_8.Build_1, (global::System.IServiceProvider)__context));
                 ((global::System.Collections.Generic.IDictionary<global::System.Object, global::System.Object>) __parent1.Resources).Add("ScrollBarThickness", 6.0d);
                 ((global::System.Collections.Generic.IDictionary<global::System.Object, global::System.Object>) __parent1.Resources).Add("VerticalScrollBarPadding", new global::Avalonia.Thickness(0, 0, 2, 0));
                 ((global::Avalonia.Styling.StyleBase) __parent1).Add(new global::Avalonia.Styling.Setter
@@ -58,7 +58,7 @@ namespace CompiledAvaloniaXaml
                     // ProvideTargetProperty is set only around the StaticResource lookup and
                     // cleared straight after, so the extension sees the setter's property while
                     // resolving and no later lookup inherits it.
-                    __context.ProvideTargetProperty = XamlIlHelpers.squ();
+                    __context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                     // StaticResource resolves once here; "SideMenuWidth" must already be defined
                     // in a reachable dictionary when these styles load, and later changes to it
                     // are not picked up.
@@ -71,7 +71,7 @@ namespace CompiledAvaloniaXaml
                     var __parent2 = new global::Avalonia.Styling.Setter();
                     __context.PushParent(__parent2);
                     __parent2.Property = global::Avalonia.Controls.Border.BorderBrushProperty;
-                    __context.ProvideTargetProperty = XamlIlHelpers.squ();
+                    __context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                     __parent2.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.StaticResourceExtension("SideMenuBorderBrush").ProvideValue((global::System.IServiceProvider)__context);
                     __context.ProvideTargetProperty = null;
                     __context.PopParent();
@@ -81,7 +81,7 @@ namespace CompiledAvaloniaXaml
                     var __parent2 = new global::Avalonia.Styling.Setter();
                     __context.PushParent(__parent2);
                     __parent2.Property = global::Avalonia.Controls.Border.BackgroundProperty;
-                    __context.ProvideTargetProperty = XamlIlHelpers.squ();
+                    __context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                     __parent2.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.StaticResourceExtension("SideMenuBackground").ProvideValue((global::System.IServiceProvider)__context);
                     __context.ProvideTargetProperty = null;
                     __context.PopParent();
@@ -115,7 +115,7 @@ namespace CompiledAvaloniaXaml
                     var __parent2 = new global::Avalonia.Styling.Setter();
                     __context.PushParent(__parent2);
                     __parent2.Property = global::Avalonia.Controls.TextBlock.ForegroundProperty;
-                    __context.ProvideTargetProperty = XamlIlHelpers.squ();
+                    __context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                     __parent2.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.StaticResourceExtension("SideMenuForeground").ProvideValue((global::System.IServiceProvider)__context);
                     __context.ProvideTargetProperty = null;
                     __context.PopParent();
@@ -144,7 +144,7 @@ namespace CompiledAvaloniaXaml
                     var __parent2 = new global::Avalonia.Styling.Setter();
                     __context.PushParent(__parent2);
                     __parent2.Property = global::Avalonia.Controls.TextBlock.ForegroundProperty;
-                    __context.ProvideTargetProperty = XamlIlHelpers.squ();
+                    __context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                     __parent2.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.StaticResourceExtension("SideMenuHeaderForeground").ProvideValue((global::System.IServiceProvider)__context);
                     __context.ProvideTargetProperty = null;
                     __context.PopParent();
@@ -318,7 +318,7 @@ namespace CompiledAvaloniaXaml
                             var __parent4 = new global::Avalonia.Styling.Setter();
                             __context.PushParent(__parent4);
                             __parent4.Property = global::Avalonia.Controls.Presenters.ContentPresenter.BackgroundProperty;
-                            __context.ProvideTargetProperty = XamlIlHelpers.squ();
+                            __context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                             __parent4.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.StaticResourceExtension("SideMenuBackgroundPointerover").ProvideValue((global::System.IServiceProvider)__context);
                             __context.ProvideTargetProperty = null;
                             __context.PopParent();
@@ -338,7 +338,7 @@ namespace CompiledAvaloniaXaml
                             var __parent4 = new global::Avalonia.Styling.Setter();
                             __context.PushParent(__parent4);
                             __parent4.Property = global::Avalonia.Controls.Presenters.ContentPresenter.BackgroundProperty;
-                            __context.ProvideTargetProperty = XamlIlHelpers.squ();
+                            __context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                             __parent4.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.StaticResourceExtension("SideMenuBackgroundSelected").ProvideValue((global::System.IServiceProvider)__context);
                             __context.ProvideTargetProperty = null;
                             __context.PopParent();
@@ -369,7 +369,7 @@ namespace CompiledAvaloniaXaml
                             var __parent4 = new global::Avalonia.Styling.Setter();
                             __context.PushParent(__parent4);
                             __parent4.Property = global::Avalonia.Controls.Presenters.ContentPresenter.BorderBrushProperty;
-                            __context.ProvideTargetProperty = XamlIlHelpers.squ();
+                            __context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                             __parent4.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.StaticResourceExtension("SideMenuForeground").ProvideValue((global::System.IServiceProvider)__context);
                             __context.ProvideTargetProperty = null;
                             __context.PopParent();
@@ -432,7 +432,7 @@ namespace CompiledAvaloniaXaml
                     var __parent2 = new global::Avalonia.Styling.Setter();
                     __context.PushParent(__parent2);
                     __parent2.Property = global::Avalonia.Controls.Primitives.TemplatedControl.FontSizeProperty;
-                    __context.ProvideTargetProperty = XamlIlHelpers.squ();
+                    __context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                     // Font size comes from the shared resource "M", so changing that resource
                     // resizes every expander label.
                     __parent2.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.StaticResourceExtension("M").ProvideValue((global::System.IServiceProvider)__context);
@@ -449,7 +449,7 @@ namespace CompiledAvaloniaXaml
                     var __parent2 = new global::Avalonia.Styling.Setter();
                     __context.PushParent(__parent2);
                     __parent2.Property = global::Avalonia.Controls.Primitives.TemplatedControl.ForegroundProperty;
-                    __context.ProvideTargetProperty = XamlIlHelpers.squ();
+                    __context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                     __parent2.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.StaticResourceExtension("SideMenuHeaderForeground").ProvideValue((global::System.IServiceProvider)__context);
                     __context.ProvideTargetProperty = null;
                     __context.PopParent();
@@ -518,7 +518,7 @@ namespace CompiledAvaloniaXaml
                             var __parent4 = new global::Avalonia.Styling.Setter();
                             __context.PushParent(__parent4);
                             __parent4.Property = global::Avalonia.Controls.Border.BackgroundProperty;
-                            __context.ProvideTargetProperty = XamlIlHelpers.squ();
+                            __context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                             __parent4.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.StaticResourceExtension("Raven150").ProvideValue((global::System.IServiceProvider)__context);
                             __context.ProvideTargetProperty = null;
                             __context.PopParent();
@@ -535,7 +535,7 @@ namespace CompiledAvaloniaXaml
                             var __parent4 = new global::Avalonia.Styling.Setter();
                             __context.PushParent(__parent4);
                             __parent4.Property = global::Avalonia.Controls.TextBlock.ForegroundProperty;
-                            __context.ProvideTargetProperty = XamlIlHelpers.squ();
+                            __context.ProvideTargetProperty = XamlIlHelpers.SetterValuePropertyInfo();
                             // Keeps the text colour the same on hover or press, overriding any
                             // colour change the base template applies to its TextBlocks then.
                             __parent4.Value = new global::Avalonia.Markup.Xaml.MarkupExtensions.StaticResourceExtension("SideMenuHeaderForeground").ProvideValue((global::System.IServiceProvider)__context);

@@ -16,7 +16,7 @@ using Renroza.Core.Localization;
 using Renroza.Views;
 
 namespace CompiledAvaloniaXaml {
-    public partial class awr {
+    public partial class AppStyles {
         private partial class XamlClosure_104 {
             /// <summary>
             /// Builds the visual tree of one library card and returns its root Border. Each element
@@ -128,7 +128,7 @@ namespace CompiledAvaloniaXaml {
                 context.PushParent(titleText);
                 // With wrapping, a two-line cap and ellipsis trimming, a long title takes at most
                 // two lines before it is cut.
-                Bind(titleText, TextBlock.TextProperty, PathBinding(XamlIlHelpers.vpw()));
+                Bind(titleText, TextBlock.TextProperty, PathBinding(XamlIlHelpers.PublishedTablatureTitlePropertyInfo()));
                 titleText.SetValue(TextBlock.TextWrappingProperty, TextWrapping.Wrap, priority);
                 titleText.SetValue(Grid.ColumnSpanProperty, 2, priority);
                 titleText.SetValue(TextBlock.ForegroundProperty, new ImmutableSolidColorBrush(0xFFFFFFFF), priority);
@@ -149,14 +149,14 @@ namespace CompiledAvaloniaXaml {
                 // The command is read two steps away from the card's data context, and the context
                 // itself is passed as the parameter below, so the handler knows which card was
                 // clicked.
-                Bind(subtitleButton, Button.CommandProperty, PathBinding(XamlIlHelpers.vqc(), XamlIlHelpers.vqf()));
+                Bind(subtitleButton, Button.CommandProperty, PathBinding(XamlIlHelpers.PublishedTablatureHostPropertyInfo(), XamlIlHelpers.PublishedTablatureHostArtistClickedCommandPropertyInfo()));
                 // A binding with an empty path gives the data context itself.
                 Bind(subtitleButton, Button.CommandParameterProperty, new CompiledBindingExtension());
                 subtitleButton.SetValue(TemplatedControl.FontSizeProperty, 16d, priority);
                 subtitleButton.SetValue(Grid.ColumnSpanProperty, 2, priority);
                 subtitleButton.SetValue(Layoutable.MarginProperty, new Thickness(0, 0, 0, 20), priority);
                 subtitleButton.SetValue(Grid.RowProperty, 1, priority);
-                Bind(subtitleButton, ContentControl.ContentProperty, PathBinding(XamlIlHelpers.vqi()));
+                Bind(subtitleButton, ContentControl.ContentProperty, PathBinding(XamlIlHelpers.PublishedTablatureArtistPropertyInfo()));
                 context.PopParent();
                 ((ISupportInitialize)subtitleButton).EndInit();
 
@@ -174,7 +174,7 @@ namespace CompiledAvaloniaXaml {
                 freeBadge.SetValue(Border.CornerRadiusProperty, new CornerRadius(6, 6, 6, 6), priority);
                 // The badge is shown or hidden by the bound value, and the grid's space for it
                 // does not depend on that.
-                Bind(freeBadge, Visual.IsVisibleProperty, PathBinding(XamlIlHelpers.vpz()));
+                Bind(freeBadge, Visual.IsVisibleProperty, PathBinding(XamlIlHelpers.PublishedTablatureIsFreePropertyInfo()));
                 freeBadge.SetValue(Decorator.PaddingProperty, new Thickness(6, 3, 6, 3), priority);
                 // The -16 right margin pushes the badge into the grid's side margin, toward the
                 // card edge.
@@ -198,7 +198,7 @@ namespace CompiledAvaloniaXaml {
                 ((ISupportInitialize)difficultyTag).BeginInit();
                 layoutGrid.Children.Add(difficultyTag);
                 context.PushParent(difficultyTag);
-                Bind(difficultyTag, DifficultyTag.DifficultyProperty, PathBinding(XamlIlHelpers.vqr()));
+                Bind(difficultyTag, DifficultyTag.DifficultyProperty, PathBinding(XamlIlHelpers.PublishedTablatureDifficultyPropertyInfo()));
                 // Column 0 is Auto-sized, so the tag sets the column's width and the key pill in
                 // column 1 starts right after it.
                 difficultyTag.SetValue(Grid.RowProperty, 3, priority);
@@ -244,7 +244,7 @@ namespace CompiledAvaloniaXaml {
                 ((ISupportInitialize)scaleText).BeginInit();
                 scaleGrid.Children.Add(scaleText);
                 context.PushParent(scaleText);
-                Bind(scaleText, TextBlock.TextProperty, PathBinding(XamlIlHelpers.vql()));
+                Bind(scaleText, TextBlock.TextProperty, PathBinding(XamlIlHelpers.PublishedTablatureScaleShortPropertyInfo()));
                 scaleText.SetValue(TextBlock.FontSizeProperty, 14d, priority);
                 SetResource(scaleText, TextBlock.ForegroundProperty, "ControlForegroundLight");
                 scaleText.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.CharacterEllipsis, priority);
@@ -265,7 +265,7 @@ namespace CompiledAvaloniaXaml {
                 separatorDot.SetValue(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center, priority);
                 // The dot and the transposition text share one source and one converter, so they
                 // always appear or hide together.
-                var dotVisibility = PathBinding(XamlIlHelpers.vqo());
+                var dotVisibility = PathBinding(XamlIlHelpers.PublishedTablatureTranspositionResultPropertyInfo());
                 dotVisibility.Converter = TabLibraryConverters.ShowTranspositionResult;
                 Bind(separatorDot, Visual.IsVisibleProperty, dotVisibility);
                 separatorDot.SetValue(Border.CornerRadiusProperty, new CornerRadius(5, 5, 5, 5), priority);
@@ -277,12 +277,12 @@ namespace CompiledAvaloniaXaml {
                 ((ISupportInitialize)transpositionText).BeginInit();
                 scaleGrid.Children.Add(transpositionText);
                 context.PushParent(transpositionText);
-                var transpositionBinding = PathBinding(XamlIlHelpers.vqo());
+                var transpositionBinding = PathBinding(XamlIlHelpers.PublishedTablatureTranspositionResultPropertyInfo());
                 // The value is shown with a percent sign after it; for example, 75 is shown as
                 // "75%".
                 transpositionBinding.StringFormat = "{0}%";
                 Bind(transpositionText, TextBlock.TextProperty, transpositionBinding);
-                var transpositionVisibility = PathBinding(XamlIlHelpers.vqo());
+                var transpositionVisibility = PathBinding(XamlIlHelpers.PublishedTablatureTranspositionResultPropertyInfo());
                 transpositionVisibility.Converter = TabLibraryConverters.ShowTranspositionResult;
                 Bind(transpositionText, Visual.IsVisibleProperty, transpositionVisibility);
                 transpositionText.SetValue(Grid.ColumnProperty, 2, priority);
@@ -304,11 +304,11 @@ namespace CompiledAvaloniaXaml {
                 authorButton.Classes.Add("author");
                 // Uses the same two-step command path as the subtitle, ending in a different
                 // property, with the card's data context as parameter.
-                Bind(authorButton, Button.CommandProperty, PathBinding(XamlIlHelpers.vqc(), XamlIlHelpers.vqx()));
+                Bind(authorButton, Button.CommandProperty, PathBinding(XamlIlHelpers.PublishedTablatureHostPropertyInfo(), XamlIlHelpers.PublishedTablatureHostAuthorClickedCommandPropertyInfo()));
                 Bind(authorButton, Button.CommandParameterProperty, new CompiledBindingExtension());
                 authorButton.SetValue(Grid.ColumnSpanProperty, 2, priority);
                 authorButton.SetValue(Grid.RowProperty, 5, priority);
-                Bind(authorButton, ContentControl.ContentProperty, PathBinding(XamlIlHelpers.vqu()));
+                Bind(authorButton, ContentControl.ContentProperty, PathBinding(XamlIlHelpers.PublishedTablatureAuthorPropertyInfo()));
                 authorButton.SetValue(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center, priority);
                 // The -6 left margin lines the icon button's content up with the title's left
                 // edge.
