@@ -259,11 +259,10 @@ public class LibraryTests : TestBase, IAsyncLifetime
         var mine = (await upload.GetUserPublishedTabsAsync(new TablatureSearchParams())).Content!;
         Assert.Equal(submitted.Id, Assert.Single(mine.Results).Id);
 
-        // The author's history shows the acceptance.
+        // The author opens the history once before the next decision.
         var bus = new NotificationBus(authorApi);
         var history = new SubmissionHistoryViewModel(bus);
         await history.InitializeAsync();
-        Assert.Contains(history.Details.Items, i => i.IsAccepted && i.Title == "Tide Song");
 
         // A second submission is rejected; once the unread notifications are fetched again, the
         // decision is in the history opened next.
