@@ -11,13 +11,16 @@ namespace Renroza;
 
 /// <summary>
 /// The application settings: read with Get(s => s.X), changed with Set(s => s.X, value), which
-/// saves the settings file (Paths.SettingsFile) unless flush is false and raises the change event
-/// of the settings that views follow.
+/// saves the settings file (Paths.SettingsFile) and raises the change event of the settings that
+/// views follow. A change with flush false is written a little later, with the others made
+/// meanwhile, and at the latest when the app closes (AppShutdownManager).
 /// </summary>
 public class ApplicationSettings
 {
+    private static readonly TimeSpan DeferredSaveDelay = TimeSpan.FromSeconds(1);
     private readonly object _lock = new();
     private Settings _settings = new();
+    private bool _isSaveScheduled;
 
     public event Action<bool>? NotationConventionChanged;
     public event Action<HandpanNumberingConvention>? NumberingConventionChanged;
@@ -73,6 +76,8 @@ public class ApplicationSettings
 
         if (flush)
             Save();
+        else
+            ScheduleSave();
 
         if (changed)
             RaiseChanged(propertyInfo.Name, value);
@@ -109,6 +114,23 @@ public class ApplicationSettings
         {
             e.Report();
         }
+    }
+
+    private void ScheduleSave()
+    {
+        lock (_lock)
+        {
+            if (_isSaveScheduled)
+                return;
+            _isSaveScheduled = true;
+        }
+
+        _ = Task.Delay(DeferredSaveDelay).ContinueWith(_ =>
+        {
+            lock (_lock)
+                _isSaveScheduled = false;
+            Save();
+        });
     }
 
     private void RaiseChanged(string propertyName, object? value)

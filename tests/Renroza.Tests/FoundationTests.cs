@@ -1,4 +1,5 @@
 using Microsoft.EntityFrameworkCore;
+using Renroza.Core;
 using Renroza.Services;
 using Renroza.Services.DAL;
 
@@ -37,6 +38,22 @@ public class FoundationTests : TestBase
         var loaded = new ApplicationSettings();
         await loaded.LoadSettingsAsync();
         Assert.Equal(42, loaded.Get(s => s.MetronomeVolume));
+    }
+
+    // The handpans page sets the numbering convention with flush: false; the settings service
+    // writes it by itself. Get waits for the lock that the write holds, so the file is whole.
+    [Fact]
+    public async Task ApplicationSettings_ChangeLeftForLater_IsWrittenByItself()
+    {
+        var settings = new ApplicationSettings();
+        settings.Set(s => s.NumberingConvention, HandpanNumberingConvention.LowestToHighest, flush: false);
+        Assert.False(File.Exists(Paths.SettingsFile));
+
+        await WaitUntilAsync(() => File.Exists(Paths.SettingsFile));
+        settings.Get(s => s.NumberingConvention);
+        var loaded = new ApplicationSettings();
+        await loaded.LoadSettingsAsync();
+        Assert.Equal(HandpanNumberingConvention.LowestToHighest, loaded.Get(s => s.NumberingConvention));
     }
 
     [Fact]

@@ -8,7 +8,7 @@ namespace Renroza.Services;
 
 /// <summary>
 /// Coordinates app exit: CanCloseAsync asks about open files, then ShutdownAsync stops sync and
-/// uploads pending changes.
+/// uploads pending changes, after the settings are saved.
 /// </summary>
 public class AppShutdownManager : IAppShutdownManager
 {
@@ -20,6 +20,7 @@ public class AppShutdownManager : IAppShutdownManager
     private readonly Playback.IPlaybackEngine _playbackEngine;
     private readonly UserManager _userManager;
     private readonly AutoSaveService _autoSaveService;
+    private readonly ApplicationSettings _settings;
 
     public AppShutdownManager(
         SyncEngine fileSync,
@@ -29,7 +30,8 @@ public class AppShutdownManager : IAppShutdownManager
         IUserCourseSyncService userCourseService,
         HandpanStore handpanStore,
         UserManager userManager,
-        AutoSaveService autoSaveService
+        AutoSaveService autoSaveService,
+        ApplicationSettings settings
     )
     {
         _fileSync = fileSync;
@@ -40,6 +42,7 @@ public class AppShutdownManager : IAppShutdownManager
         _handpanStore = handpanStore;
         _userManager = userManager;
         _autoSaveService = autoSaveService;
+        _settings = settings;
     }
 
     public async Task<bool> CanCloseAsync()
@@ -51,6 +54,8 @@ public class AppShutdownManager : IAppShutdownManager
 
     public async Task ShutdownAsync()
     {
+        // Settings changed without a save (flush: false) are written now.
+        _settings.Save();
         try
         {
             // All background sync stops first, with local files kept, so nothing changes while the

@@ -197,7 +197,7 @@ public partial class SyncEngine : BackgroundSync
                                     .FirstOrDefault();
 
                                 long? localFileTs = null;
-                                var localFilePath = Path.Combine(oldPath, existingFile.Item1 + ".pan");
+                                var localFilePath = Path.Combine(oldPath, fileName + ".pan");
                                 if (File.Exists(localFilePath))
                                 {
                                     using var fs = File.Open(localFilePath, FileMode.Open);

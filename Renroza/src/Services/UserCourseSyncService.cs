@@ -492,7 +492,7 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
             if (pullAction.Action == EPullDownloadAction.RepairFile || pullAction.Action == EPullDownloadAction.Download)
             {
                 string finalPath = GetCoursePath(remote.CourseId, false);
-                string tempPath = finalPath + ".tmp";
+                string tempPath = Path.ChangeExtension(finalPath, ".tmp");
 
                 if (pullAction.Action == EPullDownloadAction.RepairFile)
                 {

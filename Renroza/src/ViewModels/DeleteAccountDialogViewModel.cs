@@ -41,11 +41,12 @@ namespace Renroza.ViewModels
         }
 
         /// <summary>
-        /// Adds the required-field error on blank input and returns whether any error is set.
-        /// Calling it more than once may add the error again.
+        /// Clears the errors, adds the required-field error on blank input and returns whether any
+        /// error is set.
         /// </summary>
         public bool HasError()
         {
+            ClearAllErrors();
             if (string.IsNullOrEmpty(Password) || string.IsNullOrWhiteSpace(Password))
                 AddError(nameof(Password), Common.Field_FieldRequired);
             return HasErrors;

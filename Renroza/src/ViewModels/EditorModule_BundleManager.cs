@@ -393,9 +393,9 @@ public class EditorModule_BundleManager : TablatureEditorModule
         // Set corresponding FileInfo state
         FileInfo.FileName = Bundle!.GetFileName();
         FileInfo.FileSource = OpenFileSource.New;
-        // Clearing the Id with the New source makes the next save create a new file instead of
-        // overwriting the one that was open.
-        FileInfo.Id = "";
+        // Clearing the stored file's id with the New source makes the next save create a new file
+        // instead of overwriting the one that was open.
+        FileInfo.RelevantId = "";
 
         MarkDirty();
     }

@@ -401,7 +401,7 @@ public class EditorModule_Track : TablatureEditorModule, ITrackHost
         // call. LoadWithHandpanAsync is not awaited here.
         var handpanCollection = (HandpanCollectionViewModel)_factory.GetPage(HomePage.Handpans);
         handpanCollection.OkButtonText = okButtonText;
-        handpanCollection.Title = Localization.Editor.Handpan_SelectHandpan;
+        handpanCollection.Title = title;
         handpanCollection.LoadWithHandpanAsync(handpan);
 
         var dialog = new DialogViewModel

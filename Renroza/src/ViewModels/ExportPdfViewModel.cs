@@ -18,7 +18,8 @@ public class ExportPdfViewModel : ErrorBaseViewModel, IDialogContent
     #region static
     /// <summary>
     /// Static fields are shared by every instance for the life of the process. Scale, FontScale and
-    /// MinColumnWidth read them directly, so a reopened dialog starts from the same values.
+    /// MinColumnWidth read them directly, IsLandscape and IsBlackAndWhite write them, so a reopened
+    /// dialog starts from the same values.
     /// </summary>
     private static double _scale = 0.8;
     private static double _fontScale = 1;
@@ -48,8 +49,7 @@ public class ExportPdfViewModel : ErrorBaseViewModel, IDialogContent
     public const double MaxMinColumnWidth = 40;
 
     /// <summary>
-    /// Seeded from the static value when the instance is created. Later changes to IsLandscape stay
-    /// on this instance only.
+    /// Seeded from the static value when the instance is created; changes are written back to it.
     /// </summary>
     private bool _landscape = _isLandscape;
     public bool IsLandscape
@@ -59,7 +59,7 @@ public class ExportPdfViewModel : ErrorBaseViewModel, IDialogContent
         {
             if (_landscape == value)
                 return;
-            _landscape = value;
+            _landscape = _isLandscape = value;
             OnPropertyChanged();
         }
     }
@@ -73,7 +73,7 @@ public class ExportPdfViewModel : ErrorBaseViewModel, IDialogContent
         {
             if (_blackAndWhite == value)
                 return;
-            _blackAndWhite = value;
+            _blackAndWhite = _isBlackAndWhite = value;
             OnPropertyChanged();
         }
     }

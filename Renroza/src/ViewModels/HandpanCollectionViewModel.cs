@@ -1263,8 +1263,8 @@ public class HandpanCollectionViewModel : HomePageViewModel, IDialogContent, IHa
         }
 
         var viewModel = new CatalogHandpanItemViewModel(item);
-        // Added to the shown list only, not to _catalog, so the entry disappears after the next
-        // search or reset until the page reloads.
+        // Added to _catalog too, which every search rebuilds the shown list from.
+        _catalog.Add(viewModel);
         CatalogHandpans.Add(viewModel);
         SelectedCatalogHandpan = viewModel;
     }
@@ -1284,6 +1284,7 @@ public class HandpanCollectionViewModel : HomePageViewModel, IDialogContent, IHa
 
         _toastManager.Success("Handpan uploaded to catalog", duration: 2);
         var viewModel = new CatalogHandpanItemViewModel(item);
+        _catalog.Add(viewModel);
         CatalogHandpans.Add(viewModel);
         SelectedCatalogHandpan = viewModel;
     }
@@ -1325,8 +1326,8 @@ public class HandpanCollectionViewModel : HomePageViewModel, IDialogContent, IHa
         }
 
         _toastManager.Success("Removed from catalog", duration: 2);
-        // Removed from the shown list only; _catalog still holds the entry, so it comes back after
-        // a search until the page reloads.
+        // Removed from _catalog too, so no later search brings it back.
+        _catalog.Remove(SelectedCatalogHandpan);
         CatalogHandpans.Remove(SelectedCatalogHandpan);
         SelectedCatalogHandpan = null;
         SetFlags();

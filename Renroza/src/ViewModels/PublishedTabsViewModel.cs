@@ -503,7 +503,7 @@ ICommand _artistClickedCommand;
         // least that long and does not flicker on a fast response.
         var delayTask = Task.Delay(500);
 
-        var apiResult = await _libraryUploadService.GetUserPublishedDataAsync(GetSearchParams());
+        var apiResult = await _libraryUploadService.GetUserPublishedDataAsync(GetSearchParams(isNewSearch: true));
 
         // Awaited only after the request, so the total wait is the longer of the two: a 200 ms
         // reply still shows the loader for 500 ms, a 900 ms reply adds nothing.
@@ -543,7 +543,7 @@ ICommand _artistClickedCommand;
     {
         IsLoading = true;
 
-        var apiResult = await _libraryUploadService.GetUserPublishedTabsAsync(GetSearchParams());
+        var apiResult = await _libraryUploadService.GetUserPublishedTabsAsync(GetSearchParams(isNewSearch));
 
         IsLoading = false;
 
@@ -653,12 +653,13 @@ ICommand _artistClickedCommand;
 
     }
 
-    TablatureSearchParams GetSearchParams()
+    /// <summary>A new search or sort asks for the first page, as the pages are rebuilt for it.</summary>
+    TablatureSearchParams GetSearchParams(bool isNewSearch)
     {
         return new TablatureSearchParams()
         {
             SearchText = SearchText,
-            PageIndex = PaginationManager.SelectedPageIndex,
+            PageIndex = isNewSearch ? 0 : PaginationManager.SelectedPageIndex,
             SortOption = SelectedSortOption!.Option
         };
     }

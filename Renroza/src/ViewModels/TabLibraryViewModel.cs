@@ -1103,7 +1103,7 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
         }
 
         // The page being left is disposed before the popped page replaces it. Pages that are still
-        // on the stack are only disposed in Dispose.
+        // on the stack are disposed on a tab switch or in Dispose.
         Content?.Dispose();
         Content = item.Page;
         CurrentPageName = item.PageName;
@@ -1147,9 +1147,14 @@ public class TabLibraryViewModel : HomePageViewModel, IPublishedTablatureHost, I
 
         try
         {
-            // The old page is disposed before the new one is built. The stack is not cleared here,
-            // but the Back button is hidden afterwards.
+            // The old page and the back history are disposed before the new one is built: a tab
+            // starts with no page to go back to.
             Content?.Dispose();
+            foreach (NavigationItem<TabLibraryPageViewModel> item in NavigationStack)
+            {
+                item.Page.Dispose();
+            }
+            NavigationStack.Clear();
             ResetSearch();
             switch (SelectedTabItem.Tab)
             {

@@ -135,6 +135,7 @@ public class TablatureResultsViewModel : TabLibraryPageViewModel, IPaginationHos
             }
             var searchResults = result.Content!;
             _searchResults = searchResults;
+            RemoveUselessFacets();
             UpdateUI();
             if (searchResults.TotalCount == 0)
                 NoContent.NoSearchResults_Library();
