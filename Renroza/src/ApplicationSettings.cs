@@ -12,15 +12,14 @@ namespace Renroza;
 /// <summary>
 /// The application settings: read with Get(s => s.X), changed with Set(s => s.X, value), which
 /// saves the settings file (Paths.SettingsFile) and raises the change event of the settings that
-/// views follow. A change with flush false is written a little later, with the others made
-/// meanwhile, and at the latest when the app closes (AppShutdownManager).
+/// views follow. A change with flush false is written a little later, and at the latest when the
+/// app closes (AppShutdownManager).
 /// </summary>
 public class ApplicationSettings
 {
     private static readonly TimeSpan DeferredSaveDelay = TimeSpan.FromSeconds(1);
     private readonly object _lock = new();
     private Settings _settings = new();
-    private bool _isSaveScheduled;
 
     public event Action<bool>? NotationConventionChanged;
     public event Action<HandpanNumberingConvention>? NumberingConventionChanged;
@@ -118,19 +117,7 @@ public class ApplicationSettings
 
     private void ScheduleSave()
     {
-        lock (_lock)
-        {
-            if (_isSaveScheduled)
-                return;
-            _isSaveScheduled = true;
-        }
-
-        _ = Task.Delay(DeferredSaveDelay).ContinueWith(_ =>
-        {
-            lock (_lock)
-                _isSaveScheduled = false;
-            Save();
-        });
+        _ = Task.Delay(DeferredSaveDelay).ContinueWith(_ => Save());
     }
 
     private void RaiseChanged(string propertyName, object? value)
