@@ -7,6 +7,7 @@ using Renroza.Core.API;
 using Renroza.Services;
 using Renroza.Services.DAL;
 using Renroza.Services.FileSync;
+using Renroza.Services.Handpan;
 using Renroza.Services.Notification;
 using Renroza.Services.TabLibrary;
 using Renroza.Services.User;
@@ -117,6 +118,25 @@ public class LibraryTests : TestBase, IAsyncLifetime
         var hardRivers = (await library.SearchTablaturesAsync(both)).Content!;
         Assert.Equal(8, hardRivers.TotalCount);
         Assert.All(hardRivers.Results, t => Assert.True(t.Difficulty == Difficulty.Hard && t.Title.StartsWith("River")));
+    }
+
+    // The results page offers only the filters that narrow its results: one that every result has
+    // (all 13 rivers are Kurd, tagged Calm, by one author) is left out.
+    [Fact]
+    public async Task SearchResults_OfferOnlyTheFiltersThatNarrowThem()
+    {
+        await SeedLibraryAsync();
+        var (user, api) = SignUp("narrower");
+        var (upload, _, users) = await ClientAsync(user, api, new FormFiller(_ => { }));
+        var tabLibrary = new TabLibraryViewModel(Library(api), upload, new AuthorizationService(users), new NewTablatureStore(new NotificationBus(api), users), null!,
+            new LibraryTransposer(new HandpanStore(api, users, new KeyValueStore())), null!);
+        var results = new TablatureResultsViewModel(tabLibrary, Library(api), new TablatureSearchParams { SearchText = "river" }, TablatureResultsContext.Search);
+
+        await results.InitializeAsync();
+
+        Assert.Equal(13, results.Tablatures.Count);
+        Assert.NotEmpty(tabLibrary.Filters);
+        Assert.All(tabLibrary.Filters.SelectMany(c => c.Filters), f => Assert.True(f.Filter.TablatureCount < 13, f.Filter.Display));
     }
 
     [Fact]
