@@ -114,6 +114,8 @@ public class SyncTests : TestBase, IAsyncLifetime
         await OnAsync(a, async () =>
         {
             Assert.True(await a.Files.RenameFileAsync(file.Id, "Song (live)"));
+            // A rename not pushed yet keeps the local data from being cleared.
+            Assert.False(await a.Files.ClearDataIfNothingToPushAsync(a.User.UserId));
             Assert.True(await a.Files.MoveFilesAsync([file.Id], folder.Id));
         });
         await OnAsync(b);
@@ -190,5 +192,21 @@ public class SyncTests : TestBase, IAsyncLifetime
         UserHandpanItem handpan = Assert.Single(await b.Handpans.GetHandpanItemsAsync());
         Assert.Equal("My Kurd", handpan.Name);
         Assert.Equal("Lesson with my notes", ((await b.Courses.OpenCourseAsync(courseId))!.Content as TablatureModel)!.Name);
+
+        // A push that writes the row while a save waits for the database keeps what it wrote.
+        var gate = new TaskCompletionSource();
+        Task push = LocalDBContext.QueueAsync(async db =>
+        {
+            await gate.Task;
+            (await db.UserCourses.FindAsync(b.User.UserId, courseId))!.Sha256_Base = "pushed";
+            await db.SaveChangesAsync();
+        });
+        string coursePath = Paths.UserCourseFilePath(b.User.UserId, courseId);
+        string before = CryptographyService.ComputeSHA256FromFile(coursePath);
+        Task<ClientUserCourse?> save = b.Courses.SaveCourseAsync(MyTabsTests.Tab("Lesson, second take"), courseId);
+        while (!save.IsCompleted && CryptographyService.ComputeSHA256FromFile(coursePath) == before) await Task.Delay(10);
+        gate.SetResult();
+        await push;
+        Assert.Equal(("pushed", MetadataState.Dirty), ((await save)!.Sha256_Base, (await save)!.Sha256_State));
     }
 }

@@ -6,6 +6,7 @@ using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
 using Avalonia.Media;
+using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Renroza.ViewModels;
 using Renroza.Views;
@@ -90,6 +91,21 @@ public class XamlTests
         Assert.Contains(parts, c => c is TextBlock { Name: "Placeholder" });
         Assert.Contains(parts, c => c is ContentControl { Name: "ContentPresenter" });
         Assert.Contains(parts, c => c is TextBlock { Text: "Name A-Z" });
+    }
+
+    [AvaloniaFact]
+    public void ResponsiveGrid_FollowsItsWidth_AfterBeingShownAgain()
+    {
+        var grid = new ResponsiveUniformGrid { ItemWidth = 200 };
+        Window window = Show(grid);
+        Assert.Equal(4, grid.Columns);
+
+        window.Content = null;
+        window.Content = grid;
+        window.Width = 620;
+        window.UpdateLayout();
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(3, grid.Columns);
     }
 
     [AvaloniaFact]

@@ -63,9 +63,9 @@ public partial class SyncEngine : BackgroundSync
     }
 
     /// <summary>
-    /// Returns true only when nothing is pending for this user: no unsynced file hash or creation,
-    /// and no unsynced folder name, deletion or creation. Only then are rows, the last-sync key and
-    /// the local folder removed.
+    /// Returns true only when nothing is pending for this user: no unsynced file hash, name, folder,
+    /// trash or deletion state or creation, and no unsynced folder name, deletion, pin or creation.
+    /// Only then are rows, the last-sync key and the local folder removed.
     /// </summary>
     public async Task<bool> ClearDataIfNothingToPushAsync(string userId)
     {
@@ -75,11 +75,12 @@ public partial class SyncEngine : BackgroundSync
             await LocalDBContext.QueueAsync(async db =>
             {
                 bool filesNeedsPush = await db.Files.AsNoTracking()
-                    .Where(c => c.UserId == userId && (c.Sha256_State != MetadataState.Clean || c.IsDirty_Creation))
+                    .Where(c => c.UserId == userId && (c.Sha256_State != MetadataState.Clean || c.IsDirty_Creation
+                        || c.Name_State != MetadataState.Clean || c.FolderId_State != MetadataState.Clean || c.IsDirty_DeletedAt || c.PermanentlyDeletedAtUtc != null))
                     .AnyAsync();
 
                 bool foldersNeedsPush = await db.Folders.AsNoTracking()
-                    .Where(c => c.UserId == userId && (c.Name_State != MetadataState.Clean || c.IsDirty_DeletedAt || c.IsDirty_Creation))
+                    .Where(c => c.UserId == userId && (c.Name_State != MetadataState.Clean || c.IsDirty_DeletedAt || c.IsDirty_Creation || c.IsDirty_PinnedAt))
                     .AnyAsync();
 
                 needsPush = filesNeedsPush || foldersNeedsPush;
@@ -498,8 +499,8 @@ public partial class SyncEngine : BackgroundSync
 
     /// <summary>
     /// There is no catch here, so a failure propagates to the caller and neither the event nor the
-    /// push runs. Files are detached before each folder row is removed, and everything is saved in
-    /// one SaveChangesAsync.
+    /// push runs. Files are detached before each folder row is marked deleted, and everything is
+    /// saved in one SaveChangesAsync.
     /// </summary>
     public async Task<bool> DeleteFoldersAsync(List<string> folderIds, bool deleteFiles)
     {

@@ -246,53 +246,52 @@ public class UserCourseSyncService : BackgroundSync, IUserCourseSyncService
             // 2. Compute new hash
             string newHash = CryptographyService.ComputeSHA256FromFile(filePath);
 
-            // 3. Update entity state
-            metadata.Sha256 = newHash;
-            metadata.FileUpdatedAtUtc = DateTime.UtcNow;
-
-            // Saving content identical to the base, for example after undoing every edit, returns
-            // the course to Synced and drops any recorded remote hash.
-            if (metadata.Sha256 == metadata.Sha256_Base)
-            {
-                metadata.Sha256_Remote = null;
-                metadata.Sha256_State = MetadataState.Clean;
-                metadata.FileUpdatedAtUtc_Remote = null;
-            }
-            else
-            {
-                switch (metadata.Sha256_State)
-                {
-                    case MetadataState.Clean:
-                    case MetadataState.Dirty:
-                        metadata.Sha256_State = MetadataState.Dirty;
-                        break;
-                    case MetadataState.Conflict_PendingDecision:
-                    case MetadataState.Conflict_KeepLocal:
-                    case MetadataState.Conflict_KeepRemote:
-                    case MetadataState.Conflict_KeepBoth:
-                        // In a conflict or forced state, a save only changes state when the new
-                        // file happens to equal the remote hash. In that case it becomes
-                        // LocallyChanged with no remote data; otherwise the state is kept.
-                        if (metadata.Sha256 == metadata.Sha256_Remote)
-                        {
-                            metadata.Sha256_Remote = null;
-                            metadata.Sha256_State = MetadataState.Dirty;
-                            metadata.FileUpdatedAtUtc_Remote = null;
-                        }
-                        break;
-                }
-            }
-
-            // 4. Save to DB
+            // 3. Update entity state and 4. save to DB
             await LocalDBContext.QueueAsync(async db =>
             {
-                // Re-reads the row inside the queued context and copies values onto it, because
-                // the metadata object came from a different read context.
+                // Re-reads the row inside the queued context and works the state out on it, so a
+                // push or pull that changed the row after the first read is not overwritten.
                 var local = await db.UserCourses.FindAsync(userId, courseId).ConfigureAwait(false);
 
                 if (local != null)
                 {
-                    db.Entry(local).CurrentValues.SetValues(metadata);
+                    metadata = local;
+                    metadata.Sha256 = newHash;
+                    metadata.FileUpdatedAtUtc = DateTime.UtcNow;
+
+                    // Saving content identical to the base, for example after undoing every edit,
+                    // returns the course to Synced and drops any recorded remote hash.
+                    if (metadata.Sha256 == metadata.Sha256_Base)
+                    {
+                        metadata.Sha256_Remote = null;
+                        metadata.Sha256_State = MetadataState.Clean;
+                        metadata.FileUpdatedAtUtc_Remote = null;
+                    }
+                    else
+                    {
+                        switch (metadata.Sha256_State)
+                        {
+                            case MetadataState.Clean:
+                            case MetadataState.Dirty:
+                                metadata.Sha256_State = MetadataState.Dirty;
+                                break;
+                            case MetadataState.Conflict_PendingDecision:
+                            case MetadataState.Conflict_KeepLocal:
+                            case MetadataState.Conflict_KeepRemote:
+                            case MetadataState.Conflict_KeepBoth:
+                                // In a conflict or forced state, a save only changes state when the
+                                // new file happens to equal the remote hash. In that case it becomes
+                                // LocallyChanged with no remote data; otherwise the state is kept.
+                                if (metadata.Sha256 == metadata.Sha256_Remote)
+                                {
+                                    metadata.Sha256_Remote = null;
+                                    metadata.Sha256_State = MetadataState.Dirty;
+                                    metadata.FileUpdatedAtUtc_Remote = null;
+                                }
+                                break;
+                        }
+                    }
+
                     await db.SaveChangesAsync().ConfigureAwait(false);
                 }
             });
